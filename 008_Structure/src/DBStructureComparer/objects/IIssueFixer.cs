@@ -1,0 +1,9 @@
+namespace Structure.FixTools
+{
+    public interface IIssueFixer
+    {
+        void FixIssue (string pathToDatabaseToUpdate);
+
+        bool UpdateRequired ();
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Structure
+{
+    public class DatabaseIsClosedExeption : Exception
+    {
+        public DatabaseIsClosedExeption()
+        {
+        }
+    }
+}

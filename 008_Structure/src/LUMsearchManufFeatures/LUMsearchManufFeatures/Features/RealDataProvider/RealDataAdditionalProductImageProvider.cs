@@ -1,0 +1,31 @@
+namespace Structure.LUMsearchManufFeatures.Features
+{
+  using System;
+  using System.Collections.Generic;
+
+  [Serializable]
+  public class RealDataAdditionalProductImageProvider : IAdditionalProductImageProvider
+  {
+    public List<File> GetFiles(Article articleReference)
+    {
+      try
+      {
+        var pictures = new List<BasicObject.File>();
+        foreach (var file in articleReference.Files)
+        {
+          if (file.NodeSubType == Enums.FileSubType.LUMSEARCHPicProductAdditional &&
+              !pictures.Contains(file))
+          {
+            pictures.Add(file);
+          }
+        }
+
+        return pictures;
+      }
+      catch
+      {
+        return new List<File>();
+      }
+    }
+  }
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+
+namespace Structure.FixTools
+{
+    /// <summary>
+    /// is used to fix the problem with the too small EnergyLabel field in lamps.
+    /// </summary>
+    public class EnergyLabelEnlargeFieldFixer : IIssueFixer
+    {
+        private readonly List<ErrorItem> _errors;
+        private string _pathToDatabase;
+
+        public EnergyLabelEnlargeFieldFixer(List<ErrorItem> errors)
+        {
+            _errors = errors;
+        }
+
+        public void FixIssue(string pathToDatabaseToUpdate)
+        {
+            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !File.Exists(pathToDatabaseToUpdate)) return;
+
+            _pathToDatabase = pathToDatabaseToUpdate;
+
+            var dba = new DBA(_pathToDatabase, false);
+            try
+            {
+                dba.OpenDBConnection();
+
+                const string queryString = "ALTER TABLE LampData ALTER COLUMN EnergyLabel TEXT(255);";
+                dba.BeginTransaction();
+                dba.ExecuteDBNonQuery(queryString, null, true);
+            }
+            catch (Exception ex)
+            {
+                dba.RollBackTransaction();
+                _errors.Add(new ErrorItem(ex, "Exception occured in EnergyLabelEnlargeFieldFixer"));
+            }
+            finally
+            {
+                dba.EndTransaction();
+
+                if (dba.State == ConnectionState.Open)
+                {
+                    dba.CloseDBConnection();
+                }
+            }
+        }
+
+        public bool UpdateRequired()
+        {
+            return Helper.IsSecondVersionBigger(Helper.LastOpenendWithDmsVersion, "3.8.3.0") && !Helper.IsSecondVersionBigger(Helper.LastOpenendWithDmsVersion, "3.8.1.0");
+        }
+    }
+}
