@@ -925,7 +925,7 @@ namespace CSpectrumUtilities
         0.2, 0.5, 2.1, 3.2, 4.1, 4.7, 5.1, 6.7, 7.3, 8.6, 9.8, 10.2, 8.3,
         9.6, 8.5, 7.0, 7.6, 8.0, 6.7, 5.2, 7.4, 6.8 };
 
-            for (int i = 0; i < 40; i++)
+            for (int i = 0; i < 41; i++)
             {
                 double value = S0[i] + M1 * S1[i] + M2 * S2[i];
                 m_SpectrumData[i * 2].Intensity = value;

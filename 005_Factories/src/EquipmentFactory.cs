@@ -62,7 +62,10 @@ namespace Dial.PlugInComponents.Factories
                         lamp.UsedInEquipment.Add(equipment);
                     }
                     
-                    equipment.Lamps.Add(lamp);
+                    if(equipment.Lamps.Contains(lamp) == false)
+                    {
+                        equipment.Lamps.Add(lamp);
+                    }
                     break;
                 case SearchCategories.NumLampsAndName:
                     equipment.NrLampsAndName = searchRow.Value.Value;

@@ -77,11 +77,12 @@ namespace Dial.Catalogues.SearchTableRx
             {
                 var xmlReader = new XmlTextReader(fileStream);
                 xmlReader.XmlResolver = null;
-                xmlReader.ReadStartElement("DocumentElement");
-                xmlReader.Read(); //First Element
 
                 try
                 {
+                    xmlReader.ReadStartElement("DocumentElement");
+                    xmlReader.Read(); //First Element
+
                     while (xmlReader.LocalName == _searchTableName + languageId)
                     {
                         var searchRow = new SearchRow();

@@ -11,6 +11,7 @@ using Dial.Infrastructure.Logging;
 using Structure;
 
 using StructureEnums;
+using SearchTableWorksEnums;
 
 namespace SearchTableWorks
 {

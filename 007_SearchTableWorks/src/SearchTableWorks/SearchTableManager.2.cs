@@ -49,7 +49,7 @@ namespace SearchTableWorks
                 if (lamp != null)
                 {
                     NonQueryResult writeResult = WriteLampInSearchTable(-1, lamp,
-                        languageIds, criteria, SearchCategories.NugzUndAdditionalFileIds, nagMode, structDba);
+                        languageIds, criteria, SearchCategories.All, nagMode, structDba);
 
                     if (writeResult == NonQueryResult.Ok)
                         result = true;
@@ -132,8 +132,8 @@ namespace SearchTableWorks
 
         private void m_BW_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            if (h != null)
-                h(sender, e);
+            if (OnProgressChanged != null)
+                OnProgressChanged(sender, e);
         }
 
         private void m_BW_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -142,8 +142,8 @@ namespace SearchTableWorks
                 _logger.Error(e.Error);
 
             _oleDatabaseAccess.CloseDBConnection();
-            if (g != null)
-                g(sender, e);
+            if (OnFinished != null)
+                OnFinished(sender, e);
             else
             {
                 string msg = "Error during SearchTable update";

@@ -89,10 +89,10 @@ namespace SearchTableWorks
             {
                 get
                 {
-                    return "SELECT LanguageDependentInfo.LangId " +
+                    return "SELECT LanguageDependentInfo.LanguageID " +
                            "FROM LanguageDependentInfo " +
                            "GROUP BY LanguageDependentInfo.LanguageDependentInfoTypeID, LanguageDependentInfo.LanguageID " +
-                           "HAVING (((LanguageDependentInfo.LanguageDependentInfoTypeID)=1) AND ((LanguageDependentInfo.LanguageID)=[langId]));";
+                           "HAVING (((LanguageDependentInfo.LanguageDependentInfoTypeID)=1));";
                 }
             }
         }

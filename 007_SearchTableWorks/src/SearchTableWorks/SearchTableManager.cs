@@ -416,7 +416,7 @@ namespace SearchTableWorks
                     {
                         var answer = command.Execute();
                         if (answer is DataTable)
-                            result = ((DataTable)answer).Rows.Count == 0;
+                            result = ((DataTable)answer).Rows.Count == 0 || Convert.ToInt32(((DataTable)answer).Rows[0][0]) == 0;
                     }
             }
             catch

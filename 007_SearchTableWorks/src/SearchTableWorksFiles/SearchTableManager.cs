@@ -59,5 +59,42 @@ namespace SearchTableWorks
                      break;
                 }
             }
+
+        private void AddGroupEntry(Group group, ProductParts part, SearchCategories searchCategory,
+            IEnumerable<int> langIds,
+            int articleId, ref List<SearchTableEntry> entries)
+            {
+            foreach (int langId in langIds)
+                {
+                SearchTableEntry sting = new SearchTableEntry(articleId, langId, part, searchCategory);
+                sting.ParentId = group.ID;
+                switch (searchCategory)
+                    {
+                    case SearchCategories.ShortDescription:
+                        sting.Value = group.GetName(langId);
+                        break;
+                    case SearchCategories.ArticleId:
+                        sting.Value = group.ID;
+                        break;
+                    case SearchCategories.ProductPhotoNr:
+                        if (group.Picture1 != null)
+                            sting.Value = group.Picture1.ID;
+                        break;
+                    case SearchCategories.TechnicalDrawingNr:
+                        if (group.Picture2 != null)
+                            sting.Value = group.Picture2.ID;
+                        break;
+                    case SearchCategories.LongtextTextblockNr:
+                        if (group.Description != null)
+                            sting.Value = group.Description.ID;
+                        break;
+                    case SearchCategories.LineNumberOfFamilyMember:
+                        sting.Value = (double)group.SortNo;
+                        break;
+                    }
+                if (!sting.IsNullOrEmpty && !entries.Contains(sting))
+                    entries.Add(sting);
+                }
+            }
         }
     }

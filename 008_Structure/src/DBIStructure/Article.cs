@@ -12,11 +12,6 @@ using PhotometricFunctions;
 
 namespace Structure
 {
-    public interface IObjectModificator<T>
-    {
-        void Modify(T o);
-    }
-
     [Serializable]
     public class Article : BasicFilesObject, ICloneable
     {

@@ -11,7 +11,7 @@ using StructureEnums;
 namespace Structure.Repositories {
     internal class MountingRepository : DataRepository {
 
-        public MountingRepository(DBI dbi) : base(dbi) { }
+        public MountingRepository(DBI.DBI dbi) : base(dbi) { }
 
         public List<int> GetMountingTypeIDs(int langDepInfoId, bool transaction) {
 

@@ -11,7 +11,7 @@ namespace Structure.Repositories
 {
     class LampRepository : DataRepository
     {
-        public LampRepository(DBI dbi) : base(dbi) { }
+        public LampRepository(DBI.DBI dbi) : base(dbi) { }
 
         #region LampData
 

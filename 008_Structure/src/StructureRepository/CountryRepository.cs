@@ -24,11 +24,11 @@ namespace Structure.Repositories
     {
         protected bool DefaultUseTransaction = true;
 
-        public CountryRepository(DBI dbi) : base(dbi)
+        public CountryRepository(DBI.DBI dbi) : base(dbi)
         {
         }
 
-        public CountryRepository(DBI dbi, bool useTransaction)
+        public CountryRepository(DBI.DBI dbi, bool useTransaction)
             : base(dbi)
         {
             this.DefaultUseTransaction = useTransaction;

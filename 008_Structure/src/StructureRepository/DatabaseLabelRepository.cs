@@ -23,7 +23,7 @@ namespace Structure.Repositories
 {
     internal class DatabaseLabelRepository : DataRepository
     {
-        public DatabaseLabelRepository(DBI dbi) : base(dbi)
+        public DatabaseLabelRepository(DBI.DBI dbi) : base(dbi)
         {
             
         }

@@ -47,7 +47,7 @@ namespace Structure.Repositories
 
         #region constructors
 
-        public DatabaseRepository(DBI dbi) : base (dbi)
+        public DatabaseRepository(DBI.DBI dbi) : base (dbi)
         {
             
 

@@ -12,12 +12,12 @@ namespace Structure.Repositories
     internal abstract class DataRepository
     {
         private const bool SafeMode = false;
-        protected DBI _dbi;
+        protected DBI.DBI _dbi;
 
         private int connectionCounter;
 
 
-        protected DataRepository(DBI dbi)
+        protected DataRepository(DBI.DBI dbi)
         {
             _dbi = dbi;
         }
@@ -26,7 +26,7 @@ namespace Structure.Repositories
 
         public static DatabaseTypes DBMSType
         {
-            get { return (DatabaseTypes)DBI.DBType; }
+            get { return (DatabaseTypes)DBI.DBI.DBType; }
         }
 
         public OleDbConnection OleDbConnection
@@ -38,6 +38,11 @@ namespace Structure.Repositories
         }
 
         #region Wrapper around all DBQueries
+
+        public DataTable ExecuteDBQuery(string sqlQuery)
+        {
+            return ExecuteDBQuery(sqlQuery, null, false);
+        }
 
         public DataTable ExecuteDBQuery(string sqlQuery, OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters, bool transaction)
         {

@@ -18,6 +18,7 @@ using Structure;
 
 using SearchTableWorksEnums;
 using StructureEnums;
+using File = System.IO.File;
 
 namespace SearchTableWorks
 {
@@ -80,7 +81,7 @@ namespace SearchTableWorks
             {
                 table = new DataTable();
 
-                if (_searchTableType == SearchTableType.Lamp)
+                if (_searchTableType == SearchTableType.Lamp || _searchTableType == SearchTableType.SearchTable)
                 {
                     table.Columns.Add("ArticleNodeId");
                 }

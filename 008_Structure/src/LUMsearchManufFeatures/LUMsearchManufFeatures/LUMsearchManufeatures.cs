@@ -29,12 +29,12 @@ namespace Structure.LUMsearchManufFeatures
       return this.FeatureDataProviderFactory.GetDeepLingProvider().GetTexts(this._articleReference);
     }
 
-    public List<BasicObject.File> GetAllAdditionalProductPictures()
+    public List<File> GetAllAdditionalProductPictures()
     {
       return this.FeatureDataProviderFactory.GetAdditionalProductImagesProvider().GetFiles(this._articleReference);
     }
 
-    public List<BasicObject.File> GetAllSketches()
+    public List<File> GetAllSketches()
     {
       return this.FeatureDataProviderFactory.GetSketchImageProvider().GetFiles(this._articleReference);
     }
@@ -44,7 +44,7 @@ namespace Structure.LUMsearchManufFeatures
       return this.FeatureDataProviderFactory.GetApplicationImageProvider().GetApplications(this._articleReference);
     }
 
-    public List<BasicObject.File> GetAllPhotometricFiles()
+    public List<File> GetAllPhotometricFiles()
     {
       return this.FeatureDataProviderFactory.GetPhotometricFilesProvider().GetFiles(this._articleReference);
     }

@@ -13,7 +13,8 @@ namespace Structure
         public enum LanguageDependentTable
         {
             LanguageDependentInformation = 0,
-            SearchTable = 1
+            SearchTable = 1,
+            Country = LanguageDependentInformation
         }
 
         // helper function

@@ -16,7 +16,7 @@ namespace Structure.Repositories
 {
     class ArticleRepository : DataRepository
     {
-        public ArticleRepository(DBI dbi) : base(dbi)
+        public ArticleRepository(DBI.DBI dbi) : base(dbi)
         {
 
         }

@@ -14,7 +14,7 @@ namespace Structure.Repositories
 {
     class AttributeRepository : DataRepository, IAttributeRepository
     {
-        public AttributeRepository(DBI dbi) : base(dbi) { }
+        public AttributeRepository(DBI.DBI dbi) : base(dbi) { }
 
         /// <summary>
         /// Gets al the Product Data Attributes by their Section.

@@ -13,7 +13,7 @@ namespace Structure.Repositories
 {
     class GroupRepository: DataRepository
     {
-        public GroupRepository(DBI dbi)
+        public GroupRepository(DBI.DBI dbi)
             : base(dbi)
         {
         }

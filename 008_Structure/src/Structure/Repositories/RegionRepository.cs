@@ -24,12 +24,12 @@ namespace Structure.Repositories
 
     #region Constructors
 
-    public RegionRepository(DBI dbi)
+    public RegionRepository(DBI.DBI dbi)
       : base(dbi)
     {
     }
 
-    public RegionRepository(DBI dbi,
+    public RegionRepository(DBI.DBI dbi,
       bool useTransaction)
       : base(dbi)
     {

@@ -9,7 +9,7 @@ namespace Structure.Repositories
     internal class TemplateRepository :
         DataRepository
     {
-        public TemplateRepository(DBI dbi) : base(dbi) {}
+        public TemplateRepository(DBI.DBI dbi) : base(dbi) {}
 
         public int SaveTemplate(Template template, bool transaction)
         {

@@ -41,6 +41,10 @@ namespace SearchTableWorks
             ParentId = parentId;
         }
 
+        public SearchTableEntry( int id, int langId, ProductParts part, SearchCategories cat, string value, int dxID, int artObjId ) :
+            this( id, langId, part, cat, value, null, dxID, artObjId )
+        { }
+
         public SearchTableEntry( int id, int langId, ProductParts part, SearchCategories cat, double? value, int parentId ) :
             this( id, langId, part, cat, null, value, null )
         {

@@ -10,7 +10,7 @@ namespace Structure.Repositories
     {
         #region CONSTRUCTOR
 
-        public DesignCategoryRepository(DBI dbi)
+        public DesignCategoryRepository(DBI.DBI dbi)
             : base(dbi)
         {
 

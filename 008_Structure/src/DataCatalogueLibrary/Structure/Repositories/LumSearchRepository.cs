@@ -26,7 +26,7 @@ namespace Structure.Repositories
     /// <summary>
     /// </summary>
     /// <param name="dbi"> </param>
-    public LumSearchRepository(DBI dbi)
+    public LumSearchRepository(DBI.DBI dbi)
       : base(dbi)
     {
     }

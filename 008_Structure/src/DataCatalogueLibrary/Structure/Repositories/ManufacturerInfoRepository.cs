@@ -10,7 +10,7 @@ namespace Structure.Repositories
   {
     #region Constructors
 
-    public ManufacturerInfoRepository(DBI dbi)
+    public ManufacturerInfoRepository(DBI.DBI dbi)
       : base(dbi)
     {
     }

@@ -9,7 +9,7 @@ namespace Structure.Repositories
 {
     internal class SpectrumRepository : DataRepository
     {
-        public SpectrumRepository(DBI dbi)
+        public SpectrumRepository(DBI.DBI dbi)
             : base(dbi)
         { }
 

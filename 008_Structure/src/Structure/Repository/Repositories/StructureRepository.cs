@@ -23,7 +23,7 @@ namespace Structure.Repositories
         /// Gets the access to the base repository.
         /// </summary>
         /// <param name="dbi">The dbi.</param>
-        public StructureRepository(DBI dbi)
+        public StructureRepository(DBI.DBI dbi)
             : base(dbi)
         {
         }
@@ -311,6 +311,11 @@ namespace Structure.Repositories
         /// </summary>
         /// <param name="table">The table.</param>
         /// <returns>The next free id.</returns>
+        public int GetNextFreeId(string table)
+        {
+            return GetNextFreeId(table, false);
+        }
+
         public int GetNextFreeId(string table, bool transaction)
         {
             return GetNextFreeId(table, "ID", transaction);

@@ -13,7 +13,7 @@ namespace Structure.Repositories
         /// The initializing constructor.
         /// </summary>
         /// <param name="dbi"></param>
-        public FilterRepository(DBI dbi) : base(dbi) { }
+        public FilterRepository(DBI.DBI dbi) : base(dbi) { }
 
         #region save
 

@@ -9,7 +9,7 @@ namespace Structure.Repositories
 	internal class PhotometryRepository :
 		DataRepository
 	{
-		public PhotometryRepository (DBI dbi) : base (dbi)
+		public PhotometryRepository (DBI.DBI dbi) : base (dbi)
 		{
 		}
 

@@ -14,7 +14,7 @@ namespace Structure.Repositories
 		/// Constructor for the RepositoryStorage class.
 		/// </summary>
 		/// <param name="dbi">the database the repository is working on</param>
-		public RepositoryStorage (DBI dbi) : base (dbi)
+		public RepositoryStorage (DBI.DBI dbi) : base (dbi)
 		{
 			this.TempIdTable = new Dictionary<Geometry, object> ();
 		}

@@ -10,7 +10,7 @@ namespace Structure.LUMsearchManufFeatures.Features
     {
       try
       {
-        var pictures = new List<BasicObject.File>();
+        var pictures = new List<File>();
         foreach (var file in articleReference.Files)
         {
           if (file.NodeSubType == Enums.FileSubType.LUMSEARCHPicProductAdditional &&

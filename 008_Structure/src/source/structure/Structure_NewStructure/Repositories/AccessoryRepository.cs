@@ -11,7 +11,7 @@ namespace Structure.Repositories
 
     internal class AccessoryRepository : DataRepository
     {
-        public AccessoryRepository(DBI dbi) : base(dbi) { }
+        public AccessoryRepository(DBI.DBI dbi) : base(dbi) { }
 
         public bool UpdateLampModificationLink(int articleNodeId, int combiId, int modificationId, bool transaction)
         {

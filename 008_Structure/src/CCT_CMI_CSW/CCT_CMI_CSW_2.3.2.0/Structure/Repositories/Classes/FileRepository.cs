@@ -13,7 +13,7 @@ namespace Structure.Repositories
     /// </summary>
     internal class FileRepository : DataRepository
     {
-        public FileRepository(DBI dbi) : base(dbi)
+        public FileRepository(DBI.DBI dbi) : base(dbi)
         {
         }
 

@@ -1,4 +1,5 @@
-using Structure.Helper;
+using static Structure.Helper;
+using StructureEnums;
 using System;
 using System.Reflection;
 using System.Collections.Generic;

@@ -10,7 +10,7 @@ namespace Structure.Repositories
 
     internal class ModuleRepository : DataRepository
     {
-        public ModuleRepository(DBI dbi)
+        public ModuleRepository(DBI.DBI dbi)
             : base(dbi)
         {
         }

@@ -12,7 +12,7 @@ namespace Structure.Repositories
     internal class HierarchyRepository : Structure.Repositories.DataRepository
     {
 	    #region Constructors...
-	    public HierarchyRepository(DBI dbi) : base(dbi) {  }
+	    public HierarchyRepository(DBI.DBI dbi) : base(dbi) {  }
 	    #endregion
 
 	    #region Hierarchy Handling

@@ -1,0 +1,106 @@
+-- The catalogue database: the tables and columns the catalogue code reads and writes.
+-- One statement per ';' at a line end. Ids are given by the code (MAX(ID)+1), so they are plain INTEGER columns.
+-- Types: INTEGER (Access Long), REAL (Double), TEXT (Text/Memo), BLOB (OLE object), DATETIME (Date/Time), BIT (Yes/No).
+-- SearchTable and LampSearchTable are made by SearchTableManager.
+
+CREATE TABLE _ArticleStatus (ArticleID INTEGER, ArticleStatusID INTEGER);
+
+CREATE TABLE _DatabaseStatus (Property TEXT, Value TEXT);
+
+CREATE TABLE _Logging (TimeStamp DATETIME, Action INTEGER, ToolVersion TEXT, Manufacturer TEXT, Description TEXT);
+
+CREATE TABLE AccessoryCombinationData (ID INTEGER, HashValue TEXT);
+
+CREATE TABLE AccessoryCombinations (ID INTEGER, AccessoryNodeId INTEGER, OrderNo INTEGER);
+
+CREATE TABLE Article (ID INTEGER, InternalIdentifier TEXT, TimeStamp DATETIME, Manufacturer TEXT, LastModified DATETIME);
+
+CREATE TABLE ArticleAccessoryModifications (ArticleNodeId INTEGER, AccessoryCombinationId INTEGER, ModificationId INTEGER);
+
+CREATE TABLE DA_Attributes (ID INTEGER, Name TEXT, NameId INTEGER, CategoryId INTEGER, SectionId INTEGER, TypeId INTEGER, TypeNumber TEXT, SortIndex INTEGER, ProductPart TEXT, SearchCategory TEXT);
+
+CREATE TABLE DA_Category (ID INTEGER, Name TEXT, SectionId INTEGER, Flag BIT, SortNo INTEGER);
+
+CREATE TABLE DA_RuleMasking (AttributeId INTEGER, RuleName TEXT, MaskedName TEXT, IsHidden BIT);
+
+CREATE TABLE DA_Section (ID INTEGER, Name TEXT, NodeType INTEGER, NodeSubType INTEGER);
+
+CREATE TABLE DA_SectionNodes (SectionId INTEGER, NodeTypeId INTEGER, NodeSubTypeId INTEGER);
+
+CREATE TABLE DA_Type (ID INTEGER, Name TEXT);
+
+CREATE TABLE FileContent (ID INTEGER, BinaryContent BLOB, CheckSum TEXT, FileCategory INTEGER);
+
+CREATE TABLE FileName (ID INTEGER, Label TEXT, FileContentID INTEGER);
+
+CREATE TABLE Geometry (ID INTEGER, GeometryTypeID INTEGER, Shape2DID INTEGER, Shape3DID INTEGER, Color INTEGER, SizeX REAL, SizeY REAL, SizeZ REAL, IncludedInMeasurement BIT, Rotatable BIT);
+
+CREATE TABLE GeometryHeightLightEmittingObject (ID INTEGER, HeightC0 REAL, HeightC90 REAL, HeightC180 REAL, HeightC270 REAL);
+
+CREATE TABLE GeometryModification (ID INTEGER, Axis INTEGER, MinAngle REAL, MaxAngle REAL, Step REAL, DefaultAngle REAL, BasicAngle REAL, Displacement REAL, MinDisplacement REAL, MaxDisplacement REAL);
+
+CREATE TABLE GeometryValues (MountingType INTEGER, Shape3D INTEGER, Shape2D INTEGER, DefaultDistanceEnabled BIT, MountingHeightEnabled BIT, DataItemWidthEnabled BIT, DataItemLengthEnabled BIT, DataItemHeightEnabled BIT, LeoWidthEnabled BIT, LeoLengthEnabled BIT, PictureSet INTEGER, Recessed BIT);
+
+CREATE TABLE HierarchyNode (NodeID INTEGER, LanguageID INTEGER, PreviousNodeID INTEGER, HierarchyLevel INTEGER, SortNo INTEGER, NodePresentationTypeID INTEGER);
+
+CREATE TABLE Information (ID INTEGER, InformationTypeID INTEGER, DialDefined INTEGER, Content TEXT, NumericContent REAL, SortNo INTEGER);
+
+CREATE TABLE InformationLink (ParentID INTEGER, ChildID INTEGER, SortNo INTEGER);
+
+CREATE TABLE InformationType (ID INTEGER, Label TEXT, DialDefined INTEGER);
+
+CREATE TABLE LampAccessoryModifications (LampNodeId INTEGER, AccessoryCombinationId INTEGER, ModificationId INTEGER);
+
+CREATE TABLE LampData (ID INTEGER, Load REAL, Flux REAL, ColorIndex INTEGER, CorrectionFactor REAL, LifeTime REAL, CIELampTypeID INTEGER, EmergencyBallastLumenFactor REAL, Manufacturer TEXT, ILCOS TEXT, Voltage REAL, Socket TEXT, ControlGearType TEXT, LastModified DATETIME, IsAbsolutePhotometry INTEGER, Efficacy REAL, IntegratedBallast INTEGER, ZVEI TEXT, UtilityFrequency TEXT, RequiredBallast INTEGER, BeamAngle REAL, ColorTemp TEXT, IsHidden BIT, Shape INTEGER, Length REAL, Width REAL, Height REAL, EnergyLabel TEXT, CurrentType INTEGER, MaintenanceType INTEGER);
+
+CREATE TABLE LampMF (ID INTEGER, BurningTime REAL, LumenMaintenanceFactor REAL, SurvivalFactor REAL);
+
+CREATE TABLE LanguageDependentInfo (ID INTEGER, LanguageID INTEGER, DialDefined INTEGER, LanguageDependentInfoTypeID INTEGER, Content TEXT, SortNo INTEGER, CopiedFrom INTEGER, TypeName TEXT);
+
+CREATE TABLE LanguageDependentInfoLink (ParentID INTEGER, ChildID INTEGER, ChildTableNameID INTEGER, SortNo INTEGER, TypeName TEXT);
+
+CREATE TABLE LanguageDependentInfoType (ID INTEGER, Label TEXT, DialDefined INTEGER);
+
+CREATE TABLE LightEmittingObjMF (ID INTEGER, MaintenanceInterval REAL, MaintenanceFactorVeryClean REAL, MaintenanceFactorClean REAL, MaintenanceFactorNormal REAL, MaintenanceFactorDirty REAL);
+
+CREATE TABLE Link (ParentID INTEGER, ChildID INTEGER, ChildTableNameID INTEGER, SortNo INTEGER);
+
+CREATE TABLE LS_Attribute (AttributeID INTEGER, AttributeGroupId INTEGER, ReplicationId TEXT, InternalName TEXT, ParentId INTEGER, AttributeType INTEGER, DataMiningKeywords TEXT);
+
+CREATE TABLE LS_AttributeGroup (AttributeGroupID INTEGER, ReplicationId TEXT, InternalName TEXT);
+
+CREATE TABLE LS_AttributeGroupText (AttributeGroupID INTEGER, LanguageID INTEGER, DisplayName TEXT);
+
+CREATE TABLE LS_AttributeText (AttributeID INTEGER, LanguageID INTEGER, DisplayName TEXT);
+
+CREATE TABLE LS_AttributeValues (ArticleNodeId INTEGER, AttributeID INTEGER, TextValue TEXT, MinValue REAL, MaxValue REAL, SingleValue REAL, DataState INTEGER, IsDataMined INTEGER, DataMinerVersion INTEGER);
+
+CREATE TABLE LumDistType (ID INTEGER, LanguageID INTEGER, Content TEXT);
+
+CREATE TABLE LuminairePictures (ID INTEGER, BinaryContent BLOB);
+
+CREATE TABLE LuminaireTypeInformation (ID INTEGER, MountingType INTEGER, Shape2D INTEGER, Shape3D INTEGER, LumDistType INTEGER, GUIShapeID INTEGER, DataItemPosY REAL, LeoPosX REAL, LeoPosY REAL, LeoPosZ REAL, DefaultDistanceID INTEGER, MountingHeightID INTEGER, DataItemTextXID INTEGER, DataItemTextYID INTEGER, DataItemTextZID INTEGER, LeoTextXID INTEGER, LeoTextYID INTEGER, LeoTextZID INTEGER, Picture INTEGER, Comment TEXT);
+
+CREATE TABLE MountingInformation (ID INTEGER, MountingTypeMappingID INTEGER, DialDefined INTEGER, DefaultDistance REAL, MountingHeight REAL);
+
+CREATE TABLE MountingTypeMapping (ID INTEGER, LanguageDependentInfoID INTEGER, DialuxID INTEGER, DialDefined INTEGER);
+
+CREATE TABLE Node (ID INTEGER, NodeTypeID INTEGER, NodeSubTypeID INTEGER, Label TEXT);
+
+CREATE TABLE NodeLink (ParentID INTEGER, ChildID INTEGER, SortNo INTEGER);
+
+CREATE TABLE NodeSubType (ID INTEGER, Label TEXT);
+
+CREATE TABLE NodeType (ID INTEGER, Label TEXT);
+
+CREATE TABLE PhotometryData (ID INTEGER, PosX REAL, PosY REAL, PosZ REAL, RotX REAL, RotY REAL, RotZ REAL, LumDistTypeID INTEGER, DimValue REAL, Emergency BIT, CIELightEmittingObjTypeID INTEGER, ParasiticPower REAL, FluxCorrectionFactor REAL, LampCanOverridePhotometry BIT, LampUpdateFlag INTEGER, LDTInsertionSide INTEGER);
+
+CREATE TABLE ProductType (ID INTEGER, LanguageID INTEGER, Label TEXT);
+
+CREATE TABLE PropertyTranslation (ParentTableID INTEGER, ParentID INTEGER, LanguageDependentInfoID INTEGER, SortNo INTEGER);
+
+CREATE TABLE Shape3D (ID INTEGER, LanguageID INTEGER, Label TEXT);
+
+CREATE TABLE Spectrum (ID INTEGER, Label TEXT, Content TEXT, Type INTEGER);
+
+CREATE TABLE TableName (ID INTEGER, Content TEXT, PrimaryKeyName TEXT);

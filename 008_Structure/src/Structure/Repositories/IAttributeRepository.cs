@@ -1,0 +1,9 @@
+namespace Structure.Repositories
+{
+    /// <summary>
+    /// Repository of the dynamic attributes.
+    /// </summary>
+    internal interface IAttributeRepository
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace StructureEnums
+{
+    /// <summary>
+    /// Types of accessories.
+    /// </summary>
+    public enum AccessoryType
+    {
+        Accessory = 0
+    }
+}

@@ -1,0 +1,10 @@
+namespace StructureEnums
+{
+    /// <summary>
+    /// Sections of dynamic attributes (DynamicAttribute SectionId).
+    /// </summary>
+    public enum DynamicAttributeSection
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace StructureEnums
+{
+    /// <summary>
+    /// Types of dynamic attributes (DynamicAttribute TypeId).
+    /// </summary>
+    public enum DynamicAttributeType
+    {
+
+    }
+}

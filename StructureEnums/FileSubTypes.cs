@@ -1,0 +1,10 @@
+namespace StructureEnums
+{
+    /// <summary>
+    /// Sub types of file nodes.
+    /// </summary>
+    public enum FileSubTypes
+    {
+        PhotometricFile = CommonFileNodeSubtype.PHOTOMETRY
+    }
+}

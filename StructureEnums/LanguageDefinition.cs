@@ -1,0 +1,10 @@
+namespace StructureEnums
+{
+    /// <summary>
+    /// Value of the DialDefined column for fixed information.
+    /// </summary>
+    public enum LanguageDefinition
+    {
+        DialDefined = 1
+    }
+}

@@ -1,0 +1,10 @@
+namespace StructureEnums
+{
+    /// <summary>
+    /// Language dependent information types, older names of LanguageDependentInfoTypes.
+    /// </summary>
+    public enum LanguageDependentInformationTypes
+    {
+        AssignementInformation = 38
+    }
+}

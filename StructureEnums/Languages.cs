@@ -1,0 +1,10 @@
+namespace StructureEnums
+{
+    /// <summary>
+    /// Language IDs.
+    /// </summary>
+    public enum Languages
+    {
+        LangID_Unknown = 0
+    }
+}

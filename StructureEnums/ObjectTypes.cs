@@ -1,0 +1,10 @@
+namespace StructureEnums
+{
+    /// <summary>
+    /// Node types of objects.
+    /// </summary>
+    public enum ObjectTypes
+    {
+        Accessory = 28
+    }
+}

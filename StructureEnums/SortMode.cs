@@ -1,0 +1,13 @@
+namespace StructureEnums
+{
+    /// <summary>
+    /// Sort modes of sub nodes.
+    /// </summary>
+    public enum SortMode
+    {
+        SortNoFirst,
+        ByName,
+        BySortNoAndThenByName,
+        NameOnly
+    }
+}

@@ -1,0 +1,10 @@
+namespace StructureEnums
+{
+    /// <summary>
+    /// IDs of fixed super nodes.
+    /// </summary>
+    public enum SuperNodes
+    {
+        VeilingScriteria = 10
+    }
+}

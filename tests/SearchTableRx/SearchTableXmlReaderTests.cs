@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Linq;
+using Dial.Catalogues.SearchTableRx;
+using SearchTableWorksEnums;
+using Xunit;
+
+namespace GalroVex.Tests
+{
+    public class SearchTableXmlReaderTests
+    {
+        [Theory]
+        [InlineData("SearchTable", false, false)]
+        [InlineData("SearchTable", true, false)]
+        [InlineData("LampSearchTable", true, true)]
+        public void ReadXmlAsync_ReadsEveryRowOfTheTable(string tableName, bool zip, bool isLampSearchTable)
+        {
+            string[][] rows = isLampSearchTable ? SearchTableTestData.LampRows : SearchTableTestData.Rows;
+            string path = SearchTableTestData.Write(SearchTableTestData.NewDirectory(), tableName, 1031,
+                                                    SearchTableTestData.Xml(tableName, 1031, rows), zip);
+
+            IList<SearchRow> read;
+            using (var reader = new SearchTableXmlReader(path))
+            {
+                read = reader.ReadXmlAsync(isLampSearchTable).ToList().Timeout(TimeSpan.FromSeconds(30)).Wait();
+            }
+
+            Assert.Equal(rows.Length, read.Count);
+            for (int i = 0; i < rows.Length; i++)
+            {
+                Assert.Equal(int.Parse(rows[i][0]), read[i].ArticleNodeId);
+                Assert.Equal(rows[i][1], read[i].ProductPart.ToString());
+                Assert.Equal(int.Parse(rows[i][5]), read[i].ParentId);
+            }
+        }
+
+        [Fact]
+        public void ReadXmlAsync_TypesTheContentByItsElement()
+        {
+            string path = SearchTableTestData.Write(SearchTableTestData.NewDirectory(), "SearchTable", 1031,
+                                                    SearchTableTestData.Xml("SearchTable", 1031, SearchTableTestData.Rows), false);
+
+            IList<SearchRow> read = new SearchTableXmlReader(path).ReadXmlAsync().ToList().Timeout(TimeSpan.FromSeconds(30)).Wait();
+
+            SearchRow text = read[0], nodeId = read[2], numeric = read[3], additional = read[14];
+            Assert.Equal(CategoryType.Value, text.CategoryType);
+            Assert.Equal("Downlight D1", text.Value.Value);
+            Assert.Equal(CategoryType.NodeId, nodeId.CategoryType);
+            Assert.Equal(9001, nodeId.NodeId.Value);
+            Assert.Equal(CategoryType.Numeric, numeric.CategoryType);
+            Assert.Equal(12.5, numeric.Numeric.Value);
+            Assert.False(numeric.Value.HasValue);
+            // a numbered additional text the category list does not name is kept as its text
+            Assert.Equal(SearchCategories.AdditionalText, additional.Category);
+            Assert.Equal("AdditionalText42", additional.CategoryString);
+        }
+
+        [Fact]
+        public void ReadXmlAsync_ZipWithoutTheTable_Throws()
+        {
+            string path = SearchTableTestData.Write(SearchTableTestData.NewDirectory(), "SearchTable", 1031,
+                                                    SearchTableTestData.Xml("SearchTable", 1031, SearchTableTestData.Rows), true);
+
+            Assert.Throws<InvalidOperationException>(() => new SearchTableXmlReader(path).ReadXmlAsync(true));
+        }
+    }
+}
