@@ -6,7 +6,7 @@ namespace StructureEnums
     public enum EquipmentSubType
     {
         DEF_LAMP = NodeSubTypes.Lamp,
-        DEF_LEO = NodeSubTypes.LightEmittingSurface,
+        DEF_LEO = NodeSubTypes.Equipment,
         DEF_LEO_PHOTO = NodeSubTypes.PhotometricGeometry
     }
 }

@@ -5,7 +5,8 @@ namespace StructureEnums
     /// </summary>
     public enum LanguageDependentInfoTypes
     {
-        ArticleName = 0,
+        Name = 0,
+        ArticleName = Name,
         Number = 1,
         Description = 3,
         Adress = 4,
@@ -18,22 +19,23 @@ namespace StructureEnums
         DatabaseVersion = 11,
         DynamicAttributes = 22,
         EmailAdress = 23,
-        LAMP_COLOR = 24,
+        LampColor = 24,
+        LAMP_COLOR = LampColor,
         LabelDispName = 25,
         LdiRegionName = 37,
         ProjectLampReport = 38,
         ReleaseNote = 39,
         URL = 40,
         FilterDescription = Description,
-        FilterName = ArticleName,
+        FilterName = Name,
         FilterNumber = Number,
         LAMP_DESCRIPTION = Description,
-        LAMP_NAME = ArticleName,
+        LAMP_NAME = Name,
         LAMP_NUMBER = Number,
         LName = DesignGroupName,
-        ObjectName = ArticleName,
+        ObjectName = Name,
         ldidescription = Description,
-        ldiname = ArticleName,
+        ldiname = Name,
         ldinumber = Number
     }
 }

@@ -44,7 +44,7 @@ namespace StructureEnums
         M4DFile = 40,
         Module = 41,
         NoSpecialNode = 42,
-        PhotometricGeometry = 43,
+        PhotometricGeometry = LightEmittingSurface,
         PictureFile = 44,
         Primary = 45,
         Reference_Accessories = 46,

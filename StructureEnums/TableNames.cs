@@ -6,12 +6,10 @@ namespace StructureEnums
     public enum TableNames
     {
         Article = 0,
-        File = 1,
         FileName = 2,
         Geometry = 3,
         GeometryHeightLightEmittingObject = 4,
         GeometryModification = 5,
-        Hierarchy = 6,
         HierarchyNode = 7,
         Information = 8,
         LanguageDependentInfo = 9,
@@ -26,6 +24,8 @@ namespace StructureEnums
         LanguageDependentInformation = LanguageDependentInfo,
         LANGUAGEDEPENDENTINFO = LanguageDependentInfo,
         NODE = Node,
+        File = Node,
+        Hierarchy = Node,
         SPECTRUM = Spectrum
     }
 }

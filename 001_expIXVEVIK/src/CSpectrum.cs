@@ -588,7 +588,7 @@ namespace CSpectrumUtilities
                         }
                         steini = lambda2 - lambda1;
                         if (steini <= stepLambda)
-                            toRet.Add((int)lamdaEval, int1, false);
+                            toRet.Add((int)lamdaEval, lamdaEval == lambda2 ? int2 : int1, false);
                         else
                         {
                             double lambdaDif = lamdaEval - lambda1;

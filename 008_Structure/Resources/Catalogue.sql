@@ -2,10 +2,14 @@
 -- One statement per ';' at a line end. Ids are given by the code (MAX(ID)+1), so they are plain INTEGER columns.
 -- Types: INTEGER (Access Long), REAL (Double), TEXT (Text/Memo), BLOB (OLE object), DATETIME (Date/Time), BIT (Yes/No).
 -- SearchTable and LampSearchTable are made by SearchTableManager.
+-- The INSERTs are the rows every catalogue starts with: its structure version (the one the structure updater expects
+-- of its template) and the spectra the template lends to catalogues that lack them.
 
 CREATE TABLE _ArticleStatus (ArticleID INTEGER, ArticleStatusID INTEGER);
 
 CREATE TABLE _DatabaseStatus (Property TEXT, Value TEXT);
+
+INSERT INTO _DatabaseStatus (Property, Value) VALUES ('IncrementalDatabaseVersion', '20');
 
 CREATE TABLE _Logging (TimeStamp DATETIME, Action INTEGER, ToolVersion TEXT, Manufacturer TEXT, Description TEXT);
 
@@ -102,5 +106,8 @@ CREATE TABLE PropertyTranslation (ParentTableID INTEGER, ParentID INTEGER, Langu
 CREATE TABLE Shape3D (ID INTEGER, LanguageID INTEGER, Label TEXT);
 
 CREATE TABLE Spectrum (ID INTEGER, Label TEXT, Content TEXT, Type INTEGER);
+
+-- equal-energy illuminant, 380-780 nm in 5 nm steps, one 'wavelength<tab>value' line each
+INSERT INTO Spectrum (ID, Label, Content, Type) VALUES (1, 'Equal energy', replace(replace('380:1/385:1/390:1/395:1/400:1/405:1/410:1/415:1/420:1/425:1/430:1/435:1/440:1/445:1/450:1/455:1/460:1/465:1/470:1/475:1/480:1/485:1/490:1/495:1/500:1/505:1/510:1/515:1/520:1/525:1/530:1/535:1/540:1/545:1/550:1/555:1/560:1/565:1/570:1/575:1/580:1/585:1/590:1/595:1/600:1/605:1/610:1/615:1/620:1/625:1/630:1/635:1/640:1/645:1/650:1/655:1/660:1/665:1/670:1/675:1/680:1/685:1/690:1/695:1/700:1/705:1/710:1/715:1/720:1/725:1/730:1/735:1/740:1/745:1/750:1/755:1/760:1/765:1/770:1/775:1/780:1/', ':', char(9)), '/', char(10)), 1);
 
 CREATE TABLE TableName (ID INTEGER, Content TEXT, PrimaryKeyName TEXT);

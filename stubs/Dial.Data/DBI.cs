@@ -14,7 +14,6 @@ namespace DBI
 
         private readonly string _databasePath;
         private readonly OleDatabaseAccess _access;
-        private OleDbConnection _oleDbConnection;
 
         public DBI(string databasePath)
         {
@@ -33,13 +32,13 @@ namespace DBI
             get { return _access.State; }
         }
 
-        /// <summary>An OLE DB connection to the file, for schema questions; there is no Jet provider to open it here.</summary>
+        /// <summary>
+        /// The OLE DB connection to the file. There is no Jet provider here and the catalogue is an SQLite file,
+        /// so none can be made (Mono's OleDbConnection fails even when it is finalised).
+        /// </summary>
         public OleDbConnection OleDbConnection
         {
-            get
-            {
-                return _oleDbConnection ?? (_oleDbConnection = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + _databasePath));
-            }
+            get { throw new System.NotSupportedException("No OLE DB connection to " + _databasePath + ": the catalogue is an SQLite database."); }
         }
 
         public void OpenDBConnection()

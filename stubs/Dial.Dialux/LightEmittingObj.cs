@@ -74,7 +74,6 @@ namespace Dial.Dialux.UnifiedLuminaireData
         public void LoadFile(string fileName)
         {
             Load(File.ReadAllBytes(fileName));
-            this.fileName = Path.GetFileName(fileName);
         }
 
         public void LoadFromSafearray(ref object content)

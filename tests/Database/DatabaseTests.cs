@@ -85,6 +85,7 @@ namespace GalroVex.Tests
         [InlineData("DELETE DISTINCTROW Node.* FROM NodeLink INNER JOIN Node ON NodeLink.ChildID = Node.ID WHERE NodeLink.ParentID=[ParentID:]", "1,4", "2,3")]
         [InlineData("DELETE NodeLink.* FROM (Node AS ParentNode INNER JOIN NodeLink ON ParentNode.ID = NodeLink.ParentID) INNER JOIN Node AS ChildNode ON NodeLink.ChildID = ChildNode.ID WHERE ChildNode.NodeTypeID=3 AND ParentNode.ID=[ParentID:]", "1,2,3,4", "2")]
         [InlineData("DELETE * FROM [Node] WHERE ID > [ParentID:] ;", "1", "2,3")]
+        [InlineData("DELETE FROM Node USING NodeLink WHERE Node.ID = NodeLink.ChildID AND NodeLink.ParentID=[ParentID:]", "1,4", "2,3")]
         public void AccessDeleteFormsDeleteOnlyTheTargetTableRows(string sql, string remainingNodes, string remainingLinks)
         {
             _dbi.ExecuteDBNonQuery(sql, Parameters("ParentID", OleDbType.Integer, 1));

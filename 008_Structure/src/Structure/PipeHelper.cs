@@ -122,7 +122,7 @@ namespace Structure
             bytes.AddRange(BitConverter.GetBytes(valueBytes.Length));
             bytes.AddRange(valueBytes);
 
-            bytes.InsertRange(0, BitConverter.GetBytes(bytes.Count + 4));
+            bytes.InsertRange(0, BitConverter.GetBytes(bytes.Count + 8));
 
             bytes.AddRange(BitConverter.GetBytes(0));
 
@@ -138,8 +138,6 @@ namespace Structure
             bytes.AddRange(BitConverter.GetBytes(valueBytes.Length));
             bytes.AddRange(valueBytes);
 
-            bytes.InsertRange(0, BitConverter.GetBytes(bytes.Count + 4));
-
             if (parts != null)
             {
                 bytes.AddRange(BitConverter.GetBytes(parts.Count));
@@ -150,6 +148,7 @@ namespace Structure
             }
             else
                 bytes.AddRange(BitConverter.GetBytes(0));
+            bytes.InsertRange(0, BitConverter.GetBytes(bytes.Count + 4));
 
             return bytes.ToArray();
         }
@@ -163,7 +162,7 @@ namespace Structure
             bytes.AddRange(BitConverter.GetBytes(valueBytes.Length));
             bytes.AddRange(valueBytes);
 
-            bytes.InsertRange(0, BitConverter.GetBytes(bytes.Count + 4));
+            bytes.InsertRange(0, BitConverter.GetBytes(bytes.Count + 8));
 
             bytes.AddRange(BitConverter.GetBytes(0));
 
@@ -181,7 +180,7 @@ namespace Structure
                 bytes.AddRange(BitConverter.GetBytes(value[i]));
             }
 
-            bytes.InsertRange(0, BitConverter.GetBytes(bytes.Count + 4));
+            bytes.InsertRange(0, BitConverter.GetBytes(bytes.Count + 8));
 
             bytes.AddRange(BitConverter.GetBytes(0));
 
@@ -197,7 +196,7 @@ namespace Structure
             bytes.AddRange(BitConverter.GetBytes(valueBytes.Length));
             bytes.AddRange(valueBytes);
 
-            bytes.InsertRange(0, BitConverter.GetBytes(bytes.Count + 4));
+            bytes.InsertRange(0, BitConverter.GetBytes(bytes.Count + 8));
 
             bytes.AddRange(BitConverter.GetBytes(0));
 
@@ -213,7 +212,7 @@ namespace Structure
             bytes.AddRange(BitConverter.GetBytes(value.Length));
             bytes.AddRange(value);
 
-            bytes.InsertRange(0, BitConverter.GetBytes(bytes.Count + 4));
+            bytes.InsertRange(0, BitConverter.GetBytes(bytes.Count + 8));
 
             bytes.AddRange(BitConverter.GetBytes(0));
 

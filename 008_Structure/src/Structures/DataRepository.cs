@@ -39,12 +39,7 @@ namespace Structure.Repositories
 
         #region Wrapper around all DBQueries
 
-        public DataTable ExecuteDBQuery(string sqlQuery)
-        {
-            return ExecuteDBQuery(sqlQuery, null, false);
-        }
-
-        public DataTable ExecuteDBQuery(string sqlQuery, OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters, bool transaction)
+        public DataTable ExecuteDBQuery(string sqlQuery, OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters = null, bool transaction = false)
         {
             if(_dbi.State != ConnectionState.Open) 
             {

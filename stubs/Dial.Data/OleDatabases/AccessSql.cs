@@ -2,6 +2,7 @@
 // catalogue code writes into SQLite SQL. It covers what that code uses and no more:
 // [Name:] placeholders (also inside "..." literals, and a bare [Name] that names no column),
 // "..." string literals, TOP n, UPDATE t SET t.c = ..., DELETE * FROM t, DELETE [DISTINCTROW] t.* FROM <joins>,
+// DELETE FROM t USING <tables> WHERE ...,
 // LCase and Left (StrComp and First are SQLite functions of their own, see AccessFunctions),
 // Access type names and the ALTER TABLE forms in DDL, and per-table index names.
 using System.Collections.Generic;
@@ -141,6 +142,11 @@ namespace Dial.Data.OleDatabases
                     s = "DELETE FROM [" + table + "] WHERE rowid IN (SELECT [" + target + "].rowid FROM " + from + where + ")";
                 }
             }
+
+            // the DELETE ... USING form the code sends to databases other than OLE DB ones
+            if ((m = Regex.Match(s, @"^DELETE\s+FROM\s+\[?(\w+)\]?\s+USING\s+(.*?)\s+WHERE\s+(.*)$", Options)).Success)
+                s = "DELETE FROM [" + m.Groups[1].Value + "] WHERE rowid IN (SELECT [" + m.Groups[1].Value + "].rowid FROM [" + m.Groups[1].Value + "], "
+                    + m.Groups[2].Value + " WHERE " + m.Groups[3].Value + ")";
 
             while ((m = Regex.Match(s, @"\bSELECT\s+(DISTINCT\s+)?TOP\s+([0-9]+)\s+", Options)).Success)
             {

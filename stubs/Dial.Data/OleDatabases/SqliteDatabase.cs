@@ -131,7 +131,8 @@ namespace Dial.Data.OleDatabases
                 }
 
                 var table = new DataTable { Locale = CultureInfo.InvariantCulture };
-                var names = Enumerable.Range(0, count).Select(reader.GetName).ToArray();
+                // SQLite marks a name repeated inside a sub-query as "Label:1"; Access keeps the name as it is.
+                var names = Enumerable.Range(0, count).Select(i => System.Text.RegularExpressions.Regex.Replace(reader.GetName(i), @":\d+$", "")).ToArray();
                 var tables = TableNames(reader, count);
                 for (var i = 0; i < count; i++)
                 {

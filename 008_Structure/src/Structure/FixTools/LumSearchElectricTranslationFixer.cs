@@ -9,7 +9,7 @@ namespace Structure.FixTools
 
         public void FixIssue(string pathToDatabaseToUpdate)
         {
-            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !File.Exists(pathToDatabaseToUpdate)) return;
+            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !System.IO.File.Exists(pathToDatabaseToUpdate)) return;
 
             _pathToDatabase = pathToDatabaseToUpdate;
 

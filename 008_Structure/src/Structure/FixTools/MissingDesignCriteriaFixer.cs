@@ -17,7 +17,7 @@ namespace Structure.FixTools
 
         public void FixIssue(string pathToDatabaseToUpdate)
         {
-            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !File.Exists(pathToDatabaseToUpdate)) return;
+            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !System.IO.File.Exists(pathToDatabaseToUpdate)) return;
 
             var dBa = new DBA(pathToDatabaseToUpdate, false);
             var dBaTemplate = new DBA(_pathToTemplateDatabase, false);

@@ -57,7 +57,7 @@ namespace Structure.Repositories
       var structureRepository = Locator.Resolve<StructureRepository>();
       region.ID = structureRepository.CreateNewNode(
         region.NodeType,
-        0,
+        region.NodeSubType,
         string.Empty,
         useTransaction);
       foreach (var langDepInfo in region.LangDepInfos)
@@ -219,7 +219,7 @@ namespace Structure.Repositories
     {
       var structureRepository = Locator.Resolve<StructureRepository>();
       var nodes = structureRepository.GetSubNodes(TopNode.Pool,
-        (int) NodeSubTypes.RegionCountryTemplate,
+        (int) NodeTypes.Region, (int) NodeSubTypes.RegionCountryTemplate,
         useTransaction);
 
       var regions = nodes.Select(node => GetById(node.Id,
@@ -259,7 +259,7 @@ namespace Structure.Repositories
       };
 
       var countries = structureRepository.GetSubNodes(nodeId,
-        (int) NodeSubTypes.Country,
+        (int) NodeTypes.Country,
         useTransaction).Select(node => countryRepository.GetById(node.Id));
 
       foreach (var country in countries)

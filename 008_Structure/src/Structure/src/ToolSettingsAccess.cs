@@ -304,7 +304,7 @@ namespace Structure {
                 FileSecurity fs = new FileSecurity(_path, AccessControlSections.All);
                 fs.SetAccessRule(new FileSystemAccessRule("Jeder", FileSystemRights.FullControl, AccessControlType.Allow));
 
-                File.SetAccessControl(_path, fs);
+                System.IO.File.SetAccessControl(_path, fs);
             }
             catch { }
         }
@@ -314,7 +314,7 @@ namespace Structure {
                 FileSecurity fs = new FileSecurity(path, AccessControlSections.All);
                 fs.SetAccessRule(new FileSystemAccessRule("Jeder", FileSystemRights.FullControl, AccessControlType.Allow));
 
-                File.SetAccessControl(path, fs);
+                System.IO.File.SetAccessControl(path, fs);
             }
             catch { }
         }

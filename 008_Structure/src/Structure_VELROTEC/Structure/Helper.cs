@@ -610,7 +610,7 @@ namespace Structure
                                         arrayList.Insert(31, ld.Equip.TotalLoad.ToString("0"));                                                //Total load
                                     }
 
-                                    System.IO.File.WriteAllLines(directory + "\\" + CreateProperFileName(luminaire.InternalIdentifier + "-" + leo.LightEmittingSurface.ID) + ".ldt", (string[])arrayList.ToArray(Type.GetType("System.String")), Encoding.ASCII);
+                                    System.IO.File.WriteAllLines(Path.Combine(directory, CreateProperFileName(luminaire.InternalIdentifier + "-" + leo.LightEmittingSurface.ID) + ".ldt"), (string[])arrayList.ToArray(Type.GetType("System.String")), Encoding.ASCII);
                                     exported++;
                                 }
                             }
@@ -757,7 +757,7 @@ namespace Structure
                                 arrayList.Insert(31, ld.Equip.TotalLoad.ToString("0"));                                             //Total load
                                 #endregion
 
-                                System.IO.File.WriteAllLines(directory + "\\" + CreateProperFileName(luminaire.InternalIdentifier + "-" + ld.Lamp.ID) + ".ldt", (string[])arrayList.ToArray(Type.GetType("System.String")), Encoding.ASCII);
+                                System.IO.File.WriteAllLines(Path.Combine(directory, CreateProperFileName(luminaire.InternalIdentifier + "-" + ld.Lamp.ID) + ".ldt"), (string[])arrayList.ToArray(Type.GetType("System.String")), Encoding.ASCII);
                                 exported++;
                             }
                             #endregion
@@ -927,7 +927,7 @@ namespace Structure
                                             arrayList.Insert(31, ld.Equip.TotalLoad.ToString("0"));                                           //Total load
                                         }
 
-                                        System.IO.File.WriteAllLines(directory + "\\" + CreateProperFileName(luminaire.InternalIdentifier + "-" + ld.Equip.ID) + ".ldt", (string[])arrayList.ToArray(Type.GetType("System.String")), Encoding.ASCII);
+                                        System.IO.File.WriteAllLines(Path.Combine(directory, CreateProperFileName(luminaire.InternalIdentifier + "-" + ld.Equip.ID) + ".ldt"), (string[])arrayList.ToArray(Type.GetType("System.String")), Encoding.ASCII);
                                         exported++;
                                         exportedEquipments.Add(ld.Equip.ID);
                                     }
@@ -2516,7 +2516,7 @@ namespace Structure
             }
 
             return new LdcData(caseSizeX, caseSizeY, caseSizeZ, leoSizeX, leoSizeY, leoSizeZ, shape2D, heightC0, heightC90,
-                               heightC180, heightC270, noLamps, eta, noErrorX, img, etaGroup, lampName);
+                               heightC180, heightC270, noLamps, eta, !noErrorX, img, etaGroup, lampName);
         }
 
         public static Image GetLdcImage(byte[] ldcContent, int width)

@@ -171,6 +171,8 @@ namespace Structure
 			byte[] hash = sha1.ComputeHash(msgHash);
 
 			byte[] key = (byte[])Helper.Deserialize(FileResource.PublicKey);
+			if (key == null)
+				return false;
 			RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
 			rsa.ImportCspBlob(key);
 			RSAPKCS1SignatureDeformatter formatter = new RSAPKCS1SignatureDeformatter(rsa);

@@ -2010,13 +2010,13 @@ namespace Structure.Repositories
                 // clean table
                 ExecuteDBNonQuery("DELETE FROM TableName", null, true);
 
-                foreach (TableNames tableName in Enum.GetValues(typeof(TableNames)))
+                foreach (TableNames tableName in Enum.GetValues(typeof(TableNames)).Cast<TableNames>().Distinct())
                 {
                     OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameter;
                     parameter = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>() 
                                     {
                                         new OleDatabaseCommandParameter("[ID:]", OleDbType.Integer, (int)tableName),
-                                        new OleDatabaseCommandParameter("[Content:]", OleDbType.VarWChar, tableName.ToString()),
+                                        new OleDatabaseCommandParameter("[Content:]", OleDbType.VarWChar, EnumLabel(tableName)),
                                         new OleDatabaseCommandParameter("[PrimaryKeyName:]", OleDbType.VarWChar, string.Empty)
                                     };
 
@@ -2041,6 +2041,14 @@ namespace Structure.Repositories
         }
 
         /// <summary>
+        /// The label of an enum value: the first name declared for it (later names are older spellings of the same value).
+        /// </summary>
+        private static string EnumLabel(object value)
+        {
+            return value.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).First(f => f.GetValue(null).Equals(value)).Name;
+        }
+
+        /// <summary>
         /// Imports the specified enum values.
         /// </summary>
         /// <param name="enumValues">The enum values.</param>
@@ -2060,12 +2068,12 @@ namespace Structure.Repositories
                 ExecuteDBNonQuery(clearTableString, null, true);
 
                 OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameter;
-                foreach (object value in enumValues)
+                foreach (object value in enumValues.Cast<object>().Distinct())
                 {
                     parameter = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>()
                         {
                             new OleDatabaseCommandParameter("ID:", OleDbType.Integer, (int)value),
-                            new OleDatabaseCommandParameter("Label:", OleDbType.VarWChar, value.ToString())
+                            new OleDatabaseCommandParameter("Label:", OleDbType.VarWChar, EnumLabel(value))
                         };
 
                     ExecuteDBNonQuery(initTableString, parameter, true);
@@ -2108,12 +2116,12 @@ namespace Structure.Repositories
                 ExecuteDBNonQuery(clearTableString, null, true);
 
                 OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameter;
-                foreach (object value in enumValues)
+                foreach (object value in enumValues.Cast<object>().Distinct())
                 {
                     parameter = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>()
                         {
                             new OleDatabaseCommandParameter("ID:", OleDbType.Integer, (int)value), 
-                            new OleDatabaseCommandParameter("Label:", OleDbType.VarWChar, value.ToString()),
+                            new OleDatabaseCommandParameter("Label:", OleDbType.VarWChar, EnumLabel(value)),
                             new OleDatabaseCommandParameter("DialDefined:", OleDbType.Integer, dialDefined ? 1 : 0)
                         };
 
@@ -2436,15 +2444,15 @@ namespace Structure.Repositories
         public void RepairAndCompactDatabase()
         {
             RepositoryStorage repStor = Locator.Resolve<RepositoryStorage>();
-            if (File.Exists(repStor.DbPath))
+            if (System.IO.File.Exists(repStor.DbPath))
             {
                 var jro = new JetEngine();
                 string dbPath = repStor.DbPath;
                 jro.CompactDatabase("Data Source=" + dbPath, "Data Source=" + dbPath + ".BAK");
-                if (File.Exists(dbPath + ".BAK"))
+                if (System.IO.File.Exists(dbPath + ".BAK"))
                 {
-                    File.Delete(dbPath);
-                    File.Move(dbPath + ".BAK", dbPath);
+                    System.IO.File.Delete(dbPath);
+                    System.IO.File.Move(dbPath + ".BAK", dbPath);
                 }
             }
         }

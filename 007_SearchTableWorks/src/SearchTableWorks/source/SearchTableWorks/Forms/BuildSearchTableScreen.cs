@@ -8,6 +8,7 @@ using System.Windows.Forms;
 namespace SearchTableWorks
 {
     using Structure;
+    using File = System.IO.File;
 
     /// <summary>
     /// A Screen which should be used in order to show the progress of updating a search table.

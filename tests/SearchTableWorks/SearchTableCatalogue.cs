@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Structure;
+
+namespace GalroVex.Tests
+{
+    /// <summary>
+    /// A catalogue made from the template in a directory of its own and filled through DBA:
+    /// articles with a name and a number in the neutral language (0) and in the given translations.
+    /// </summary>
+    internal sealed class SearchTableCatalogue : IDisposable
+    {
+        public readonly string Directory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "searchtable-" + Guid.NewGuid().ToString("N"));
+        public readonly string Path;
+
+        public SearchTableCatalogue()
+        {
+            System.IO.Directory.CreateDirectory(Directory);
+            Path = System.IO.Path.Combine(Directory, "Catalogue.dxb");
+            Helper.CreateNewDatabaseFromTemplate(Path, true, false);
+            Run(dba => dba.ImportEnums());
+        }
+
+        public T Run<T>(Func<DBA, T> work)
+        {
+            var dba = new DBA(Path);
+            dba.OpenDBConnection();
+            try
+            {
+                return work(dba);
+            }
+            finally
+            {
+                dba.CloseDBConnection();
+            }
+        }
+
+        /// <summary>Saves an article; <paramref name="texts"/> holds language id, name and number.</summary>
+        public int AddArticle(string internalIdentifier, params Tuple<int, string, string>[] texts)
+        {
+            var article = new Article { InternalIdentifier = internalIdentifier };
+            foreach (var text in texts)
+            {
+                article.SetName(text.Item1, text.Item2);
+                article.SetNumber(text.Item1, text.Item3);
+            }
+            article.Name.SaveTranslations = true;
+            article.Number.SaveTranslations = true;
+            return Run(dba => dba.SaveSimpleLuminaire(article, true));
+        }
+
+        /// <summary>Saves a lamp with its name in the neutral language.</summary>
+        public int AddLamp(string name)
+        {
+            var lamp = new LampGeometry { LampData = new LampDataObj() };
+            lamp.SetName(0, name);
+            return Run(dba => dba.SaveLamp(lamp, true));
+        }
+
+        public string File(string name)
+        {
+            return System.IO.Path.Combine(Directory, name);
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                System.IO.Directory.Delete(Directory, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Structure;
+using StructureEnums;
+using Xunit;
+
+namespace GalroVex.Tests
+{
+    /// <summary>The catalogue library: a catalogue made from the template, filled and read through DBA.</summary>
+    public class StructureTests : IDisposable
+    {
+        private readonly string _path = Path.Combine(Path.GetTempPath(), "structure-" + Guid.NewGuid().ToString("N") + ".dxb");
+        private readonly DBA _dba;
+
+        public StructureTests()
+        {
+            Helper.CreateNewDatabaseFromTemplate(_path, true, false);
+            _dba = new DBA(_path);
+            _dba.OpenDBConnection();
+            Assert.True(_dba.ImportEnums());
+        }
+
+        public void Dispose()
+        {
+            if (_dba.State != ConnectionState.Closed)
+                _dba.CloseDBConnection();
+            System.IO.File.Delete(_path);
+        }
+
+        private static LanguageDependentInformation Text(LanguageDependentInfoTypes type, string english, int translationLanguage, string translation)
+        {
+            var ldi = new LanguageDependentInformation { InformationTypeID = (int)type, DialDefined = 1, LangID = 0, Content = english, SaveTranslations = true };
+            if (translation != null)
+                ldi.Translations[translationLanguage] = translation;
+            return ldi;
+        }
+
+        [Fact]
+        public void DatabaseStatusIsWrittenAndOverwritten()
+        {
+            Assert.Equal(string.Empty, _dba.GetDatabaseStatus("DBStructure", false) ?? string.Empty);
+            _dba.SetDataBaseStatus("DBStructure", "3.9.0.0", false);
+            _dba.SetDataBaseStatus("DBStructure", "3.9.1.0", false);
+            Assert.Equal("3.9.1.0", _dba.GetDatabaseStatus("DBStructure", false));
+        }
+
+        [Fact]
+        public void LanguageTextsAreSavedAndMissingLanguagesFilledFromTheTemplateLanguage()
+        {
+            var ldi = Text(LanguageDependentInfoTypes.Description, "Recessed downlight", 1, "Einbaudownlight");
+            ldi.ID = _dba.GetNextFreeID("LanguageDependentInfo", false);
+            Assert.True(_dba.SaveLanguageDependentInformation(ldi));
+
+            Assert.Equal("Einbaudownlight", _dba.GetLanguageDependentInformation(ldi.ID, 1, false).Content);
+            List<int> incomplete;
+            Assert.Equal(1, LdiTableHelper.HasTableEmptyTranslations(new List<int> { 1, 2 }, _dba, out incomplete));
+            Assert.Equal(new[] { 2 }, incomplete);
+
+            Assert.Equal(1, LdiTableHelper.FillLanguageDependentInfos(incomplete, _dba));
+            Assert.Equal("Recessed downlight", _dba.GetLanguageDependentInformation(ldi.ID, 2, false).Content);
+        }
+
+        [Fact]
+        public void AFileIsSavedAndReadBackWithItsContent()
+        {
+            var content = new byte[] { 1, 2, 3, 4, 5 };
+            var file = new Structure.File(-1, "picture.jpg", content) { FileCategory = (int)FileCategories.PictureFile };
+            int id = _dba.SaveFile(file, false);
+
+            _dba.CloseDBConnection();
+            var reader = new DBA(_path);
+            reader.OpenDBConnection();
+            var read = reader.GetFile(id, true, false);
+            reader.CloseDBConnection();
+
+            Assert.Equal("picture.jpg", read.FileName);
+            Assert.Equal(content, read.BinaryContent);
+            Assert.Equal((int)FileCategories.PictureFile, read.FileCategory);
+        }
+
+        [Fact]
+        public void ALampIsSavedAndReadBackAndListed()
+        {
+            var lamp = new LampGeometry { LampData = new LampDataObj() };
+            lamp.SetName(0, "LED 3000K");
+            lamp.LampData.Flux = 1200;
+            lamp.LampData.Power = 11.5;
+            int id = _dba.SaveLamp(lamp, true);
+            Assert.True(id > 0);
+
+            DataTable lamps = _dba.GetLampList(0, false);
+            DataRow row = Assert.Single(lamps.Rows.Cast<DataRow>());
+            Assert.Equal("LED 3000K", row["Name"]);
+            Assert.Equal(id, Convert.ToInt32(row["ID"]));
+
+            LampGeometry read = _dba.GetLampUsingFileCache(id);
+            Assert.Equal("LED 3000K", read.GetName(0));
+            Assert.Equal(1200, read.LampData.Flux);
+        }
+
+        [Fact]
+        public void CountriesAndTemplateRegionsAreSavedAndRegionsMadeFromTheTemplates()
+        {
+            var country = new Country { ID = -1, CountryCode = "DE" };
+            _dba.SaveCountry(country, false);
+            Country readCountry = Assert.Single(_dba.GetAllCountries(false));
+            Assert.Equal("DE", readCountry.CountryCode);
+
+            var template = new Region { ID = -1, NodeSubType = (int)NodeSubTypes.RegionCountryTemplate };
+            template.Countries.Add(readCountry);
+            _dba.SaveRegion(template, false);
+            Region readTemplate = Assert.Single(_dba.GetTemplateRegions(false));
+            Assert.Equal("DE", Assert.Single(readTemplate.Countries).CountryCode);
+
+            _dba.CopyRegionsFromTemplate(false);
+            Assert.Equal(2, _dba.GetNoNodesByType(NodeTypes.Region, false));
+            Assert.Equal(1, _dba.GetNoNodesByType(NodeTypes.Regionalization, false));
+        }
+
+        [Fact]
+        public void ManufacturerInfoIsReadWithItsHeaderPictureAndDatabaseVersion()
+        {
+            int infoNode = _dba.CreateNewNode((int)NodeTypes.ManufacturerInformation, 0, string.Empty, false);
+            _dba.CreateLink(TopNode.ManufacturerInformation, TableNames.Node, infoNode, TableNames.Node);
+            var internalName = new Information { ID = _dba.GetNextFreeID("Information", false), InformationTypeID = (int)InfoTypes.InternalName, DialDefined = 1, Content = "Garriren" };
+            Assert.True(_dba.SaveInformation(internalName));
+            _dba.CreateLink(infoNode, TableNames.Node, internalName.ID, TableNames.Information);
+            var version = Text(LanguageDependentInfoTypes.DatabaseVersion, "2024.2", 1, null);
+            version.ID = _dba.GetNextFreeID("LanguageDependentInfo", false);
+            Assert.True(_dba.SaveLanguageDependentInformation(version));
+            _dba.CreateLink(infoNode, TableNames.Node, version.ID, TableNames.LanguageDependentInfo);
+            var picture = new Structure.File(-1, "header.png", new byte[] { 137, 80, 78, 71 }) { FileCategory = (int)FileCategories.PictureFile, NodeSubType = 30 };
+            _dba.CreateLink(infoNode, TableNames.Node, _dba.SaveFile(picture, false), TableNames.Node);
+
+            ManufacturerInfo info = Assert.Single(_dba.GetManufacturerInfoList(false));
+            Assert.Equal("Garriren", info.InternalName);
+            Assert.Equal("2024.2", info.GetDBVersion(0));
+            Assert.Equal(new byte[] { 137, 80, 78, 71 }, info.GetPicture(0).BinaryContent);
+        }
+
+        [Fact]
+        public void ALuminaireIsSavedWithEquipmentLampGeometryAndFilesAndReadBack()
+        {
+            var lamp = new LampGeometry { LampData = new LampDataObj { Flux = 800 } };
+            lamp.SetName(0, "LED 4000K");
+            Assert.True(_dba.SaveLamp(lamp, true) > 0);
+            lamp.LinkOnly = true;
+
+            var luminaire = new Article { InternalIdentifier = "GX-100", Manufacturer = "Garriren", TimeStamp = new DateTime(2024, 1, 2), LastModified = new DateTime(2024, 1, 3) };
+            luminaire.SetName(0, "Downlight GX");
+            luminaire.Geometries.Add(new Geometry { NodeType = (int)NodeTypes.Geometry, NodeSubType = (int)NodeSubTypes.LuminaireCase, SizeX = 0.2, SizeY = 0.2, SizeZ = 0.1 });
+            var combi = new GeometryCombi();
+            combi.Geometries.Add(new Equipment());
+            combi.Geometries.Add(lamp);
+            luminaire.GeometryCombis.Add(combi);
+            luminaire.Files.Add(new Structure.File(-1, "gx100.jpg", new byte[] { 255, 216, 255 }) { FileCategory = (int)FileCategories.PictureFile });
+            int id = _dba.SaveSimpleLuminaire(luminaire, true);
+
+            _dba.CloseDBConnection();
+            var reader = new DBA(_path);
+            reader.OpenDBConnection();
+            Article read = reader.GetLuminaireUsingFileCache(id, 0);
+            Article incomplete = reader.GetIncompleteLuminaire(id, 0);
+            reader.CloseDBConnection();
+
+            Assert.Equal("Downlight GX", read.GetName(0));
+            Assert.Equal("GX-100", read.InternalIdentifier);
+            Assert.Equal(0.2, Assert.Single(read.Geometries).SizeX, 5);
+            GeometryCombi readCombi = Assert.Single(read.GeometryCombis);
+            Assert.Equal(2, readCombi.Geometries.Count);
+            Assert.Equal("LED 4000K", Assert.Single(readCombi.Geometries.OfType<LampGeometry>()).GetName(0));
+            Assert.Equal(new byte[] { 255, 216, 255 }, Assert.Single(read.Files).BinaryContent);
+            Assert.Equal("Downlight GX", incomplete.GetName(0));
+        }
+
+        [Fact]
+        public void AQueryOnAClosedCatalogueThrows()
+        {
+            _dba.CloseDBConnection();
+            Assert.Throws<DatabaseIsClosedExeption>(() => _dba.GetDatabaseStatus("DBStructure", false));
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using Structure;
+using Structure.Repositories;
+using Xunit;
+
+namespace GalroVex.Tests
+{
+    /// <summary>
+    /// A catalogue made from the schema and opened through DBA; Repo gives the repository DBA hands a call to,
+    /// for the jobs only an outside caller of the library reaches.
+    /// </summary>
+    public abstract class CatalogueScope : IDisposable
+    {
+        protected readonly string Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "objects-" + Guid.NewGuid().ToString("N") + ".dxb");
+        protected readonly DBA Dba;
+
+        protected CatalogueScope()
+        {
+            Helper.CreateNewDatabaseFromTemplate(Path, true, false);
+            Dba = new DBA(Path);
+            Dba.OpenDBConnection();
+            Assert.True(Dba.ImportEnums());
+        }
+
+        public void Dispose()
+        {
+            if (Dba.State != ConnectionState.Closed)
+                Dba.CloseDBConnection();
+            System.IO.File.Delete(Path);
+        }
+
+        internal T Repo<T>() where T : DataRepository
+        {
+            var locator = (RepositoryLocator)typeof(DBA).GetField("_locator", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Dba);
+            return locator.Resolve<T>();
+        }
+
+        protected int Count(string sql)
+        {
+            return Convert.ToInt32(Dba.ExecuteDBQuery(sql).Rows[0][0]);
+        }
+    }
+}

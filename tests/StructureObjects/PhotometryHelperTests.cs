@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GeometricUtilities;
+using Structure;
+using StructureEnums;
+using Xunit;
+
+namespace GalroVex.Tests
+{
+    /// <summary>Photometry helpers on small EULUMDAT and IES files, and the LDT export of an article.</summary>
+    [Collection("ToolSettings")]
+    public class PhotometryHelperTests
+    {
+        /// <summary>A downlight: body 200 mm round x 100 mm, luminous area 150 mm round, one lamp set.</summary>
+        internal static byte[] Ldt(double lor = 99, int lamps = 1, int symmetry = 1, string intensities = "300\n200\n100")
+        {
+            var lines = new List<string> { "Maker", "1", symmetry.ToString(), "4", "90", "3", "45", "Report", "Downlight", "DL-1", "dl.ldt", "2024",
+                                           "200", "0", "100", "150", "0", "0", "0", "0", "0", "100", lor.ToString(System.Globalization.CultureInfo.InvariantCulture), "1", "0",
+                                           "1", lamps.ToString(), "LED", "1000", "3000K", "80", "20" };
+            lines.AddRange(Enumerable.Repeat("0.5", 10));
+            lines.AddRange(new[] { "0", "90", "180", "270", "0", "45", "90" });
+            lines.AddRange(intensities.Split('\n'));
+            return System.Text.Encoding.ASCII.GetBytes(string.Join("\r\n", lines) + "\r\n");
+        }
+
+        private static byte[] Ies(string lumens = "1000")
+        {
+            return System.Text.Encoding.ASCII.GetBytes(string.Join("\r\n", "IESNA:LM-63-2002", "[MANUFAC] Maker", "[LUMINAIRE] Downlight", "TILT=NONE",
+                                                                   "1 " + lumens + " 1 3 1 1 2 0.15 0.15 0.1", "1 1 20", "0 45 90", "0", "300 200 0") + "\r\n");
+        }
+
+        [Fact]
+        public void SizesPictureAndLampOfAPhotometryAreRead()
+        {
+            byte[] ldt = Ldt();
+
+            LdcData data = Helper.GetLdcDataFromByteArray(ldt);
+            Vector3D caseSize, leoSize;
+            Assert.True(Helper.GetSizesFromLdcData(ldt, out caseSize, out leoSize));
+            LeoShapeSize shape = Photometry.GetLeoShapeSize(ldt);
+
+            Assert.False(data.HasError);
+            Assert.Equal(new[] { 0.2, 0.2, 0.1, 0.15 }, new[] { data.CaseSizeX, data.CaseSizeY, data.CaseSizeZ, data.LeoSizeX });
+            Assert.Equal(new[] { 0.2, 0.1, 0.15 }, new[] { caseSize.X, caseSize.Z, leoSize.X });
+            Assert.Equal("LED", data.LampName);
+            Assert.Equal(Photometry.DefaultPhotometrySize, data.Image.Width);
+            Assert.Equal(2, shape.Shape2DId);
+            Assert.Equal(0.15m, shape.Diameter);
+            Assert.Equal(80, Helper.GetLdcImage(ldt, 80).Height);
+            Assert.Null(Helper.GetLdcImage(new byte[] { 1, 2 }, 80));
+            Assert.False(Helper.GetSizesFromLdcData(new byte[] { 1, 2 }, out caseSize, out leoSize));
+        }
+
+        [Theory]
+        [InlineData(99, 1, PhotometryMeasurementType.Relative)]
+        [InlineData(80, 1, PhotometryMeasurementType.Undefined)]
+        [InlineData(80, -1, PhotometryMeasurementType.Absolute)]
+        public void TheTypeOfAnLdtFollowsItsLampCountAndLightOutputRatio(double lor, int lamps, PhotometryMeasurementType type)
+        {
+            Assert.Equal(type, Photometry.GetPhotometryType(Ldt(lor, lamps), "a.LDT"));
+        }
+
+        [Fact]
+        public void TheAbsoluteIndicatorMakesLdtAndIesAbsolute()
+        {
+            byte[] ldt = Photometry.SetAbsoluteLdtIndicator(Ldt());
+            byte[] ies = Photometry.SetAbsoluteIesIndicator(Ies());
+
+            Assert.Equal(PhotometryMeasurementType.Absolute, Photometry.GetPhotometryType(ldt, "a.ldt"));
+            Assert.Equal(PhotometryMeasurementType.Absolute, Photometry.GetPhotometryType(ies, "a.ies"));
+            Assert.Equal("1 -1 1 3 1 1 2 0.15 0.15 0.1", System.Text.Encoding.UTF8.GetString(ies).Split('\n')[4].Trim());
+            Assert.Equal(PhotometryMeasurementType.Undefined, Photometry.GetPhotometryType(Ies(), "a.txt"));
+        }
+
+        [Fact]
+        public void ARotatedPhotometryTurnsItsPlanesAndFluxUpsideDown()
+        {
+            // no symmetry: C0 and C180 planes differ, all light goes down
+            var photometry = new WorkingPhotometricObject(Ldt(symmetry: 0, intensities: "400\n200\n0\n300\n100\n0\n200\n100\n0\n500\n100\n0"));
+            photometry.Rotate180AroundC0C180();
+
+            byte[] rotated = photometry.GetPhotometry(true, "rotated.ldt");
+
+            var data = new Dial.Photometry.Photometry(rotated).Data;
+            Assert.Equal(0, photometry.EtaB);
+            // gamma 0..90 becomes 90..180, C90 and C270 change places
+            Assert.Equal(new[] { 90.0, 135.0, 180.0 }, data.GammaAngles);
+            Assert.Equal(new[] { 0.0, 200.0, 400.0 }, data.Intensities[0]);
+            Assert.Equal(new[] { 0.0, 100.0, 500.0 }, data.Intensities[1]);
+            Assert.Equal(new[] { 0.0, 100.0, 200.0 }, data.Intensities[2]);
+            string[] lines = System.Text.Encoding.ASCII.GetString(rotated).Replace("\r", "").Split('\n');
+            Assert.Equal(new[] { "dl.ldt", "DIALux Database Editor" }, lines.Skip(10).Take(2));
+        }
+
+        [Fact]
+        public void AnArticlesOwnPhotometryIsExportedWithItsLamp()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ldt-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                var article = new Article("DL-1");
+                article.SetName(0, "Downlight");
+                article.SetNumber(0, "4711");
+                article.Geometries.Add(new Geometry { NodeSubType = (int)NodeSubTypes.DataItemGeometry, SizeX = 0.2, SizeY = 0.3, SizeZ = 0.1 });
+                var leo = new PhotometricGeometry { ID = 7, LampCanOverridePhotometry = false, LDC = new Structure.File("dl.ldt", Ldt()) };
+                var lamp = new LampGeometry { LampData = new LampDataObj { Flux = 1200, ColorIndex = 90 } };
+                lamp.SetName(0, "LED 20W");
+                lamp.SetLampColor(0, "830");
+                var lampCombi = new GeometryCombi();
+                lampCombi.Geometries.Add(new Equipment(3, 2, 40) { FluxCorrectionFactor = 1 });
+                lampCombi.Geometries.Add(lamp);
+                var leoCombi = new GeometryCombi();
+                leoCombi.Geometries.Add(leo);
+                leoCombi.GeometryCombis.Add(lampCombi);
+                article.GeometryCombis.Add(leoCombi);
+
+                Assert.Equal(1, Helper.ExportLDT(article, 0, dir, "Maker"));
+
+                string[] lines = System.IO.File.ReadAllLines(Path.Combine(dir, "DL-1-7.ldt"));
+                Assert.Equal(new[] { "Maker", "Downlight", "4711", "DL-1-7" }, new[] { lines[0], lines[8], lines[9], lines[10] });
+                Assert.Equal(new[] { "300", "0", "100" }, lines.Skip(12).Take(3));
+                Assert.Equal(new[] { "1", "2", "LED 20W", "2400", "830", "90", "40" }, lines.Skip(25).Take(7));
+                Assert.Equal("0.5", lines[32]);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}

@@ -1,0 +1,307 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Structure;
+using StructureEnums;
+using Xunit;
+
+namespace GalroVex.Tests
+{
+    /// <summary>The catalogue tools of the structure library, each run on a catalogue made from the template.</summary>
+    public class StructureToolsTests : IDisposable
+    {
+        private readonly string _directory = Path.Combine(Path.GetTempPath(), "tools-" + Guid.NewGuid().ToString("N"));
+        private readonly string _path;
+
+        public StructureToolsTests()
+        {
+            Directory.CreateDirectory(_directory);
+            _path = Path.Combine(_directory, "Catalogue.dxb");
+            Helper.CreateNewDatabaseFromTemplate(_path, false);
+            Run(dba => dba.ImportEnums());
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_directory, true);
+        }
+
+        private T Run<T>(Func<DBA, T> work)
+        {
+            var dba = new DBA(_path);
+            dba.OpenDBConnection();
+            try
+            {
+                return work(dba);
+            }
+            finally
+            {
+                dba.CloseDBConnection();
+            }
+        }
+
+        private void Sql(params string[] statements)
+        {
+            Run(dba => statements.Sum(statement => dba.ExecuteDBNonQuery(statement)));
+        }
+
+        private object[] Column(string query)
+        {
+            return Run(dba => dba.ExecuteDBQuery(query).Rows.Cast<DataRow>().Select(row => row[0]).ToArray());
+        }
+
+        /// <summary>The catalogue as an old version of the editor left it.</summary>
+        private void LastOpenedWith(string version)
+        {
+            Sql("UPDATE _DatabaseStatus SET [Value]='19' WHERE Property='IncrementalDatabaseVersion'",
+                "INSERT INTO _DatabaseStatus (Property, [Value]) VALUES ('MinRequiredDMTVersion', '" + version + "')");
+        }
+
+        private List<string> Upgrade()
+        {
+            var updater = new DatabaseStructureUpdater();
+            Assert.True(updater.UpdateDatabase(_path));
+            return updater.GetErrors().Select(error => error.UserMessage).ToList();
+        }
+
+        [Fact]
+        public void ANewCatalogueIsWrittenFromTheTemplateButNotOverAnExistingFile()
+        {
+            string path = Path.Combine(_directory, "New.dxb");
+            System.IO.File.WriteAllText(path, "old");
+            Assert.Throws<IOException>(() => Helper.CreateNewDatabaseFromTemplate(path, false));
+
+            Helper.CreateNewDatabaseFromTemplate(path, true);
+            var dba = new DBA(path);
+            dba.OpenDBConnection();
+            Assert.Equal("20", dba.GetDatabaseStatus("IncrementalDatabaseVersion", false));
+            Assert.Equal(0, dba.GetNoNodesByType(NodeTypes.Article, false));
+            dba.CloseDBConnection();
+        }
+
+        [Fact]
+        public void AnOldCatalogueGetsTheTemplatesStructureAndEnumsAndItsDataFixed()
+        {
+            LastOpenedWith("3.8.0.0");
+            Sql("DROP TABLE GeometryModification",
+                "DELETE FROM NodeType",
+                "INSERT INTO LampData (ID, ZVEI, UtilityFrequency) VALUES (100, '\"\"', '\"\"')",
+                "INSERT INTO Article (ID, InternalIdentifier) VALUES (10, 'A-10')",
+                "INSERT INTO _ArticleStatus (ArticleID, ArticleStatusID) VALUES (10, 0)",
+                "INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (10, 30, 0)");
+
+            // the LUMsearch tables are remade only where the Access engine lists its tables (OleDbConnection.GetSchema)
+            Assert.Equal(new[] { "Exception occured in CreateLumSearchTables()." }, Upgrade());
+
+            Assert.Empty(Column("SELECT ID FROM GeometryModification"));
+            Assert.Equal(new object[] { "20" }, Column("SELECT [Value] FROM _DatabaseStatus WHERE Property='IncrementalDatabaseVersion'"));
+            Assert.Contains("GeometryCombi", Column("SELECT Label FROM NodeType"));
+            Assert.Equal(new object[] { "", "" }, Column("SELECT ZVEI FROM LampData WHERE ID=100 UNION ALL SELECT UtilityFrequency FROM LampData WHERE ID=100"));
+            Assert.Equal(new object[] { 28, 29 }, Column("SELECT ChildID FROM NodeLink WHERE ParentID=10 ORDER BY ChildID"));
+            Assert.Empty(Column("SELECT ID FROM Article WHERE LastModified IS NULL"));
+            // the template's spectrum is there already: it is not added twice
+            Assert.Equal(new object[] { "Equal energy" }, Column("SELECT Label FROM Spectrum"));
+        }
+
+        [Theory]
+        [InlineData("3.9.0.0", false, 1)]
+        [InlineData("3.9.0.1", false, 0)]
+        public void EachFixerRunsOnlyForCataloguesOlderThanItsVersion(string version, bool lampsAndArticlesFixed, int spectra)
+        {
+            LastOpenedWith(version);
+            Sql("DELETE FROM Spectrum",
+                "INSERT INTO LampData (ID, ZVEI) VALUES (100, '\"\"')",
+                "INSERT INTO Article (ID, InternalIdentifier) VALUES (10, 'A-10')");
+
+            Upgrade();
+
+            Assert.Equal(lampsAndArticlesFixed ? "" : "\"\"", Column("SELECT ZVEI FROM LampData WHERE ID=100").Single());
+            Assert.Equal(lampsAndArticlesFixed, Column("SELECT LastModified FROM Article WHERE ID=10").Single() != DBNull.Value);
+            Assert.Equal(spectra, Column("SELECT Label FROM Spectrum").Length);
+        }
+
+        [Fact]
+        public void LampColoursBecomeColourTemperaturesWhereNoneIsSet()
+        {
+            var lamps = new[] { "930", "4000K", "840", "930" }.Select(colour =>
+            {
+                var lamp = new LampGeometry { LampData = new LampDataObj() };
+                lamp.SetName(0, "Lamp " + colour);
+                lamp.SetLampColor(0, colour);
+                return Run(dba => dba.SaveLamp(lamp, true));
+            }).ToList();
+            Sql("UPDATE LampData SET ColorTemp='2700' WHERE ID IN (SELECT ChildID FROM Link WHERE ParentID=" + lamps[3] + ")");
+            LastOpenedWith("3.8.0.0");
+
+            Upgrade();
+
+            Assert.Equal(new object[] { "3000", "4000", "", "2700" },
+                         lamps.Select(id => Column("SELECT LampData.ColorTemp FROM LampData INNER JOIN Link ON Link.ChildID = LampData.ID WHERE Link.ParentID=" + id).Single()));
+        }
+
+        [Fact]
+        public void TheStructureCheckFollowsTheLinksFromTheAssignedNode()
+        {
+            Sql("INSERT INTO NodeType (ID, Label) VALUES (100, 'Assigned')",
+                "INSERT INTO NodeType (ID, Label) VALUES (101, 'NotAssigned')",
+                "INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (0, 101, 0, 'NotAssigned')",
+                "INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (1, 100, 0, 'Assigned')",
+                "INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (20, 0, 0, 'Article')",
+                "INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (21, 1, 0, 'Geometry')",
+                "INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (1, 20, 0)",
+                "INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (20, 21, 0)");
+            var worker = new BackgroundWorker { WorkerReportsProgress = true };
+            Func<CheckInfo> check = () => Run(dba => dba.CheckDBStructure(worker, new DoWorkEventArgs(null)));
+
+            Assert.True(check().Result);
+
+            // a geometry straight below the assigned node breaks the rules
+            Sql("INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (1, 21, 1)");
+            Assert.False(check().Result);
+
+            Sql("DELETE FROM Node WHERE ID=0");
+            Assert.Equal("Assigned- und/oder NotAssigned-Knoten fehlen oder sind fehlerhaft!", check().Message);
+        }
+
+        [Fact]
+        public void OrphansAreFoundAndCleanedUp()
+        {
+            Sql("INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (50, 0, 0, 'Unlinked')",
+                "INSERT INTO Information (ID, InformationTypeID, DialDefined, Content) VALUES (60, 1, 1, 'used by 50 only')",
+                "INSERT INTO InformationLink (ParentID, ChildID, SortNo) VALUES (50, 60, 0)",
+                "INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, LanguageDependentInfoTypeID, Content) VALUES (61, 0, 1, 3, 'unlinked')",
+                "INSERT INTO LampMF (ID, BurningTime) VALUES (62, 1000)",
+                "INSERT INTO GeometryHeightLightEmittingObject (ID, HeightC0) VALUES (63, 0.1)");
+
+            Run(dba =>
+            {
+                Assert.Equal(new[] { 50 }, (List<int>)dba.CheckUnusedNodes(null, false).AdditionalInfo);
+                Assert.Equal(new[] { 61 }, (List<int>)dba.CheckLangDepInfoOrphans(false).AdditionalInfo);
+                Assert.Equal(new[] { 62 }, (List<int>)dba.CheckLampMFOrphans(false).AdditionalInfo);
+                Assert.Equal(new[] { 63 }, (List<int>)dba.CheckGeoHeightLEOOrphans(false).AdditionalInfo);
+                Assert.True(dba.CheckInformationOrphans(false).Result);
+
+                Assert.Equal(1, dba.CleanUpDatabase(false));
+                Assert.Equal(new[] { 60 }, (List<int>)dba.CheckInformationOrphans(false).AdditionalInfo);
+                dba.CleanUpUnusedInfos(false);
+                return 0;
+            });
+
+            Assert.Empty(Column("SELECT ID FROM Node WHERE ID=50 UNION SELECT ID FROM Information UNION SELECT ID FROM LanguageDependentInfo " +
+                                "UNION SELECT ID FROM LampMF UNION SELECT ID FROM GeometryHeightLightEmittingObject"));
+        }
+
+        [Fact]
+        public void AnUpdateGuidSharedByTwoNodesIsReplacedByOneForEach()
+        {
+            Sql("INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (40, 0, 0, 'A')",
+                "INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (41, 0, 0, 'B')",
+                "INSERT INTO Information (ID, InformationTypeID, DialDefined, Content) VALUES (70, " + (int)InfoTypes.UpdateGuid + ", 1, 'copied')",
+                "INSERT INTO InformationLink (ParentID, ChildID, SortNo) VALUES (40, 70, 0)",
+                "INSERT INTO InformationLink (ParentID, ChildID, SortNo) VALUES (41, 70, 0)");
+
+            Assert.Equal(2, Run(dba => dba.CheckAndCorrectUpdateGUIDs(false)));
+
+            var guids = Column("SELECT Information.Content FROM Information INNER JOIN InformationLink ON Information.ID = InformationLink.ChildID ORDER BY ParentID");
+            Assert.Equal(2, guids.Distinct().Count());
+            Assert.All(guids, guid => Guid.Parse((string)guid));
+        }
+
+        [Fact]
+        public void CompactingShrinksTheFileAndKeepsTheData()
+        {
+            Sql("INSERT INTO FileContent (ID, CheckSum) VALUES (1, 'kept')",
+                "INSERT INTO FileContent (ID, BinaryContent) VALUES (2, zeroblob(1000000))",
+                "DELETE FROM FileContent WHERE ID=2");
+            long before = new FileInfo(_path).Length;
+
+            new DBA(_path).RepairAndCompactDatabase();
+
+            Assert.True(new FileInfo(_path).Length < before / 2);
+            Assert.False(System.IO.File.Exists(_path + ".BAK"));
+            Assert.Equal(new object[] { "kept" }, Column("SELECT CheckSum FROM FileContent"));
+        }
+
+        [Fact]
+        public void RegionAssignmentsOtherThanWorldwideAreReported()
+        {
+            Sql("INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (80, " + (int)NodeTypes.Region + ", 0, 'Worldwide')",
+                "INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (3, 80, 0)");
+            Assert.False(Helper.CheckRegionAssignments(_path));
+
+            Sql("INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (90, 80, 0)");
+            Assert.True(Helper.CheckRegionAssignments(_path));
+        }
+
+        [Fact]
+        public void MissingAndEmptyTranslationsAreFilledAndRemoved()
+        {
+            Sql("INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, LanguageDependentInfoTypeID, Content) VALUES (1, 0, 1, 3, 'Downlight')",
+                "INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, LanguageDependentInfoTypeID, Content) VALUES (1, 1031, 1, 3, 'Einbauleuchte')",
+                "INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, LanguageDependentInfoTypeID, Content) VALUES (2, 0, 1, 3, 'Spot')",
+                "INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, LanguageDependentInfoTypeID, Content) VALUES (2, 1031, 1, 3, 'Strahler')",
+                "INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, LanguageDependentInfoTypeID, Content) VALUES (2, 1036, 1, 3, '')");
+            var dba = new DBA(_path);
+            List<int> incomplete;
+
+            Assert.Equal(1, LdiTableHelper.GetIncompleteLanguages(LdiTableHelper.LanguageDependentTable.LanguageDependentInformation, new List<int> { 1031, 1036 }, dba, out incomplete));
+            Assert.Equal(new[] { 1036 }, incomplete);
+            Assert.Equal(1, LdiTableHelper.FillLanguageDependentInfos(incomplete, 1031, dba));
+            Assert.Equal(new object[] { "Einbauleuchte", 1031 }, Run(d => d.ExecuteDBQuery("SELECT Content, CopiedFrom FROM LanguageDependentInfo WHERE ID=1 AND LanguageID=1036").Rows[0].ItemArray));
+
+            Assert.Equal(1, LdiTableHelper.HasTableEmptyTranslations(new List<int> { 1031, 1036 }, dba, out incomplete));
+            Assert.Equal(new[] { 1036 }, incomplete);
+            Assert.Equal(1, LdiTableHelper.DeleteEmptyTranslations(incomplete, dba));
+            Assert.Equal(new object[] { 1 }, Column("SELECT ID FROM LanguageDependentInfo WHERE LanguageID=1036"));
+            Assert.Equal(ConnectionState.Closed, dba.State);
+        }
+
+        [Fact]
+        public void SearchCriteriaGetTheirTranslationsFromALineList()
+        {
+            Sql("INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (" + (int)SuperNodes.VeilingScriteria + ", 0, 0, 'Design criteria')",
+                "INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (200, " + (int)NodeTypes.DesignCategory + ", " + (int)NodeSubTypes.DC_Shape + ", 'Round')",
+                "INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (" + (int)SuperNodes.VeilingScriteria + ", 200, 0)",
+                "INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, LanguageDependentInfoTypeID, Content) VALUES (300, 0, 1, " + (int)LanguageDependentInfoTypes.DesignGroupName + ", 'Round')",
+                "INSERT INTO LanguageDependentInfoLink (ParentID, ChildID, SortNo) VALUES (200, 300, 0)");
+            string file = Path.Combine(_directory, "criteria.txt");
+            System.IO.File.WriteAllLines(file, new[] { "DC_Shape;Round;1031;Rund", "DC_Shape;Round;1036;" });
+
+            // the second line has no translation and is skipped
+            Assert.Equal(1, LdiTableHelper.UpdateSearchCriteriaFromFile(file, new DBA(_path)));
+            Assert.Equal(1, LdiTableHelper.UpdateSearchCriteriaFromText("DC_Shape;round;1036;Rond", new DBA(_path)));
+
+            Assert.Equal(new object[] { "Rund", "Rond" }, Column("SELECT Content FROM LanguageDependentInfo WHERE ID=300 AND LanguageID>0 ORDER BY LanguageID"));
+        }
+
+        [Fact]
+        public void ATranslationTableMakesTheRoundTripThroughACsvFile()
+        {
+            var table = new DataTable();
+            foreach (var name in new[] { "ID", "TypeId", "TypeName", "DialDefined", "SortNo" })
+                table.Columns.Add(name, name == "TypeName" ? typeof(string) : typeof(int));
+            foreach (var name in new[] { "0", "1031", "1036" })
+                table.Columns.Add(name, typeof(string));
+            table.Rows.Add(1, 3, "Description", 1, 0, "Downlight", "Einbauleuchte \"LED\"", DBNull.Value);
+            table.Rows.Add(2, 3, "Description", 1, 0, "Spot", "Strahler", "Projecteur");
+            string file = Path.Combine(_directory, "texts.csv");
+
+            Helper.ExportCSV(file, table, _path, true);
+            string csv = System.IO.File.ReadAllText(file);
+            System.IO.File.WriteAllText(file, csv.Replace("Strahler", "LED-Strahler").Replace("'LED'\";\"\"", "'LED'\";\"Encastré\""), new System.Text.UTF8Encoding(true));
+            List<TranslationChange> changes = Helper.ImportCSV(file, table, false, false);
+
+            // without overwriting only the empty text is taken
+            var change = Assert.Single(changes);
+            Assert.Equal(new object[] { 1, 1036, 3, 1, null, "Encastré" }, new object[] { change.Id, change.LanguageId, change.TypeId, change.DialDefined, change.OldValue, change.NewValue });
+            Assert.Equal("Strahler", table.Rows[1]["1031"]);
+
+            // the export wrote "quotes" as 'quotes'
+            changes = Helper.ImportCSV(file, table, true, true);
+            Assert.Equal(new[] { "Einbauleuchte 'LED'", "LED-Strahler" }, changes.Select(c => c.NewValue));
+        }
+    }
+}
