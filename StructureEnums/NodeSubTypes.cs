@@ -46,7 +46,6 @@ namespace StructureEnums
         NoSpecialNode = 42,
         PhotometricGeometry = LightEmittingSurface,
         PictureFile = 44,
-        Primary = 45,
         Reference_Accessories = 46,
         Reference_CAD_References = 47,
         Reference_Connector = 48,
@@ -60,6 +59,7 @@ namespace StructureEnums
         Region = 56,
         WiltonBoard = 57,
         RegionCountryTemplate = 77,
-        Luminaire_Case = LuminaireCase
+        Luminaire_Case = LuminaireCase,
+        Primary = NoSubType
     }
 }

@@ -8,7 +8,6 @@ namespace StructureEnums
         Article = 0,
         Geometry = 1,
         GeometryCombi = 2,
-        ArticleNode = 3,
         CatalogPart = 4,
         Category = 5,
         Channel = 6,
@@ -45,6 +44,7 @@ namespace StructureEnums
         RegionPowerManagementSimulation = 40,
         Solid = 41,
         Technique = 42,
-        Zone = 43
+        Zone = 43,
+        ArticleNode = Article
     }
 }

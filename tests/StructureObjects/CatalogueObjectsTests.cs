@@ -32,9 +32,9 @@ namespace GalroVex.Tests
             Assert.Equal(new[] { "DL-1", "Downlight" }, new[] { read.InternalIdentifier, read.GetName(0) });
 
             // a deleted lamp stays in the catalogue, marked deleted
-            Assert.False(Repo<LampRepository>().IsDeletedLamp(lampId));
+            Assert.False(Repo<StructureRepository>().IsNodeMarkedDeleted(lampId, false));
             Assert.True(Dba.DeleteLamp(lampId, true, false));
-            Assert.True(Repo<LampRepository>().IsDeletedLamp(lampId));
+            Assert.True(Repo<StructureRepository>().IsNodeMarkedDeleted(lampId, false));
         }
 
         [Fact]
@@ -88,9 +88,10 @@ namespace GalroVex.Tests
         [Fact]
         public void AHierarchyIsSavedWithItsItemsAndReadBack()
         {
+            int group = Dba.CreateNewNode((int)NodeTypes.InformationGroup, 0, "Downlights", false);
             var hierarchy = new Hierarchy { ID = -1, LanguageID = 0 };
-            var top = new HierarchyItem { ItemID = -1, Level = 0, SortNo = 1, ItemNode = new HierarchyItemNode() };
-            top.HierarchyChildItems.Add(new HierarchyItem { ItemID = -1, Level = 1, SortNo = 1, ParentItem = top, ItemNode = new HierarchyItemNode() });
+            var top = new HierarchyItem { ItemID = -1, Level = 0, SortNo = 1, GroupID = group, ItemNode = new HierarchyItemNode { ID = -1 } };
+            top.HierarchyChildItems.Add(new HierarchyItem { ItemID = -1, Level = 1, SortNo = 1, GroupID = group, ParentItem = top, ItemNode = new HierarchyItemNode { ID = -1 } });
             hierarchy.HierarchyTopLevelItems.Add(top);
 
             int id = Repo<HierarchyRepository>().SaveHierarchy(hierarchy, NodeSubTypes.NoSubType, false);
@@ -103,9 +104,6 @@ namespace GalroVex.Tests
         [Fact]
         public void DeletingALinkLeavesAnOrphanThatTheCleanUpRemovesWithItsChildren()
         {
-            // the catalogue's fixed top nodes 1..10
-            for (int id = 1; id <= 10; id++)
-                Dba.ExecuteDBNonQuery("INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (" + id + ", 0, 0, '')");
             int parent = Dba.CreateNewNode((int)NodeTypes.Geometry, 0, "parent", false);
             int child = Dba.CreateNewNode((int)NodeTypes.Geometry, 0, "child", false);
             Dba.CreateLink(TopNode.Pool, TableNames.Node, parent, TableNames.Node);

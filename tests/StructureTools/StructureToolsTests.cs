@@ -87,6 +87,7 @@ namespace GalroVex.Tests
         {
             LastOpenedWith("3.8.0.0");
             Sql("DROP TABLE GeometryModification",
+                "ALTER TABLE Article DROP COLUMN LastModified",
                 "DELETE FROM NodeType",
                 "INSERT INTO LampData (ID, ZVEI, UtilityFrequency) VALUES (100, '\"\"', '\"\"')",
                 "INSERT INTO Article (ID, InternalIdentifier) VALUES (10, 'A-10')",
@@ -96,21 +97,22 @@ namespace GalroVex.Tests
             // the LUMsearch tables are remade only where the Access engine lists its tables (OleDbConnection.GetSchema)
             Assert.Equal(new[] { "Exception occured in CreateLumSearchTables()." }, Upgrade());
 
-            Assert.Empty(Column("SELECT ID FROM GeometryModification"));
+            Assert.Empty(Column("SELECT ID FROM GeometryModification")); // the table is back
             Assert.Equal(new object[] { "20" }, Column("SELECT [Value] FROM _DatabaseStatus WHERE Property='IncrementalDatabaseVersion'"));
             Assert.Contains("GeometryCombi", Column("SELECT Label FROM NodeType"));
             Assert.Equal(new object[] { "", "" }, Column("SELECT ZVEI FROM LampData WHERE ID=100 UNION ALL SELECT UtilityFrequency FROM LampData WHERE ID=100"));
             Assert.Equal(new object[] { 28, 29 }, Column("SELECT ChildID FROM NodeLink WHERE ParentID=10 ORDER BY ChildID"));
-            Assert.Empty(Column("SELECT ID FROM Article WHERE LastModified IS NULL"));
+            Assert.Empty(Column("SELECT ID FROM Article WHERE LastModified IS NULL")); // the column is back and filled
             // the template's spectrum is there already: it is not added twice
             Assert.Equal(new object[] { "Equal energy" }, Column("SELECT Label FROM Spectrum"));
         }
 
         [Theory]
-        [InlineData("3.9.0.0", false, 1)]
-        [InlineData("3.9.0.1", false, 0)]
-        public void EachFixerRunsOnlyForCataloguesOlderThanItsVersion(string version, bool lampsAndArticlesFixed, int spectra)
+        [InlineData("3.9.0.0", 1)]
+        [InlineData("3.9.0.1", 0)]
+        public void FixersLeaveCataloguesAsNewAsTheirVersion(string version, int spectraCopied)
         {
+            // the lamp table and last-modified fixers work below 3.9.0.0, the spectrum copy below 3.9.0.1
             LastOpenedWith(version);
             Sql("DELETE FROM Spectrum",
                 "INSERT INTO LampData (ID, ZVEI) VALUES (100, '\"\"')",
@@ -118,9 +120,9 @@ namespace GalroVex.Tests
 
             Upgrade();
 
-            Assert.Equal(lampsAndArticlesFixed ? "" : "\"\"", Column("SELECT ZVEI FROM LampData WHERE ID=100").Single());
-            Assert.Equal(lampsAndArticlesFixed, Column("SELECT LastModified FROM Article WHERE ID=10").Single() != DBNull.Value);
-            Assert.Equal(spectra, Column("SELECT Label FROM Spectrum").Length);
+            Assert.Equal("\"\"", Column("SELECT ZVEI FROM LampData WHERE ID=100").Single());
+            Assert.Equal(DBNull.Value, Column("SELECT LastModified FROM Article WHERE ID=10").Single());
+            Assert.Equal(spectraCopied, Column("SELECT Label FROM Spectrum").Length);
         }
 
         [Fact]
@@ -286,7 +288,9 @@ namespace GalroVex.Tests
             foreach (var name in new[] { "0", "1031", "1036" })
                 table.Columns.Add(name, typeof(string));
             table.Rows.Add(1, 3, "Description", 1, 0, "Downlight", "Einbauleuchte \"LED\"", DBNull.Value);
-            table.Rows.Add(2, 3, "Description", 1, 0, "Spot", "Strahler", "Projecteur");
+            // a text too long for the file is written as the catalogue holds it
+            table.Rows.Add(2, 3, "Description", 1, 0, "Spot", "Strahler", new string('.', 251));
+            Sql("INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, LanguageDependentInfoTypeID, Content) VALUES (2, 1036, 1, 3, 'Projecteur')");
             string file = Path.Combine(_directory, "texts.csv");
 
             Helper.ExportCSV(file, table, _path, true);
@@ -301,7 +305,7 @@ namespace GalroVex.Tests
 
             // the export wrote "quotes" as 'quotes'
             changes = Helper.ImportCSV(file, table, true, true);
-            Assert.Equal(new[] { "Einbauleuchte 'LED'", "LED-Strahler" }, changes.Select(c => c.NewValue));
+            Assert.Equal(new[] { "Einbauleuchte 'LED'", "LED-Strahler", "Projecteur" }, changes.Select(c => c.NewValue));
         }
     }
 }

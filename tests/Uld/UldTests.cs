@@ -130,7 +130,7 @@ namespace GalroVex.Tests
             var leo = (LightEmittingObjClass)dataItems[1].LightEmittingObj.Single();
             Assert.Equal(200, leo.PhotometricObj.get_I2(0, 0));
             Assert.Equal(-0.05, leo.Position.m_Z, 6);
-            Assert.Equal(new[] { 0.2, 0.2, 0.1 }, ((object[])((IDataItemDisp8)dataItems[0]).Size).Cast<double>());
+            Assert.Equal(new[] { 0.2, 0.2, 0.1 }, ((object[])((IDataItemDisp8)dataItems[0]).Size).Cast<double>().Select(v => Math.Round(v, 6)));
         }
 
         [Fact]

@@ -110,6 +110,14 @@ namespace Dial.Data.OleDatabases
                 case OleDbType.DBTimeStamp:
                     var date = value is string text ? DateTime.Parse(text, CultureInfo.CurrentCulture) : System.Convert.ToDateTime(value, CultureInfo.InvariantCulture);
                     return date.ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture);
+                case OleDbType.VarChar:
+                case OleDbType.VarWChar:
+                case OleDbType.Char:
+                case OleDbType.WChar:
+                case OleDbType.LongVarChar:
+                case OleDbType.LongVarWChar:
+                case OleDbType.BSTR:
+                    return System.Convert.ToString(value, CultureInfo.InvariantCulture);
                 default:
                     return value is Enum ? System.Convert.ToInt64(value, CultureInfo.InvariantCulture) : value;
             }
