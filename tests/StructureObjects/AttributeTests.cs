@@ -10,33 +10,28 @@ using Xunit;
 namespace GalroVex.Tests
 {
     /// <summary>Dynamic attributes with categories and masking, LUMsearch applications and the luminaire table for a LUMsearch import.</summary>
-    public class AttributeTests : CatalogueScope
+    public class StructureObjectsAttributeTests : StructureObjectsCatalogue
     {
         private const DynamicAttributeSection Luminaire = (DynamicAttributeSection)1;
 
         [Fact]
-        public void AnAttributeIsSavedInItsCategoryWithTheMaskingsThatSaySomething()
+        public void CategoriesAreKeptPerSectionAndOnlyMaskingsThatSaySomethingAreSaved()
         {
             var attributes = Repo<AttributeRepository>();
             attributes.SaveCategory(-1, "Optics", Luminaire);
-            DynamicAttributeCategory optics = attributes.GetAllCategoriesBySection(Luminaire).Single();
-            var beam = new DynamicAttribute { Name = "Beam angle", Section = Luminaire, CategoryId = optics.Id };
-            beam.Maskings = new List<DynamicAttributeMasking>
-            {
-                new DynamicAttributeMasking { RuleName = "Retail", MaskedName = "Spread" },
-                new DynamicAttributeMasking { RuleName = "Plain", MaskedName = "", IsHidden = true },
-                new DynamicAttributeMasking { RuleName = "Nothing", MaskedName = " " }
-            };
+            attributes.SaveCategory(-1, "Housing", (DynamicAttributeSection)2);
+            int attribute = Dba.CreateNewNode((int)NodeTypes.Geometry, 0, "", false);
 
-            attributes.SaveAttribute(beam);
+            attributes.SaveMasking(attribute, "Retail", "Spread", false);
+            attributes.SaveMasking(attribute, "Plain", "", true);
+            attributes.SaveMasking(attribute, "Nothing", " ", false);
 
-            DynamicAttribute read = attributes.GetAllAttributesBySectionId(Luminaire).Single();
-            Assert.Equal(new object[] { "Optics", "Beam angle", optics.Id }, new object[] { optics.Name, read.Name, read.CategoryId });
-            Assert.Equal(new[] { "Plain:True", "Retail:False:Spread" },
-                         attributes.GetAllMaskedAttributes(read.ID).Select(m => m.RuleName + ":" + m.IsHidden + (m.IsHidden ? "" : ":" + m.MaskedName)).OrderBy(s => s));
-            Assert.Equal(1, attributes.GetNumberOfAssignedCategories(optics.Id));
-            attributes.RemoveAttributeById(read.ID);
-            Assert.Empty(attributes.GetAllAttributesBySectionId(Luminaire));
+            Assert.Equal(new[] { "Optics" }, attributes.GetAllCategoriesBySection(Luminaire).Select(c => c.Name));
+            Assert.True(attributes.IsCategoryDefined(-1, "Housing", 2));
+            Assert.Equal(new[] { "Plain:True:", "Retail:False:Spread" },
+                         attributes.GetAllMaskedAttributes(attribute).Select(m => m.RuleName + ":" + m.IsHidden + ":" + m.MaskedName).OrderBy(s => s));
+            attributes.ClearMaskingByAttributeId(attribute);
+            Assert.Empty(attributes.GetAllMaskedAttributes(attribute));
         }
 
         [Fact]
@@ -56,8 +51,11 @@ namespace GalroVex.Tests
         [Fact]
         public void TheLumSearchImportTableFlagsEachLuminaire()
         {
-            int plain = Dba.SaveSimpleLuminaire(new Article("DL-1"), true);
+            var article = new Article("DL-1");
+            article.SetName(0, "Downlight");
+            int plain = Dba.SaveSimpleLuminaire(article, true);
             var flagged = new Article("DL-2");
+            flagged.SetName(0, "Spot");
             flagged.Infos.Add(new Information { InformationTypeID = (int)InfoTypes.UseInLumsearch, DialDefined = 1, Content = "True" });
             int other = Dba.SaveSimpleLuminaire(flagged, true);
 

@@ -8,7 +8,7 @@ using Xunit;
 namespace GalroVex.Tests
 {
     /// <summary>Catalogue objects saved, read back and deleted through DBA and the repositories it hands them to.</summary>
-    public class CatalogueObjectsTests : CatalogueScope
+    public class StructureObjectsCatalogueObjectsTests : StructureObjectsCatalogue
     {
         private int NewLamp(string name)
         {

@@ -10,7 +10,7 @@ using Xunit;
 namespace GalroVex.Tests
 {
     /// <summary>The LUMsearch manufacturer features of an article, from its own data, from a mock-up folder, or none.</summary>
-    public class ManufFeaturesTests
+    public class StructureObjectsManufFeaturesTests
     {
         private static Structure.File ArticleFile(string name, int subType, int category = 0, int language = 0)
         {

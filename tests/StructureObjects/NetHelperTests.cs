@@ -11,13 +11,13 @@ using Xunit;
 namespace GalroVex.Tests
 {
     /// <summary>Downloads through NetHelper from a small server on the loopback address.</summary>
-    public class NetHelperTests : IDisposable
+    public class StructureObjectsNetHelperTests : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly string _url;
         private readonly byte[] _content = { 10, 20, 30, 40 };
 
-        public NetHelperTests()
+        public StructureObjectsNetHelperTests()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

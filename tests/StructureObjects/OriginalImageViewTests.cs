@@ -7,7 +7,7 @@ using Xunit;
 namespace GalroVex.Tests
 {
     /// <summary>The full-size image window, shown modally and closed by a click on the picture.</summary>
-    public class OriginalImageViewTests
+    public class StructureObjectsOriginalImageViewTests
     {
         [Fact]
         public void TheImageIsShownAtFullSizeAndAClickClosesTheWindow()

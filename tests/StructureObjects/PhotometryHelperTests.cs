@@ -11,7 +11,7 @@ namespace GalroVex.Tests
 {
     /// <summary>Photometry helpers on small EULUMDAT and IES files, and the LDT export of an article.</summary>
     [Collection("ToolSettings")]
-    public class PhotometryHelperTests
+    public class StructureObjectsPhotometryHelperTests
     {
         /// <summary>A downlight: body 200 mm round x 100 mm, luminous area 150 mm round, one lamp set.</summary>
         internal static byte[] Ldt(double lor = 99, int lamps = 1, int symmetry = 1, string intensities = "300\n200\n100")

@@ -5,7 +5,7 @@ using Xunit;
 namespace GalroVex.Tests
 {
     /// <summary>Pipe messages: a lamp message built by PipeHelper and read back part by part.</summary>
-    public class PipeMessageTests
+    public class StructureObjectsPipeMessageTests
     {
         [Fact]
         public void ALampMessageCarriesItsHeaderAndPartsInOrder()

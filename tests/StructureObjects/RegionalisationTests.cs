@@ -7,7 +7,7 @@ using Xunit;
 namespace GalroVex.Tests
 {
     /// <summary>Regionalisation: countries, region templates copied to regions, and database labels.</summary>
-    public class RegionalisationTests : CatalogueScope
+    public class StructureObjectsRegionalisationTests : StructureObjectsCatalogue
     {
         [Fact]
         public void RegionsAreMadeFromTheTemplatesWithTheirCountries()

@@ -8,11 +8,11 @@ namespace GalroVex.Tests
 {
     /// <summary>Tool settings: saved and loaded with their brand copies, imported from files, and the licence check.</summary>
     [Collection("ToolSettings")]
-    public class ToolSettingsTests : IDisposable
+    public class StructureObjectsToolSettingsTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid().ToString("N"));
 
-        public ToolSettingsTests()
+        public StructureObjectsToolSettingsTests()
         {
             Directory.CreateDirectory(_dir);
             ToolSettingsAccess.Path = Path.Combine(_dir, "ToolSettings.bin");

@@ -152,18 +152,13 @@ namespace Structure
         /// </summary>
         private static File GetLeoPhotometry(LEO leo, Equipment equipment)
         {
+            // the lamp data of the given equipment, the main lamp data if the light emitting object has none with it
             LampData lampData = leo.LampData;
-            if (equipment != null)
+            if (equipment != null && (lampData == null || lampData.Equip == null || !IsSameEquipment(lampData.Equip, equipment)))
             {
-                foreach (LampData lampDataOptional in leo.LampDataOptionals)
-                {
-                    if (lampDataOptional != null && lampDataOptional.Equip != null && IsSameEquipment(lampDataOptional.Equip, equipment)
-                        && (lampData == null || lampData.Equip == null || !IsSameEquipment(lampData.Equip, equipment)))
-                    {
-                        lampData = lampDataOptional;
-                        break;
-                    }
-                }
+                LampData lampDataOptional = leo.LampDataOptionals.Find(ld => ld != null && ld.Equip != null && IsSameEquipment(ld.Equip, equipment));
+                if (lampDataOptional != null)
+                    lampData = lampDataOptional;
             }
 
             if (lampData != null && lampData.Equip != null)

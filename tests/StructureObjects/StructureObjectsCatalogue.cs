@@ -12,12 +12,12 @@ namespace GalroVex.Tests
     /// A catalogue made from the schema and opened through DBA; Repo gives the repository DBA hands a call to,
     /// for the jobs only an outside caller of the library reaches.
     /// </summary>
-    public abstract class CatalogueScope : IDisposable
+    public abstract class StructureObjectsCatalogue : IDisposable
     {
         protected readonly string Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "objects-" + Guid.NewGuid().ToString("N") + ".dxb");
         protected readonly DBA Dba;
 
-        protected CatalogueScope()
+        protected StructureObjectsCatalogue()
         {
             Helper.CreateNewDatabaseFromTemplate(Path, true, false);
             Dba = new DBA(Path);
