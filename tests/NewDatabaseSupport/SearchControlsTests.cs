@@ -10,6 +10,7 @@ using Xunit;
 
 namespace GalroVex.Tests
 {
+    [Collection("WinForms")]
     public class SearchControlsTests
     {
         /// <summary>A search table as the search table manager gives it: one row per article, part, category and value.</summary>

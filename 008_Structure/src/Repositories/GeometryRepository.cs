@@ -101,7 +101,7 @@ namespace Structure.Repositories
                     {
                         photoGeo.PhotoData.ID = -1;
                         int photoDataID = photometryRepository.SavePhotometryData(photoGeo.PhotoData, transaction);
-                        structureRepository.CreateLinkIfNotExists(geoNodeId, TableNames.Node, photoDataID, TableNames.LampData);
+                        structureRepository.CreateLinkIfNotExists(geoNodeId, TableNames.Node, photoDataID, TableNames.PhotometryData);
                     }
 
                     if (photoGeo.CHeights != null)
@@ -205,7 +205,7 @@ namespace Structure.Repositories
                     if (photoGeo.PhotoData != null)
                     {
                         int photoID = photometryRepository.SavePhotometryData(photoGeo.PhotoData, transaction);
-                        structureRepository.CreateLinkIfNotExists(geoNodeId, TableNames.Node, photoID, TableNames.LampData);
+                        structureRepository.CreateLinkIfNotExists(geoNodeId, TableNames.Node, photoID, TableNames.PhotometryData);
                     }
 
                     // GeometryHeightLightEmittingObject

@@ -1,0 +1,254 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Dial.Dialux;
+using Dial.Dialux.UnifiedLuminaireData;
+using NewDatabaseSupport;
+using SearchTableWorks;
+using SearchTableWorksEnums;
+using Structure;
+using StructureEnums;
+using Xunit;
+
+namespace GalroVex.Tests
+{
+    [Collection("WinForms")]
+    public class NewDbSupporterTests : IDisposable
+    {
+        private readonly SearchTableCatalogue _catalogue = new SearchTableCatalogue();
+
+        public void Dispose()
+        {
+            _catalogue.Dispose();
+        }
+
+        /// <summary>Writes a profile for the neutral language with article name and number, and returns its path.</summary>
+        private string Profile()
+        {
+            var profile = new SearchTableProfile();
+            profile.Criteria.Add(new KeyValuePair<ProductParts, SearchCategories>(ProductParts.Article, SearchCategories.ArtName));
+            profile.Criteria.Add(new KeyValuePair<ProductParts, SearchCategories>(ProductParts.Article, SearchCategories.ArtNo));
+            string path = _catalogue.File("profile.stp");
+            profile.SaveToFile(path, true);
+            return path;
+        }
+
+        private static List<object> Values(DataTable searchTable)
+        {
+            return searchTable.Rows.Cast<DataRow>().Select(r => r["Value"]).ToList();
+        }
+
+        /// <summary>A EULUMDAT file, rotationally symmetric, with the given intensity at 0°.</summary>
+        private static byte[] Ldt(int intensity)
+        {
+            return Encoding.ASCII.GetBytes(string.Join("\r\n", new[] { "Maker", "1", "1", "1", "0", "3", "45", "R1", "Spot", "S-2", "spot.ldt", "2024",
+                "100", "0", "50", "80", "0", "0", "0", "0", "0", "100", "80", "1", "0", "1", "1", "LED", "1000", "3000", "80", "10" }
+                .Concat(Enumerable.Repeat("0.5", 10)).Concat(new[] { "0", "0", "45", "90", intensity.ToString(), "100", "0" })));
+        }
+
+        private static byte[] Png(int width, int height)
+        {
+            using (var picture = new Bitmap(width, height))
+            using (var stream = new MemoryStream())
+            {
+                picture.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Saves a spot with a picture, a description and one light-emitting surface after an emergency one
+        /// (each with its light distribution), lit by one equipment with its photometry and lamp.
+        /// </summary>
+        private int SaveSpot(string name)
+        {
+            return _catalogue.Run(dba =>
+            {
+                var lamp = new LampGeometry { LampData = new LampDataObj { Flux = 1000 } };
+                lamp.SetName(0, "LED");
+                lamp.ID = dba.SaveLamp(lamp, true);
+                lamp.LinkOnly = true;
+
+                var article = new Structure.Article { InternalIdentifier = "S2" };
+                article.SetName(0, name);
+                article.SetNumber(0, "S-2");
+                article.SetDescription(0, "Ceiling spot");
+                article.Picture = new Structure.File(-1, "spot.png", Png(4, 3));
+                article.Geometries.Add(new Geometry { NodeSubType = (int)NodeSubTypes.DataItemGeometry, SizeX = 0.1, SizeY = 0.1, SizeZ = 0.1, Shape3D = 1 });
+                foreach (bool emergency in new[] { true, false })
+                {
+                    var leo = new GeometryCombi();
+                    var les = new PhotometricGeometry { NodeSubType = (int)NodeSubTypes.LightEmittingSurface, Emergency = emergency };
+                    les.LDC = new Structure.File(-1, emergency ? "emergency.ldt" : "spot.ldt", Ldt(emergency ? 50 : 400));
+                    leo.Geometries.Add(les);
+                    var equipment = new GeometryCombi();
+                    equipment.Geometries.Add(new Equipment(-1, 1, 10)
+                    {
+                        PhotometryFile = new Structure.File(-1, "spot.ldt", Ldt(400)) { NodeSubType = (int)CommonFileNodeSubtype.PHOTOMETRY }
+                    });
+                    equipment.Geometries.Add(lamp);
+                    leo.GeometryCombis.Add(equipment);
+                    article.GeometryCombis.Add(leo);
+                }
+                return dba.SaveSimpleLuminaire(article, true);
+            });
+        }
+
+        private static byte[] Pixels(Image image)
+        {
+            using (var stream = new MemoryStream())
+            {
+                image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                return stream.ToArray();
+            }
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void TheSearchTableIsBuiltWhenMissingAndLeftAsItIsOtherwise(bool profileFromFile)
+        {
+            int spot = _catalogue.AddArticle("S2", Tuple.Create(0, "Spot", "S-2"));
+            string profile = Profile();
+            using (var supporter = profileFromFile
+                       ? new NewDbSupporter(_catalogue.Path, string.Empty, profile)
+                       : new NewDbSupporter(_catalogue.Path, string.Empty, System.IO.File.ReadAllBytes(profile)))
+            {
+                Assert.False(supporter.IsLanguageInSearchTable(0));
+                Assert.True(supporter.CheckAndBuildSearchTable(false, false));
+                Assert.True(supporter.IsLanguageInSearchTable(0));
+                Assert.Equal(new object[] { "Spot", "S-2" }, Values(supporter.GetDataBaseSearchTable(0)).OrderByDescending(v => v));
+
+                // the table exists: a new article stays out until a rebuild is asked for
+                _catalogue.AddArticle("D1", Tuple.Create(0, "Downlight", "D-1"));
+                Assert.True(supporter.CheckAndBuildSearchTable(false, false));
+                Assert.DoesNotContain("D-1", Values(supporter.GetDataBaseSearchTable(0)));
+                Assert.Equal(spot, supporter.GetDataBaseSearchTable(0).Rows[0]["ArticleNodeId"]);
+            }
+        }
+
+        [Fact]
+        public void ACatalogueThatIsMissingGetsNoSearchTable()
+        {
+            using (var supporter = new NewDbSupporter(_catalogue.File("missing.dxb"), string.Empty, System.IO.File.ReadAllBytes(Profile())))
+            {
+                Assert.False(supporter.CheckAndBuildSearchTable(false, false));
+            }
+        }
+
+        [Theory]
+        [InlineData("3.9.0.0", true)]
+        [InlineData("3.10.2.0", true)]
+        [InlineData("3.8.9.9", false)]
+        [InlineData("", false)]
+        public void TheDatabaseVersionIsComparedWithTheRequiredStructure(string dbStructure, bool accepted)
+        {
+            _catalogue.Run(dba => { dba.SetDataBaseStatus("DBStructure", dbStructure, false); return 0; });
+            using (var supporter = new NewDbSupporter(_catalogue.Path, string.Empty, Profile()))
+            {
+                Assert.Equal(accepted, supporter.CheckDbVersion());
+            }
+        }
+
+        [Fact]
+        public void TheResultTableHoldsTheAskedColumnsForTheGivenArticles()
+        {
+            int spot = _catalogue.AddArticle("S2", Tuple.Create(0, "Spot", "S-2"));
+            int down = _catalogue.AddArticle("D1", Tuple.Create(0, "Downlight", "D-1"));
+            using (var supporter = new NewDbSupporter(_catalogue.Path, string.Empty, Profile()))
+            {
+                Assert.True(supporter.CheckAndBuildSearchTable(false, false));
+
+                DataTable byEnums = supporter.GetResultTable(0, new List<int> { down },
+                    new List<KeyValuePair<ProductParts, SearchCategories>> { new KeyValuePair<ProductParts, SearchCategories>(ProductParts.Article, SearchCategories.ArtName) });
+                Assert.Equal(new object[] { down.ToString(), "Downlight" }, byEnums.Rows.Cast<DataRow>().SelectMany(r => new[] { r["ArticleNodeId"], r["Article_ArtName"] }));
+
+                DataTable byNumbers = supporter.GetResultTable(0, new List<int> { spot, down },
+                    new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.ArtNo) });
+                Assert.Equal(new object[] { "S-2", "D-1" }, byNumbers.Rows.Cast<DataRow>().OrderBy(r => (string)r["ArticleNodeId"] == spot.ToString() ? 0 : 1).Select(r => r["Article_ArtNo"]));
+            }
+        }
+
+        [Theory]
+        [InlineData("articleno; family.text ;LampData.Flux", "Article:Number,Group1:Name,Lamp:Flux")]
+        [InlineData("producttext.articleid as articleid|mountingtype", "Article:NodeId,Article:Mountingtype")]
+        public void LegacyColumnNamesBecomePartsAndCategories(string columns, string expected)
+        {
+            string delimiter = columns.Contains("|") ? "|" : ";";
+            var pairs = NewDbSupporter.ColumnsToEnumList(columns, delimiter)
+                                      .Select(p => (ProductParts)p.Key + ":" + (SearchCategories)p.Value);
+            Assert.Equal(expected, string.Join(",", pairs));
+        }
+
+        [Fact]
+        public void AnUnknownLegacyColumnIsRefused()
+        {
+            var error = Assert.Throws<Exception>(() => NewDbSupporter.ColumnsToEnumList("articleno;colour", ";"));
+            Assert.Contains("colour", error.Message);
+        }
+
+        [Fact]
+        public void TheSelectedArticleGivesItsPictureDescriptionAndLightDistribution()
+        {
+            int spot = SaveSpot("Spot");
+            using (var supporter = new NewDbSupporter(_catalogue.Path, string.Empty, Profile()))
+            {
+                Assert.False(supporter.GetSelectedArticle(spot + 1000, 0));
+                Assert.True(supporter.GetSelectedArticle(spot, 0));
+                Structure.Article article = supporter.SelectedArticle;
+                Structure.File ldc = ULDEngine.GetDataItems(article).SelectMany(d => d.LEOList)
+                                              .Select(l => l.LightEmittingSurface.LDC).Single(f => f.FileName == "spot.ldt");
+
+                Assert.Equal(new Size(4, 3), supporter.GetProductImage(spot, 0).Size);
+                Assert.Equal(new Size(4, 3), supporter.GetProductImageById(article.Picture.ID, 0).Size);
+                // no German text: the neutral one stands in
+                Assert.Equal("Ceiling spot", supporter.GetProductDescription(spot, 1031));
+                Assert.Equal("Ceiling spot", supporter.GetProductDescriptionById(article.Description.ID, 1031));
+
+                Assert.Equal("spot.ldt", supporter.GetProductLdcFile(ldc.ID, 0).FileName);
+                Assert.Equal(Ldt(400), supporter.GetFile(ldc.ID).BinaryContent);
+                Image chart = supporter.GetProductLdc(ldc.ID, 0, 120);
+                Assert.Equal(Pixels(Helper.GetLdcImage(Ldt(400), 120)), Pixels(chart));
+                Assert.NotEqual(Pixels(Helper.GetLdcImage(Ldt(50), 120)), Pixels(chart));
+            }
+        }
+
+        [Fact]
+        public void TheLightDistributionShownIsTheFirstOneNotForEmergencyLight()
+        {
+            int spot = SaveSpot("Spot");
+            using (var supporter = new NewDbSupporter(_catalogue.Path, string.Empty, Profile()))
+            {
+                supporter.OpenCon();
+                Image chart = supporter.GetProductLdcNoEmergencyLdc(spot, -1, 0, 120);
+                supporter.CloseCon();
+                Assert.Equal(Pixels(Helper.GetLdcImage(Ldt(400), 120)), Pixels(chart));
+            }
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void TheSelectedArticleIsSentToTheDialuxProjectOrUserDatabase(bool toProject)
+        {
+            string name = "Spot " + Guid.NewGuid().ToString("N");
+            int spot = SaveSpot(name);
+            using (var supporter = new NewDbSupporter(_catalogue.Path, string.Empty, Profile()))
+            {
+                Assert.True(supporter.SendSelectedArticleToDialux(spot, 0, toProject));
+            }
+
+            List<Product> received = toProject ? DialuxHost.Project : DialuxHost.UserDatabase;
+            lock (received)
+            {
+                Product product = received.Single(p => ((ProductClass)p).DataItem.Any(d => d.Name.StartsWith(name)));
+                Assert.Equal(spot, product.ArticleID);
+            }
+        }
+
+    }
+}
