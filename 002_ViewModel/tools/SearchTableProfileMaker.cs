@@ -29,6 +29,8 @@ namespace GalroVex.Tools
             SearchCategories.Tiltable, SearchCategories.MaximumTiltAngle, SearchCategories.EnergyLabelBulbMin, SearchCategories.EnergyLabelBulbMax,
             SearchCategories.EAN, SearchCategories.ArticleStatus, SearchCategories.LastModificationTimeStamp, SearchCategories.LOR,
             SearchCategories.Flux, SearchCategories.SystemFlux, SearchCategories.Power, SearchCategories.ApplicationScopeText140,
+            // the names SearchTableManager writes name, number, light distribution, picture and description under
+            SearchCategories.ArtName, SearchCategories.ArtNo, SearchCategories.LeoID, SearchCategories.ArtPicID, SearchCategories.ArtNameExt,
         };
 
         private static readonly SearchCategories[] EquipmentCategories =

@@ -39,18 +39,23 @@ namespace Dial.PlugInComponents.Factories
         {
             switch(searchRow.Category)
             {
+                case SearchCategories.ArtName:
                 case SearchCategories.Name:
                     article.Name = searchRow.GetStringValue();
                     break;
+                case SearchCategories.ArtNo:
                 case SearchCategories.ArticleNumber:
                     article.Number = searchRow.Value.Value;
                     break;
+                case SearchCategories.LeoID:
                 case SearchCategories.LDC:
                     article.Ldc = searchRow.NodeId.Value;
                     break;
+                case SearchCategories.ArtPicID:
                 case SearchCategories.ElektroPicture:
                     article.Picture = searchRow.NodeId.Value;
                     break;
+                case SearchCategories.ArtNameExt:
                 case SearchCategories.DescriptionText:
                     article.DescriptionText = searchRow.Value.Value;
                     break;

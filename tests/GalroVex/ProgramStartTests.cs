@@ -1,0 +1,38 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Dial.PlugInComponents;
+using NewDatabaseSupport;
+using Xunit;
+
+namespace GalroVex.Tests
+{
+    [Collection("WinForms")]
+    public class ProgramStartTests
+    {
+        [Fact]
+        public void TheShippedProfileBuildsTheSearchTableTheArticleListIsReadFrom()
+        {
+            // As DataAccess starts: NewDbSupporter with the program's profile resource makes sure of the
+            // search table, then ArticleStructureGenerator reads the articles from SearchTable(<langId>).zip.
+            using (var catalogue = new SearchTableCatalogue())
+            {
+                int downlight = catalogue.AddArticle("A1", Tuple.Create(0, "Downlight", "D-1"), Tuple.Create(2057, "Downlight EN", "D-1"));
+                var profile = (byte[])Assembly.Load("GalroVex").GetType("GalroVex.Resources.CatalogueResource", true)
+                    .GetProperty("SearchTableProfile", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null, null);
+
+                Assert.True(new NewDbSupporter(catalogue.Path, string.Empty, profile).CheckAndBuildSearchTable(false, false));
+
+                var generator = new ArticleStructureGenerator(catalogue.File("SearchTable(2057).zip"));
+                var created = new ManualResetEventSlim();
+                generator.StructureCreated += created.Set;
+                generator.ReadArticles(false);
+                Assert.True(created.Wait(TimeSpan.FromSeconds(30)));
+                var article = generator.Articles.Values.Single(a => a.NodeId == downlight);
+                Assert.Equal("Downlight EN", article.Name);
+                Assert.Equal("D-1", article.Number);
+            }
+        }
+    }
+}
