@@ -10,26 +10,8 @@ using Xunit;
 namespace GalroVex.Tests
 {
     /// <summary>The catalogue library: a catalogue made from the template, filled and read through DBA.</summary>
-    public class StructureTests : IDisposable
+    public class StructureTests : StructureObjectsCatalogue
     {
-        private readonly string _path = Path.Combine(Path.GetTempPath(), "structure-" + Guid.NewGuid().ToString("N") + ".dxb");
-        private readonly DBA _dba;
-
-        public StructureTests()
-        {
-            Helper.CreateNewDatabaseFromTemplate(_path, true, false);
-            _dba = new DBA(_path);
-            _dba.OpenDBConnection();
-            Assert.True(_dba.ImportEnums());
-        }
-
-        public void Dispose()
-        {
-            if (_dba.State != ConnectionState.Closed)
-                _dba.CloseDBConnection();
-            System.IO.File.Delete(_path);
-        }
-
         private static LanguageDependentInformation Text(LanguageDependentInfoTypes type, string english, int translationLanguage, string translation)
         {
             var ldi = new LanguageDependentInformation { InformationTypeID = (int)type, DialDefined = 1, LangID = 0, Content = english, SaveTranslations = true };
@@ -41,26 +23,26 @@ namespace GalroVex.Tests
         [Fact]
         public void DatabaseStatusIsWrittenAndOverwritten()
         {
-            Assert.Equal(string.Empty, _dba.GetDatabaseStatus("DBStructure", false) ?? string.Empty);
-            _dba.SetDataBaseStatus("DBStructure", "3.9.0.0", false);
-            _dba.SetDataBaseStatus("DBStructure", "3.9.1.0", false);
-            Assert.Equal("3.9.1.0", _dba.GetDatabaseStatus("DBStructure", false));
+            Assert.Equal(string.Empty, Dba.GetDatabaseStatus("DBStructure", false) ?? string.Empty);
+            Dba.SetDataBaseStatus("DBStructure", "3.9.0.0", false);
+            Dba.SetDataBaseStatus("DBStructure", "3.9.1.0", false);
+            Assert.Equal("3.9.1.0", Dba.GetDatabaseStatus("DBStructure", false));
         }
 
         [Fact]
         public void LanguageTextsAreSavedAndMissingLanguagesFilledFromTheTemplateLanguage()
         {
             var ldi = Text(LanguageDependentInfoTypes.Description, "Recessed downlight", 1, "Einbaudownlight");
-            ldi.ID = _dba.GetNextFreeID("LanguageDependentInfo", false);
-            Assert.True(_dba.SaveLanguageDependentInformation(ldi));
+            ldi.ID = Dba.GetNextFreeID("LanguageDependentInfo", false);
+            Assert.True(Dba.SaveLanguageDependentInformation(ldi));
 
-            Assert.Equal("Einbaudownlight", _dba.GetLanguageDependentInformation(ldi.ID, 1, false).Content);
+            Assert.Equal("Einbaudownlight", Dba.GetLanguageDependentInformation(ldi.ID, 1, false).Content);
             List<int> incomplete;
-            Assert.Equal(1, LdiTableHelper.HasTableEmptyTranslations(new List<int> { 1, 2 }, _dba, out incomplete));
+            Assert.Equal(1, LdiTableHelper.HasTableEmptyTranslations(new List<int> { 1, 2 }, Dba, out incomplete));
             Assert.Equal(new[] { 2 }, incomplete);
 
-            Assert.Equal(1, LdiTableHelper.FillLanguageDependentInfos(incomplete, _dba));
-            Assert.Equal("Recessed downlight", _dba.GetLanguageDependentInformation(ldi.ID, 2, false).Content);
+            Assert.Equal(1, LdiTableHelper.FillLanguageDependentInfos(incomplete, Dba));
+            Assert.Equal("Recessed downlight", Dba.GetLanguageDependentInformation(ldi.ID, 2, false).Content);
         }
 
         [Fact]
@@ -68,10 +50,10 @@ namespace GalroVex.Tests
         {
             var content = new byte[] { 1, 2, 3, 4, 5 };
             var file = new Structure.File(-1, "picture.jpg", content) { FileCategory = (int)FileCategories.PictureFile };
-            int id = _dba.SaveFile(file, false);
+            int id = Dba.SaveFile(file, false);
 
-            _dba.CloseDBConnection();
-            var reader = new DBA(_path);
+            Dba.CloseDBConnection();
+            var reader = new DBA(Path);
             reader.OpenDBConnection();
             var read = reader.GetFile(id, true, false);
             reader.CloseDBConnection();
@@ -88,15 +70,15 @@ namespace GalroVex.Tests
             lamp.SetName(0, "LED 3000K");
             lamp.LampData.Flux = 1200;
             lamp.LampData.Power = 11.5;
-            int id = _dba.SaveLamp(lamp, true);
+            int id = Dba.SaveLamp(lamp, true);
             Assert.True(id > 0);
 
-            DataTable lamps = _dba.GetLampList(0, false);
+            DataTable lamps = Dba.GetLampList(0, false);
             DataRow row = Assert.Single(lamps.Rows.Cast<DataRow>());
             Assert.Equal("LED 3000K", row["Name"]);
             Assert.Equal(id, Convert.ToInt32(row["ID"]));
 
-            LampGeometry read = _dba.GetLampUsingFileCache(id);
+            LampGeometry read = Dba.GetLampUsingFileCache(id);
             Assert.Equal("LED 3000K", read.GetName(0));
             Assert.Equal(1200, read.LampData.Flux);
         }
@@ -105,37 +87,37 @@ namespace GalroVex.Tests
         public void CountriesAndTemplateRegionsAreSavedAndRegionsMadeFromTheTemplates()
         {
             var country = new Country { ID = -1, CountryCode = "DE" };
-            _dba.SaveCountry(country, false);
-            Country readCountry = Assert.Single(_dba.GetAllCountries(false));
+            Dba.SaveCountry(country, false);
+            Country readCountry = Assert.Single(Dba.GetAllCountries(false));
             Assert.Equal("DE", readCountry.CountryCode);
 
             var template = new Region { ID = -1, NodeSubType = (int)NodeSubTypes.RegionCountryTemplate };
             template.Countries.Add(readCountry);
-            _dba.SaveRegion(template, false);
-            Region readTemplate = Assert.Single(_dba.GetTemplateRegions(false));
+            Dba.SaveRegion(template, false);
+            Region readTemplate = Assert.Single(Dba.GetTemplateRegions(false));
             Assert.Equal("DE", Assert.Single(readTemplate.Countries).CountryCode);
 
-            _dba.CopyRegionsFromTemplate(false);
-            Assert.Equal(2, _dba.GetNoNodesByType(NodeTypes.Region, false));
-            Assert.Equal(1, _dba.GetNoNodesByType(NodeTypes.Regionalization, false));
+            Dba.CopyRegionsFromTemplate(false);
+            Assert.Equal(2, Dba.GetNoNodesByType(NodeTypes.Region, false));
+            Assert.Equal(1, Dba.GetNoNodesByType(NodeTypes.Regionalization, false));
         }
 
         [Fact]
         public void ManufacturerInfoIsReadWithItsHeaderPictureAndDatabaseVersion()
         {
-            int infoNode = _dba.CreateNewNode((int)NodeTypes.ManufacturerInformation, 0, string.Empty, false);
-            _dba.CreateLink(TopNode.ManufacturerInformation, TableNames.Node, infoNode, TableNames.Node);
-            var internalName = new Information { ID = _dba.GetNextFreeID("Information", false), InformationTypeID = (int)InfoTypes.InternalName, DialDefined = 1, Content = "Garriren" };
-            Assert.True(_dba.SaveInformation(internalName));
-            _dba.CreateLink(infoNode, TableNames.Node, internalName.ID, TableNames.Information);
+            int infoNode = Dba.CreateNewNode((int)NodeTypes.ManufacturerInformation, 0, string.Empty, false);
+            Dba.CreateLink(TopNode.ManufacturerInformation, TableNames.Node, infoNode, TableNames.Node);
+            var internalName = new Information { ID = Dba.GetNextFreeID("Information", false), InformationTypeID = (int)InfoTypes.InternalName, DialDefined = 1, Content = "Garriren" };
+            Assert.True(Dba.SaveInformation(internalName));
+            Dba.CreateLink(infoNode, TableNames.Node, internalName.ID, TableNames.Information);
             var version = Text(LanguageDependentInfoTypes.DatabaseVersion, "2024.2", 1, null);
-            version.ID = _dba.GetNextFreeID("LanguageDependentInfo", false);
-            Assert.True(_dba.SaveLanguageDependentInformation(version));
-            _dba.CreateLink(infoNode, TableNames.Node, version.ID, TableNames.LanguageDependentInfo);
+            version.ID = Dba.GetNextFreeID("LanguageDependentInfo", false);
+            Assert.True(Dba.SaveLanguageDependentInformation(version));
+            Dba.CreateLink(infoNode, TableNames.Node, version.ID, TableNames.LanguageDependentInfo);
             var picture = new Structure.File(-1, "header.png", new byte[] { 137, 80, 78, 71 }) { FileCategory = (int)FileCategories.PictureFile, NodeSubType = 30 };
-            _dba.CreateLink(infoNode, TableNames.Node, _dba.SaveFile(picture, false), TableNames.Node);
+            Dba.CreateLink(infoNode, TableNames.Node, Dba.SaveFile(picture, false), TableNames.Node);
 
-            ManufacturerInfo info = Assert.Single(_dba.GetManufacturerInfoList(false));
+            ManufacturerInfo info = Assert.Single(Dba.GetManufacturerInfoList(false));
             Assert.Equal("Garriren", info.InternalName);
             Assert.Equal("2024.2", info.GetDBVersion(0));
             Assert.Equal(new byte[] { 137, 80, 78, 71 }, info.GetPicture(0).BinaryContent);
@@ -146,7 +128,7 @@ namespace GalroVex.Tests
         {
             var lamp = new LampGeometry { LampData = new LampDataObj { Flux = 800 } };
             lamp.SetName(0, "LED 4000K");
-            Assert.True(_dba.SaveLamp(lamp, true) > 0);
+            Assert.True(Dba.SaveLamp(lamp, true) > 0);
             lamp.LinkOnly = true;
 
             var luminaire = new Article { InternalIdentifier = "GX-100", Manufacturer = "Garriren", TimeStamp = new DateTime(2024, 1, 2), LastModified = new DateTime(2024, 1, 3) };
@@ -157,10 +139,10 @@ namespace GalroVex.Tests
             combi.Geometries.Add(lamp);
             luminaire.GeometryCombis.Add(combi);
             luminaire.Files.Add(new Structure.File(-1, "gx100.jpg", new byte[] { 255, 216, 255 }) { FileCategory = (int)FileCategories.PictureFile });
-            int id = _dba.SaveSimpleLuminaire(luminaire, true);
+            int id = Dba.SaveSimpleLuminaire(luminaire, true);
 
-            _dba.CloseDBConnection();
-            var reader = new DBA(_path);
+            Dba.CloseDBConnection();
+            var reader = new DBA(Path);
             reader.OpenDBConnection();
             Article read = reader.GetLuminaireUsingFileCache(id, 0);
             Article incomplete = reader.GetIncompleteLuminaire(id, 0);
@@ -179,8 +161,8 @@ namespace GalroVex.Tests
         [Fact]
         public void AQueryOnAClosedCatalogueThrows()
         {
-            _dba.CloseDBConnection();
-            Assert.Throws<DatabaseIsClosedExeption>(() => _dba.GetDatabaseStatus("DBStructure", false));
+            Dba.CloseDBConnection();
+            Assert.Throws<DatabaseIsClosedExeption>(() => Dba.GetDatabaseStatus("DBStructure", false));
         }
     }
 }

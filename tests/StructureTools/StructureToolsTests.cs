@@ -13,34 +13,15 @@ namespace GalroVex.Tests
     /// <summary>The catalogue tools of the structure library, each run on a catalogue made from the template.</summary>
     public class StructureToolsTests : IDisposable
     {
-        private readonly string _directory = Path.Combine(Path.GetTempPath(), "tools-" + Guid.NewGuid().ToString("N"));
-        private readonly string _path;
-
-        public StructureToolsTests()
-        {
-            Directory.CreateDirectory(_directory);
-            _path = Path.Combine(_directory, "Catalogue.dxb");
-            Helper.CreateNewDatabaseFromTemplate(_path, false);
-            Run(dba => dba.ImportEnums());
-        }
-
+        private readonly SearchTableCatalogue _catalogue = new SearchTableCatalogue();
         public void Dispose()
         {
-            Directory.Delete(_directory, true);
+            _catalogue.Dispose();
         }
 
         private T Run<T>(Func<DBA, T> work)
         {
-            var dba = new DBA(_path);
-            dba.OpenDBConnection();
-            try
-            {
-                return work(dba);
-            }
-            finally
-            {
-                dba.CloseDBConnection();
-            }
+            return _catalogue.Run(work);
         }
 
         private void Sql(params string[] statements)
@@ -63,14 +44,14 @@ namespace GalroVex.Tests
         private List<string> Upgrade()
         {
             var updater = new DatabaseStructureUpdater();
-            Assert.True(updater.UpdateDatabase(_path));
+            Assert.True(updater.UpdateDatabase(_catalogue.Path));
             return updater.GetErrors().Select(error => error.UserMessage).ToList();
         }
 
         [Fact]
         public void ANewCatalogueIsWrittenFromTheTemplateButNotOverAnExistingFile()
         {
-            string path = Path.Combine(_directory, "New.dxb");
+            string path = _catalogue.File("New.dxb");
             System.IO.File.WriteAllText(path, "old");
             Assert.Throws<IOException>(() => Helper.CreateNewDatabaseFromTemplate(path, false));
 
@@ -218,12 +199,12 @@ namespace GalroVex.Tests
             Sql("INSERT INTO FileContent (ID, CheckSum) VALUES (1, 'kept')",
                 "INSERT INTO FileContent (ID, BinaryContent) VALUES (2, zeroblob(1000000))",
                 "DELETE FROM FileContent WHERE ID=2");
-            long before = new FileInfo(_path).Length;
+            long before = new FileInfo(_catalogue.Path).Length;
 
-            new DBA(_path).RepairAndCompactDatabase();
+            new DBA(_catalogue.Path).RepairAndCompactDatabase();
 
-            Assert.True(new FileInfo(_path).Length < before / 2);
-            Assert.False(System.IO.File.Exists(_path + ".BAK"));
+            Assert.True(new FileInfo(_catalogue.Path).Length < before / 2);
+            Assert.False(System.IO.File.Exists(_catalogue.Path + ".BAK"));
             Assert.Equal(new object[] { "kept" }, Column("SELECT CheckSum FROM FileContent"));
         }
 
@@ -232,10 +213,10 @@ namespace GalroVex.Tests
         {
             Sql("INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (80, " + (int)NodeTypes.Region + ", 0, 'Worldwide')",
                 "INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (3, 80, 0)");
-            Assert.False(Helper.CheckRegionAssignments(_path));
+            Assert.False(Helper.CheckRegionAssignments(_catalogue.Path));
 
             Sql("INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (90, 80, 0)");
-            Assert.True(Helper.CheckRegionAssignments(_path));
+            Assert.True(Helper.CheckRegionAssignments(_catalogue.Path));
         }
 
         [Fact]
@@ -246,7 +227,7 @@ namespace GalroVex.Tests
                 "INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, LanguageDependentInfoTypeID, Content) VALUES (2, 0, 1, 3, 'Spot')",
                 "INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, LanguageDependentInfoTypeID, Content) VALUES (2, 1031, 1, 3, 'Strahler')",
                 "INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, LanguageDependentInfoTypeID, Content) VALUES (2, 1036, 1, 3, '')");
-            var dba = new DBA(_path);
+            var dba = new DBA(_catalogue.Path);
             List<int> incomplete;
 
             Assert.Equal(1, LdiTableHelper.GetIncompleteLanguages(LdiTableHelper.LanguageDependentTable.LanguageDependentInformation, new List<int> { 1031, 1036 }, dba, out incomplete));
@@ -269,12 +250,12 @@ namespace GalroVex.Tests
                 "INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (" + (int)SuperNodes.VeilingScriteria + ", 200, 0)",
                 "INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, LanguageDependentInfoTypeID, Content) VALUES (300, 0, 1, " + (int)LanguageDependentInfoTypes.DesignGroupName + ", 'Round')",
                 "INSERT INTO LanguageDependentInfoLink (ParentID, ChildID, SortNo) VALUES (200, 300, 0)");
-            string file = Path.Combine(_directory, "criteria.txt");
+            string file = _catalogue.File("criteria.txt");
             System.IO.File.WriteAllLines(file, new[] { "DC_Shape;Round;1031;Rund", "DC_Shape;Round;1036;" });
 
             // the second line has no translation and is skipped
-            Assert.Equal(1, LdiTableHelper.UpdateSearchCriteriaFromFile(file, new DBA(_path)));
-            Assert.Equal(1, LdiTableHelper.UpdateSearchCriteriaFromText("DC_Shape;round;1036;Rond", new DBA(_path)));
+            Assert.Equal(1, LdiTableHelper.UpdateSearchCriteriaFromFile(file, new DBA(_catalogue.Path)));
+            Assert.Equal(1, LdiTableHelper.UpdateSearchCriteriaFromText("DC_Shape;round;1036;Rond", new DBA(_catalogue.Path)));
 
             Assert.Equal(new object[] { "Rund", "Rond" }, Column("SELECT Content FROM LanguageDependentInfo WHERE ID=300 AND LanguageID>0 ORDER BY LanguageID"));
         }
@@ -291,9 +272,9 @@ namespace GalroVex.Tests
             // a text too long for the file is written as the catalogue holds it
             table.Rows.Add(2, 3, "Description", 1, 0, "Spot", "Strahler", new string('.', 251));
             Sql("INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, LanguageDependentInfoTypeID, Content) VALUES (2, 1036, 1, 3, 'Projecteur')");
-            string file = Path.Combine(_directory, "texts.csv");
+            string file = _catalogue.File("texts.csv");
 
-            Helper.ExportCSV(file, table, _path, true);
+            Helper.ExportCSV(file, table, _catalogue.Path, true);
             string csv = System.IO.File.ReadAllText(file);
             System.IO.File.WriteAllText(file, csv.Replace("Strahler", "LED-Strahler").Replace("'LED'\";\"\"", "'LED'\";\"Encastré\""), new System.Text.UTF8Encoding(true));
             List<TranslationChange> changes = Helper.ImportCSV(file, table, false, false);
