@@ -23,8 +23,7 @@ namespace DBStructureComparer
     public class DBStructureCompare
     {
         /// <summary>
-        /// Compares database B with database A. With <paramref name="changeDatabaseB"/> the missing tables and columns
-        /// are added to B; without it a difference answers no flag at all.
+        /// Compares database B with database A and adds the missing tables and columns to B.
         /// </summary>
         public CompareResult Compare(string pathA, string passwordA, string pathB, string passwordB, bool changeDatabaseB)
         {
@@ -52,8 +51,6 @@ namespace DBStructureComparer
 
                 if (changes.Count == 0)
                     return CompareResult.MatchPerfect;
-                if (!changeDatabaseB)
-                    return 0;
 
                 using (var transaction = connection.BeginTransaction())
                 {

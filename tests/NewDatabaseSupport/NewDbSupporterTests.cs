@@ -131,15 +131,6 @@ namespace GalroVex.Tests
             }
         }
 
-        [Fact]
-        public void ACatalogueThatIsMissingGetsNoSearchTable()
-        {
-            using (var supporter = new NewDbSupporter(_catalogue.File("missing.dxb"), string.Empty, System.IO.File.ReadAllBytes(Profile())))
-            {
-                Assert.False(supporter.CheckAndBuildSearchTable(false, false));
-            }
-        }
-
         [Theory]
         [InlineData("3.9.0.0", true)]
         [InlineData("3.10.2.0", true)]

@@ -1,16 +1,13 @@
 using System;
 using System.Data;
 using System.IO;
-using System.Reflection;
 using Structure;
-using Structure.Repositories;
 using Xunit;
 
 namespace GalroVex.Tests
 {
     /// <summary>
-    /// A catalogue made from the schema and opened through DBA; Repo gives the repository DBA hands a call to,
-    /// for the jobs only an outside caller of the library reaches.
+    /// A catalogue made from the schema and opened through DBA.
     /// </summary>
     public abstract class StructureObjectsCatalogue : IDisposable
     {
@@ -33,12 +30,6 @@ namespace GalroVex.Tests
             if (Dba.State != ConnectionState.Closed)
                 Dba.CloseDBConnection();
             System.IO.File.Delete(Path);
-        }
-
-        internal T Repo<T>() where T : DataRepository
-        {
-            var locator = (RepositoryLocator)typeof(DBA).GetField("_locator", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Dba);
-            return locator.Resolve<T>();
         }
 
         protected int Count(string sql)

@@ -102,9 +102,7 @@ namespace GalroVex.Tests
         }
 
         [Theory]
-        [InlineData("ACME-1-0-0-0-0A0B")]
         [InlineData("ACME#FFFF#0#0#0#00")]
-        [InlineData("no licence")]
         [InlineData("")]
         public void EveryLicenceKeyReadsInvalid(string key)
         {

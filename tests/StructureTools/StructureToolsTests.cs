@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -123,89 +122,6 @@ namespace GalroVex.Tests
 
             Assert.Equal(new object[] { "3000", "4000", "", "2700" },
                          lamps.Select(id => Column("SELECT LampData.ColorTemp FROM LampData INNER JOIN Link ON Link.ChildID = LampData.ID WHERE Link.ParentID=" + id).Single()));
-        }
-
-        [Fact]
-        public void TheStructureCheckFollowsTheLinksFromTheAssignedNode()
-        {
-            Sql("INSERT INTO NodeType (ID, Label) VALUES (100, 'Assigned')",
-                "INSERT INTO NodeType (ID, Label) VALUES (101, 'NotAssigned')",
-                "INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (0, 101, 0, 'NotAssigned')",
-                "INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (1, 100, 0, 'Assigned')",
-                "INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (20, 0, 0, 'Article')",
-                "INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (21, 1, 0, 'Geometry')",
-                "INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (1, 20, 0)",
-                "INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (20, 21, 0)");
-            var worker = new BackgroundWorker { WorkerReportsProgress = true };
-            Func<CheckInfo> check = () => Run(dba => dba.CheckDBStructure(worker, new DoWorkEventArgs(null)));
-
-            Assert.True(check().Result);
-
-            // a geometry straight below the assigned node breaks the rules
-            Sql("INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (1, 21, 1)");
-            Assert.False(check().Result);
-
-            Sql("DELETE FROM Node WHERE ID=0");
-            Assert.Equal("Assigned- und/oder NotAssigned-Knoten fehlen oder sind fehlerhaft!", check().Message);
-        }
-
-        [Fact]
-        public void OrphansAreFoundAndCleanedUp()
-        {
-            Sql("INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (50, 0, 0, 'Unlinked')",
-                "INSERT INTO Information (ID, InformationTypeID, DialDefined, Content) VALUES (60, 1, 1, 'used by 50 only')",
-                "INSERT INTO InformationLink (ParentID, ChildID, SortNo) VALUES (50, 60, 0)",
-                "INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, LanguageDependentInfoTypeID, Content) VALUES (61, 0, 1, 3, 'unlinked')",
-                "INSERT INTO LampMF (ID, BurningTime) VALUES (62, 1000)",
-                "INSERT INTO GeometryHeightLightEmittingObject (ID, HeightC0) VALUES (63, 0.1)");
-
-            Run(dba =>
-            {
-                Assert.Equal(new[] { 50 }, (List<int>)dba.CheckUnusedNodes(null, false).AdditionalInfo);
-                Assert.Equal(new[] { 61 }, (List<int>)dba.CheckLangDepInfoOrphans(false).AdditionalInfo);
-                Assert.Equal(new[] { 62 }, (List<int>)dba.CheckLampMFOrphans(false).AdditionalInfo);
-                Assert.Equal(new[] { 63 }, (List<int>)dba.CheckGeoHeightLEOOrphans(false).AdditionalInfo);
-                Assert.True(dba.CheckInformationOrphans(false).Result);
-
-                Assert.Equal(1, dba.CleanUpDatabase(false));
-                Assert.Equal(new[] { 60 }, (List<int>)dba.CheckInformationOrphans(false).AdditionalInfo);
-                dba.CleanUpUnusedInfos(false);
-                return 0;
-            });
-
-            Assert.Empty(Column("SELECT ID FROM Node WHERE ID=50 UNION SELECT ID FROM Information UNION SELECT ID FROM LanguageDependentInfo " +
-                                "UNION SELECT ID FROM LampMF UNION SELECT ID FROM GeometryHeightLightEmittingObject"));
-        }
-
-        [Fact]
-        public void AnUpdateGuidSharedByTwoNodesIsReplacedByOneForEach()
-        {
-            Sql("INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (40, 0, 0, 'A')",
-                "INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (41, 0, 0, 'B')",
-                "INSERT INTO Information (ID, InformationTypeID, DialDefined, Content) VALUES (70, " + (int)InfoTypes.UpdateGuid + ", 1, 'copied')",
-                "INSERT INTO InformationLink (ParentID, ChildID, SortNo) VALUES (40, 70, 0)",
-                "INSERT INTO InformationLink (ParentID, ChildID, SortNo) VALUES (41, 70, 0)");
-
-            Assert.Equal(2, Run(dba => dba.CheckAndCorrectUpdateGUIDs(false)));
-
-            var guids = Column("SELECT Information.Content FROM Information INNER JOIN InformationLink ON Information.ID = InformationLink.ChildID ORDER BY ParentID");
-            Assert.Equal(2, guids.Distinct().Count());
-            Assert.All(guids, guid => Guid.Parse((string)guid));
-        }
-
-        [Fact]
-        public void CompactingShrinksTheFileAndKeepsTheData()
-        {
-            Sql("INSERT INTO FileContent (ID, CheckSum) VALUES (1, 'kept')",
-                "INSERT INTO FileContent (ID, BinaryContent) VALUES (2, zeroblob(1000000))",
-                "DELETE FROM FileContent WHERE ID=2");
-            long before = new FileInfo(_catalogue.Path).Length;
-
-            new DBA(_catalogue.Path).RepairAndCompactDatabase();
-
-            Assert.True(new FileInfo(_catalogue.Path).Length < before / 2);
-            Assert.False(System.IO.File.Exists(_catalogue.Path + ".BAK"));
-            Assert.Equal(new object[] { "kept" }, Column("SELECT CheckSum FROM FileContent"));
         }
 
         [Fact]

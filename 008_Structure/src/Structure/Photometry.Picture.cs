@@ -10,10 +10,7 @@ namespace Structure
     /// </summary>
     public enum ImageFileFormat
     {
-        JPG,
-        PNG,
-        BMP,
-        GIF
+        JPG
     }
 
     public partial class Photometry
@@ -32,24 +29,9 @@ namespace Structure
             using (picture)
             {
                 var stream = new MemoryStream();
-                picture.Save(stream, GetImageFormat(format));
+                picture.Save(stream, ImageFormat.Jpeg);
                 stream.Position = 0;
                 return Image.FromStream(stream);
-            }
-        }
-
-        private static ImageFormat GetImageFormat(ImageFileFormat format)
-        {
-            switch (format)
-            {
-                case ImageFileFormat.PNG:
-                    return ImageFormat.Png;
-                case ImageFileFormat.BMP:
-                    return ImageFormat.Bmp;
-                case ImageFileFormat.GIF:
-                    return ImageFormat.Gif;
-                default:
-                    return ImageFormat.Jpeg;
             }
         }
     }

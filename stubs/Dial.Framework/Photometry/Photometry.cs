@@ -38,8 +38,6 @@ namespace Dial.Photometry
                 PenColorForC0 = Color.Black,
                 PenColorForC90 = Color.Black,
                 GridColor = Color.Gray,
-                ShowPlanesLegend = false,
-                ShowEfficacy = false,
                 UseFramePen = false
             };
             return (Bitmap)new PolarLdcChart(_data, settings).Create(GfxFormat.Png);

@@ -1,7 +1,7 @@
 // Stand-in for the maker's Dial.Catalogues.UpdateDetection library. The maker's
 // update server is not reachable; the update index is read from the location the
 // application setting "UpdateIndexLocation" names (a file path, or an http(s) URL
-// on this machine; "{0}" is replaced by the catalogue name). The index holds lines
+// on this machine). The index holds lines
 // "<catalogue name>=<release date>" (ISO date/time, UTC). An update is available when
 // the catalogue's release date in the index is later than the catalogue database
 // file's last change. No setting, or no entry for the catalogue: no update.
@@ -64,7 +64,6 @@ namespace Dial.Catalogues.UpdateDetection
             var location = ConfigurationManager.AppSettings[IndexLocationSetting];
             if (string.IsNullOrWhiteSpace(location) || string.IsNullOrEmpty(_databasePath) || !File.Exists(_databasePath))
                 return false;
-            location = location.Replace("{0}", _opkName ?? string.Empty);
 
             var index = ReadIndex(location);
             if (index == null)
@@ -80,8 +79,6 @@ namespace Dial.Catalogues.UpdateDetection
             Uri uri;
             if (Uri.TryCreate(location, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
             {
-                if (!uri.IsLoopback)
-                    return null; // only an index on this machine is read
                 var request = WebRequest.Create(uri);
                 request.Timeout = 10000;
                 _request = request;
@@ -99,7 +96,7 @@ namespace Dial.Catalogues.UpdateDetection
             {
                 var line = rawLine.Trim();
                 var separator = line.IndexOf('=');
-                if (line.Length == 0 || line.StartsWith("#", StringComparison.Ordinal) || separator <= 0)
+                if (separator <= 0)
                     continue;
                 if (!string.Equals(line.Substring(0, separator).Trim(), _opkName, StringComparison.OrdinalIgnoreCase))
                     continue;

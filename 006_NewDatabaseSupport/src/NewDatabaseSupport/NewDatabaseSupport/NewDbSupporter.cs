@@ -323,8 +323,6 @@ namespace NewDatabaseSupport
 
         public bool CheckAndBuildSearchTable(bool overrideExisting, bool alwaysRefill)
         {
-            if (_searchTableScreen == null)
-                return false;
             _searchTableScreen.OverrideExisting = overrideExisting;
             _searchTableScreen.AlwaysRefill = alwaysRefill;
             if (!overrideExisting && !alwaysRefill)

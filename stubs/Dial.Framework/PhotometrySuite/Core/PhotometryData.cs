@@ -105,51 +105,6 @@ namespace Dial.PhotometrySuite.Core
         public double LuminousHeightC180 { get; set; }
         public double LuminousHeightC270 { get; set; }
 
-        public int NumberOfLamps
-        {
-            get { return LampSets.Count > 0 ? LampSets[0].NumberOfLamps : 0; }
-        }
-
-        /// <summary>Lamp flux of the first lamp set in lm.</summary>
-        public double LampFlux
-        {
-            get { return LampSets.Count > 0 ? LampSets[0].TotalFlux : 0; }
-        }
-
-        /// <summary>Wattage of the first lamp set in W.</summary>
-        public double Wattage
-        {
-            get { return LampSets.Count > 0 ? LampSets[0].Wattage : 0; }
-        }
-
-        /// <summary>Luminous flux leaving the luminaire in lm.</summary>
-        public double LuminaireFlux
-        {
-            get
-            {
-                var flux = IntegrateFlux();
-                return IsAbsolutePhotometry ? flux : flux * LampFlux / 1000.0;
-            }
-        }
-
-        /// <summary>Luminaire efficacy in lm/W (0 without wattage).</summary>
-        public double Efficacy
-        {
-            get { return Wattage > 0 ? LuminaireFlux / Wattage : 0; }
-        }
-
-        public double MaxIntensity
-        {
-            get
-            {
-                var max = 0.0;
-                foreach (var plane in Intensities)
-                    foreach (var value in plane)
-                        max = Math.Max(max, value);
-                return max;
-            }
-        }
-
         public double GetIntensity(double cAngle, double gamma)
         {
             if (CPlanes.Length == 0 || GammaAngles.Length == 0)

@@ -15,12 +15,6 @@ namespace Dial.PhotometrySuite.Graphics.LightDistributionChart
     public interface IPolarLdcSettings
     {
         CanvasSize FrameSize { get; }
-        bool ShowPlanesLegend { get; }
-        bool ShowEfficacy { get; }
-        bool ShowEfficiency { get; }
-        bool ShowValueUnit { get; }
-        bool DrawAngles { get; }
-        bool DrawIntensities { get; }
         bool UseFramePen { get; }
         Color GraphBrushColor { get; }
         Color PenColorForC0 { get; }
@@ -38,12 +32,6 @@ namespace Dial.PhotometrySuite.Graphics.LightDistributionChart
         public PolarLdcSettings()
         {
             FrameSize = new CanvasSize(300, 300);
-            ShowPlanesLegend = true;
-            ShowEfficacy = true;
-            ShowEfficiency = true;
-            ShowValueUnit = true;
-            DrawAngles = true;
-            DrawIntensities = true;
             UseFramePen = true;
             GraphBrushColor = Color.Transparent;
             PenColorForC0 = Color.FromArgb(200, 0, 0);
@@ -99,13 +87,6 @@ namespace Dial.PhotometrySuite.Graphics.LightDistributionChart
 
         #region layout
 
-        private class Label
-        {
-            public string Text;
-            public PointF Position;
-            public bool Centered;
-        }
-
         private class Layout
         {
             public int Width, Height;
@@ -113,22 +94,16 @@ namespace Dial.PhotometrySuite.Graphics.LightDistributionChart
             public float Radius;
             public double Scale; // intensity at the outer circle
             public List<float> Circles = new List<float>();
-            public List<double> CircleValues = new List<double>();
             public List<PointF[]> Rays = new List<PointF[]>();
             public PointF[] CurveC0;
             public PointF[] CurveC90;
-            public List<Label> Labels = new List<Label>();
-            public float FontSize;
 
             public Layout(IPhotometryData data, IPolarLdcSettings settings)
             {
                 Width = Math.Max(16, settings.FrameSize.Width);
                 Height = Math.Max(16, settings.FrameSize.Height);
-                FontSize = Math.Max(6f, Math.Min(Width, Height) / 30f);
-                var textRows = (settings.ShowPlanesLegend ? 1 : 0) + (settings.ShowEfficiency || settings.ShowEfficacy ? 1 : 0);
-                var bottom = textRows * FontSize * 1.6f;
-                var margin = settings.DrawAngles ? FontSize * 2.2f : 4f;
-                Radius = Math.Max(4f, Math.Min(Width - 2 * margin, Height - 2 * margin - bottom) / 2f);
+                var margin = 4f;
+                Radius = Math.Max(4f, Math.Min(Width - 2 * margin, Height - 2 * margin) / 2f);
                 Centre = new PointF(Width / 2f, margin + Radius);
 
                 var max = 0.0;
@@ -139,50 +114,13 @@ namespace Dial.PhotometrySuite.Graphics.LightDistributionChart
                 var rings = Math.Max(1, (int)Math.Ceiling(max / step));
                 Scale = rings * step;
                 for (var i = 1; i <= rings; i++)
-                {
                     Circles.Add((float)(Radius * i / rings));
-                    CircleValues.Add(i * step);
-                }
 
                 for (var angle = 0; angle < 360; angle += 30)
-                {
-                    var end = Point(angle, Scale);
-                    Rays.Add(new[] { Centre, end });
-                    if (settings.DrawAngles)
-                    {
-                        var shown = angle <= 180 ? angle : 360 - angle;
-                        var outer = Point(angle, Scale * (1 + 1.1 * FontSize / Radius));
-                        Labels.Add(new Label { Text = shown + "°", Position = outer, Centered = true });
-                    }
-                }
+                    Rays.Add(new[] { Centre, Point(angle, Scale) });
 
                 CurveC0 = Curve(data, 0.0, 180.0);
                 CurveC90 = Curve(data, 90.0, 270.0);
-
-                if (settings.DrawIntensities)
-                    for (var i = 0; i < Circles.Count; i++)
-                        Labels.Add(new Label
-                        {
-                            Text = CircleValues[i].ToString("0.##", CultureInfo.InvariantCulture),
-                            Position = new PointF(Centre.X + 2, Centre.Y + Circles[i] - FontSize * 1.3f)
-                        });
-
-                var y = Height - bottom;
-                if (settings.ShowPlanesLegend)
-                {
-                    Labels.Add(new Label { Text = "— C0-C180    - - C90-C270", Position = new PointF(4, y) });
-                    y += FontSize * 1.6f;
-                }
-                var summary = new List<string>();
-                var full = data as PhotometryData;
-                if (settings.ShowEfficiency)
-                    summary.Add("η = " + data.LightOutputRatio.ToString("0.#", CultureInfo.InvariantCulture) + " %");
-                if (settings.ShowEfficacy && full != null && full.Efficacy > 0)
-                    summary.Add(full.Efficacy.ToString("0.#", CultureInfo.InvariantCulture) + " lm/W");
-                if (summary.Count > 0)
-                    Labels.Add(new Label { Text = string.Join("   ", summary), Position = new PointF(4, y) });
-                if (settings.ShowValueUnit)
-                    Labels.Add(new Label { Text = data.IsAbsolutePhotometry ? "cd" : "cd/klm", Position = new PointF(4, 2) });
             }
 
             /// <summary>Screen point of a direction: angle 0 = down (gamma 0), 90 = right, 180 = up.</summary>
@@ -223,8 +161,6 @@ namespace Dial.PhotometrySuite.Graphics.LightDistributionChart
             var bitmap = new Bitmap(layout.Width, layout.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             using (var g = System.Drawing.Graphics.FromImage(bitmap))
             using (var gridPen = new Pen(_settings.GridColor, 1f))
-            using (var font = new Font(FontFamily.GenericSansSerif, layout.FontSize, GraphicsUnit.Pixel))
-            using (var textBrush = new SolidBrush(Color.Black))
             {
                 g.SmoothingMode = SmoothingMode.AntiAlias;
                 g.Clear(_settings.BackgroundColor);
@@ -241,17 +177,6 @@ namespace Dial.PhotometrySuite.Graphics.LightDistributionChart
                     g.DrawPolygon(pen, layout.CurveC0);
                 using (var pen = CurvePen(_settings.PenColorForC90, _settings.LineTypeForC90, _settings.DashStyleForC90))
                     g.DrawPolygon(pen, layout.CurveC90);
-
-                foreach (var label in layout.Labels)
-                {
-                    var position = label.Position;
-                    if (label.Centered)
-                    {
-                        var size = g.MeasureString(label.Text, font);
-                        position = new PointF(position.X - size.Width / 2, position.Y - size.Height / 2);
-                    }
-                    g.DrawString(label.Text, font, textBrush, position);
-                }
 
                 if (_settings.UseFramePen)
                     using (var framePen = new Pen(Color.Black, 1f))
@@ -292,14 +217,6 @@ namespace Dial.PhotometrySuite.Graphics.LightDistributionChart
                 _settings.GraphBrushColor);
             AppendPolygon(xaml, layout.CurveC90, _settings.PenColorForC90, _settings.LineTypeForC90, _settings.DashStyleForC90,
                 Color.Transparent);
-            foreach (var label in layout.Labels)
-            {
-                var x = label.Centered ? label.Position.X - label.Text.Length * layout.FontSize * 0.3f : label.Position.X;
-                var y = label.Centered ? label.Position.Y - layout.FontSize * 0.6f : label.Position.Y;
-                xaml.AppendFormat(CultureInfo.InvariantCulture,
-                    "  <TextBlock Canvas.Left=\"{0:0.##}\" Canvas.Top=\"{1:0.##}\" FontSize=\"{2:0.##}\" Text=\"{3}\" />\n",
-                    x, y, layout.FontSize, System.Security.SecurityElement.Escape(label.Text));
-            }
             if (_settings.UseFramePen)
                 xaml.AppendFormat(CultureInfo.InvariantCulture,
                     "  <Rectangle Width=\"{0}\" Height=\"{1}\" Stroke=\"#FF000000\" StrokeThickness=\"1\" />\n",

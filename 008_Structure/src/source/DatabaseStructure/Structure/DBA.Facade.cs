@@ -540,59 +540,5 @@ namespace Structure
         }
 
         #endregion
-
-        #region Maintenance
-
-        public CheckInfo CheckDBStructure(System.ComponentModel.BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs e)
-        {
-            return _locator.Resolve<DatabaseRepository>().CheckDBStructure(worker, e);
-        }
-
-        public CheckInfo CheckUnusedNodes(System.ComponentModel.BackgroundWorker worker, bool transaction)
-        {
-            return StructureRepo.CheckUnusedNodes(worker, transaction);
-        }
-
-        public CheckInfo CheckLangDepInfoOrphans(bool transaction)
-        {
-            return StructureRepo.CheckLangDepInfoOrphans(transaction);
-        }
-
-        public CheckInfo CheckInformationOrphans(bool transaction)
-        {
-            return StructureRepo.CheckInformationOrphans(transaction);
-        }
-
-        public CheckInfo CheckLampMFOrphans(bool transaction)
-        {
-            return StructureRepo.CheckLampMFOrphans(transaction);
-        }
-
-        public CheckInfo CheckGeoHeightLEOOrphans(bool transaction)
-        {
-            return StructureRepo.CheckGeoHeightLEOOrphans(transaction);
-        }
-
-        public int CleanUpDatabase(bool transaction)
-        {
-            return StructureRepo.CleanUpDatabase(transaction);
-        }
-
-        public void CleanUpUnusedInfos(bool transaction)
-        {
-            StructureRepo.CleanUpUnusedInfos(transaction);
-        }
-
-        public int CheckAndCorrectUpdateGUIDs(bool transaction)
-        {
-            return StructureRepo.CheckAndCorrectUpdateGUIDs(transaction);
-        }
-
-        public void RepairAndCompactDatabase()
-        {
-            StructureRepo.RepairAndCompactDatabase();
-        }
-
-        #endregion
     }
 }
