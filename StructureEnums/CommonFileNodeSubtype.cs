@@ -5,7 +5,7 @@ namespace StructureEnums
     /// </summary>
     public enum CommonFileNodeSubtype
     {
-        PHOTOMETRY = 1,
+        PHOTOMETRY = 3,
         DIALUX_PICTURE = 2
     }
 }

@@ -5,6 +5,6 @@ namespace StructureEnums
     /// </summary>
     public enum LangDepInfoTypes
     {
-        LUMsearchApplicationID = 39
+        LUMsearchApplicationID = InfoTypes.Name
     }
 }

@@ -9,7 +9,7 @@ namespace StructureEnums
         Geometry = 1,
         GeometryCombi = 2,
         CatalogPart = 4,
-        Category = 5,
+        File = 5,
         Channel = 6,
         Country = 7,
         Class = 8,
@@ -19,9 +19,8 @@ namespace StructureEnums
         DataclassContainer = 12,
         DesignGroup = 13,
         DynamicAttribute = 14,
-        File = 15,
+        Category = 15,
         FileContent = 16,
-        FormFactor = 17,
         GeometricCombination = 18,
         GeometryCombiOpt = 19,
         DesignCategory = 20,
@@ -41,10 +40,11 @@ namespace StructureEnums
         ManufacturerInformation = 37,
         Module = 38,
         ProductCategory = 39,
-        RegionPowerManagementSimulation = 40,
         Solid = 41,
         Technique = 42,
         Zone = 43,
-        ArticleNode = Article
+        ArticleNode = Article,
+        FormFactor = Geometry,
+        RegionPowerManagementSimulation = Region
     }
 }

@@ -6,8 +6,7 @@ namespace StructureEnums
     public enum TableNames
     {
         Article = 0,
-        FileName = 2,
-        Geometry = 3,
+        LampMF = 3,
         GeometryHeightLightEmittingObject = 4,
         GeometryModification = 5,
         HierarchyNode = 7,
@@ -16,11 +15,12 @@ namespace StructureEnums
         LanguageDependentInfoLink = 10,
         MountingInformation = 11,
         LampData = 12,
-        LampMF = 13,
+        Geometry = 13,
         Node = 14,
         Photometric_Maintenance_Factors_1 = 15,
         PhotometryData = 16,
         Spectrum = 17,
+        FileName = 26,
         LanguageDependentInformation = LanguageDependentInfo,
         LANGUAGEDEPENDENTINFO = LanguageDependentInfo,
         NODE = Node,

@@ -3,13 +3,21 @@
 -- Types: INTEGER (Access Long), REAL (Double), TEXT (Text/Memo), BLOB (OLE object), DATETIME (Date/Time), BIT (Yes/No).
 -- SearchTable and LampSearchTable are made by SearchTableManager.
 -- The INSERTs are the rows every catalogue starts with: its structure version (the one the structure updater expects
--- of its template) and the spectra the template lends to catalogues that lack them.
+-- of its template) and the versions of the editor, enums and structure it holds, the fixed nodes the code links under,
+-- and the spectra the template lends to catalogues that lack them.
+-- Column order follows the code's positional INSERTs (Information, InformationLink).
 
 CREATE TABLE _ArticleStatus (ArticleID INTEGER, ArticleStatusID INTEGER);
 
 CREATE TABLE _DatabaseStatus (Property TEXT, Value TEXT);
 
 INSERT INTO _DatabaseStatus (Property, Value) VALUES ('IncrementalDatabaseVersion', '20');
+
+INSERT INTO _DatabaseStatus (Property, Value) VALUES ('DBStructure', '3.9.1.0');
+
+INSERT INTO _DatabaseStatus (Property, Value) VALUES ('MinRequiredDMTVersion', '3.9.1.0');
+
+INSERT INTO _DatabaseStatus (Property, Value) VALUES ('EnumVersion', '3.9.1.0');
 
 CREATE TABLE _Logging (TimeStamp DATETIME, Action INTEGER, ToolVersion TEXT, Manufacturer TEXT, Description TEXT);
 
@@ -47,7 +55,7 @@ CREATE TABLE GeometryValues (MountingType INTEGER, Shape3D INTEGER, Shape2D INTE
 
 CREATE TABLE HierarchyNode (NodeID INTEGER, LanguageID INTEGER, PreviousNodeID INTEGER, HierarchyLevel INTEGER, SortNo INTEGER, NodePresentationTypeID INTEGER);
 
-CREATE TABLE Information (ID INTEGER, InformationTypeID INTEGER, DialDefined INTEGER, Content TEXT, NumericContent REAL, SortNo INTEGER);
+CREATE TABLE Information (ID INTEGER, DialDefined INTEGER, SortNo INTEGER, InformationTypeID INTEGER, Content TEXT, NumericContent REAL);
 
 CREATE TABLE InformationLink (ParentID INTEGER, ChildID INTEGER, SortNo INTEGER);
 
@@ -91,7 +99,14 @@ CREATE TABLE MountingTypeMapping (ID INTEGER, LanguageDependentInfoID INTEGER, D
 
 CREATE TABLE Node (ID INTEGER, NodeTypeID INTEGER, NodeSubTypeID INTEGER, Label TEXT);
 
+-- fixed nodes 1..10 (type CatalogPart; 3 objects and regions, 4 pool, 5 assigned, 6 manufacturer information,
+-- 8 translatable objects, 9 LUMsearch applications, 10 design criteria) and the luminaire manager (35),
+-- which every luminaire hangs under; it hangs under node 1, so the clean-up keeps it
+INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (1, 4, 0, ''), (2, 4, 0, ''), (3, 4, 0, ''), (4, 4, 0, ''), (5, 4, 0, ''), (6, 4, 0, ''), (7, 4, 0, ''), (8, 4, 0, ''), (9, 4, 0, ''), (10, 4, 0, ''), (35, 35, 0, '');
+
 CREATE TABLE NodeLink (ParentID INTEGER, ChildID INTEGER, SortNo INTEGER);
+
+INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (1, 35, 0);
 
 CREATE TABLE NodeSubType (ID INTEGER, Label TEXT);
 

@@ -132,13 +132,14 @@ namespace GalroVex.Tests
         }
 
         [Theory]
-        [InlineData("3.9.0.0", true)]
+        [InlineData(null, true)] // as the template states it
         [InlineData("3.10.2.0", true)]
         [InlineData("3.8.9.9", false)]
         [InlineData("", false)]
         public void TheDatabaseVersionIsComparedWithTheRequiredStructure(string dbStructure, bool accepted)
         {
-            _catalogue.Run(dba => { dba.SetDataBaseStatus("DBStructure", dbStructure, false); return 0; });
+            if (dbStructure != null)
+                _catalogue.Run(dba => { dba.SetDataBaseStatus("DBStructure", dbStructure, false); return 0; });
             using (var supporter = new NewDbSupporter(_catalogue.Path, string.Empty, Profile()))
             {
                 Assert.Equal(accepted, supporter.CheckDbVersion());

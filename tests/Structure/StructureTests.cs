@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using Structure;
+using Structure.LUMsearchManufFeatures.Container;
 using StructureEnums;
 using Xunit;
 
@@ -23,10 +24,10 @@ namespace GalroVex.Tests
         [Fact]
         public void DatabaseStatusIsWrittenAndOverwritten()
         {
-            Assert.Equal(string.Empty, Dba.GetDatabaseStatus("DBStructure", false) ?? string.Empty);
-            Dba.SetDataBaseStatus("DBStructure", "3.9.0.0", false);
-            Dba.SetDataBaseStatus("DBStructure", "3.9.1.0", false);
-            Assert.Equal("3.9.1.0", Dba.GetDatabaseStatus("DBStructure", false));
+            Dba.SetDataBaseStatus("EnumDefinitionFileName", "StructureEnums", false);
+            Dba.SetDataBaseStatus("DBStructure", "3.9.2.0", false);
+            Assert.Equal("StructureEnums", Dba.GetDatabaseStatus("EnumDefinitionFileName", false));
+            Assert.Equal("3.9.2.0", Dba.GetDatabaseStatus("DBStructure", false));
         }
 
         [Fact]
@@ -156,6 +157,45 @@ namespace GalroVex.Tests
             Assert.Equal("LED 4000K", Assert.Single(readCombi.Geometries.OfType<LampGeometry>()).GetName(0));
             Assert.Equal(new byte[] { 255, 216, 255 }, Assert.Single(read.Files).BinaryContent);
             Assert.Equal("Downlight GX", incomplete.GetName(0));
+        }
+
+        [Fact]
+        public void ALightEmittingSurfaceWithoutAShapeIsFoundWithItsPhotometryFile()
+        {
+            var luminaire = new Article("GX-200");
+            luminaire.SetName(0, "Panel");
+            var leo = new GeometryCombi();
+            leo.Geometries.Add(new PhotometricGeometry { NodeSubType = (int)NodeSubTypes.LightEmittingSurface, SizeX = 0.6, SizeY = 0.6, LDC = new Structure.File(-1, "panel.ldt", new byte[] { 1, 2, 3 }) });
+            luminaire.GeometryCombis.Add(leo);
+            Dba.SaveSimpleLuminaire(luminaire, true);
+
+            var found = (IDictionary<string, object>)Assert.Single(Helper.GetLeosWithMissingShapeId(Dba));
+            Assert.Equal("panel.ldt", found["PhotometryFileName"]);
+        }
+
+        [Fact]
+        public void ALuminaireIsAssignedTheLUMsearchApplicationOfItsNameAndItsRegion()
+        {
+            Dba.ExecuteDBNonQuery("INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (500, " + (int)NodeTypes.LUMsearchApplication + ", " + (int)NodeSubTypes.LUMsearchApplication + ", '')");
+            Dba.CreateLink((int)RootNodes.LUMsearchApplications, TableNames.Node, 500, TableNames.Node);
+            var name = new LanguageDependentInformation { ID = 600, InformationTypeID = (int)InfoTypes.Name, DialDefined = 1, LangID = 0, Content = "Office" };
+            Assert.True(Dba.SaveLanguageDependentInformation(name));
+            Dba.CreateLink(500, TableNames.Node, 600, TableNames.LanguageDependentInfo);
+            var region = new Region { ID = -1, NodeSubType = (int)NodeSubTypes.NoSubType };
+            region.SetName(0, "Europe");
+            Dba.SaveRegion(region, false);
+
+            var application = new LUMsearchApplication { ID = -1 };
+            application.ContentList.Add(new NumberedObject { Content = new LanguageDependentInformation { InformationTypeID = (int)InfoTypes.Name, DialDefined = 1, Content = "Office" } });
+            var luminaire = new Article("GX-300");
+            luminaire.SetName(0, "Desk light");
+            luminaire.LUMSearchApplications.Add(application);
+            luminaire.Regions.Add(region);
+            int id = Dba.SaveSimpleLuminaire(luminaire, true);
+
+            Article read = Dba.GetLuminaireUsingFileCache(id, 0);
+            Assert.Equal(new[] { 500 }, read.LUMSearchApplications.Select(a => a.ID));
+            Assert.Equal(new[] { "Europe" }, read.Regions.Select(r => r.GetName(0)));
         }
 
         [Fact]

@@ -20,9 +20,6 @@ namespace GalroVex.Tests
             Dba = new DBA(Path);
             Dba.OpenDBConnection();
             Assert.True(Dba.ImportEnums());
-            // the catalogue's fixed top nodes 1..10
-            for (int id = 1; id <= 10; id++)
-                Dba.ExecuteDBNonQuery("INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (" + id + ", 0, 0, '')");
         }
 
         public void Dispose()
