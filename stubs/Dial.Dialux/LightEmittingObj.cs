@@ -135,12 +135,15 @@ namespace Dial.Dialux.UnifiedLuminaireData
             line(conversionFactor);
             line(tilt);
             line(LampData.Count);
-            foreach (LampData l in LampData) line(l.NoLamps);
-            foreach (LampData l in LampData) line(l.get_Name(0));
-            foreach (LampData l in LampData) line(l.Flux);
-            foreach (LampData l in LampData) line(l.ColorTemperature);
-            foreach (LampData l in LampData) line(l.ColorRendering);
-            foreach (LampData l in LampData) line(l.TotalLoad);
+            foreach (LampData l in LampData)
+            {
+                line(l.NoLamps);
+                line(l.get_Name(0));
+                line(l.Flux);
+                line(l.ColorTemperature);
+                line(l.ColorRendering);
+                line(l.TotalLoad);
+            }
             foreach (double d in directRatios) line(d);
             for (int c = 0; c < p.NrCPlanes; c++) line(p.get_CPlane(c));
             for (int g = 0; g < p.NrGAngles; g++) line(p.get_GAngle(g));

@@ -147,18 +147,15 @@ namespace Dial.PhotometrySuite.Import
             var sets = (int)number();
             for (var i = 0; i < sets; i++)
                 data.LampSets.Add(new LampSet());
-            foreach (var set in data.LampSets)
+            foreach (var set in data.LampSets) // lines 26a-26f, one block per set
+            {
                 set.NumberOfLamps = (int)number();
-            foreach (var set in data.LampSets)
                 set.LampType = line();
-            foreach (var set in data.LampSets)
                 set.TotalFlux = number();
-            foreach (var set in data.LampSets)
                 set.ColorTemperature = line();
-            foreach (var set in data.LampSets)
                 set.ColorRenderingIndex = line();
-            foreach (var set in data.LampSets)
                 set.Wattage = number();
+            }
             data.IsAbsolutePhotometry = data.LampSets.Count > 0 && data.LampSets[0].NumberOfLamps < 0;
             for (var i = 0; i < 10; i++)
                 line(); // direct ratios for room indices 0.6 ... 5
