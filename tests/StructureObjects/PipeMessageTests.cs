@@ -4,7 +4,7 @@ using Xunit;
 
 namespace GalroVex.Tests
 {
-    /// <summary>Pipe messages: a lamp message built by PipeHelper and read back part by part.</summary>
+    /// <summary>Pipe messages: a lamp message built by PipeHelper, maintenance factors included, and read back part by part.</summary>
     public class StructureObjectsPipeMessageTests
     {
         [Fact]
@@ -15,6 +15,7 @@ namespace GalroVex.Tests
             lamp.SetName(1, "T8 58W de");
             lamp.SetDescription(0, "Tube");
             lamp.EanGtin = "4001";
+            lamp.LampMFs.AddRange(new[] { new LampMF { BurningTime = 10000, LumenMaintenanceFactor = 0.9 }, new LampMF { BurningTime = 20000, LumenMaintenanceFactor = 0.8 } });
 
             byte[] message = PipeHelper.BuildLampMessage(lamp);
 
@@ -23,13 +24,14 @@ namespace GalroVex.Tests
             Assert.Equal(message.Length, header.MessageLength);
             var parts = PipeHelper.GetParts(message);
             Assert.Equal(header.PartCount, parts.Count);
-            Assert.Equal(new[] { "Entity", "EntityVersion", "Name", "Name", "Description", "GTIN", "ILCOS", "CRI", "Manufacturer", "LifeTime", "Power", "Voltage", "Flux", "Socket" },
+            Assert.Equal(new[] { "Entity", "EntityVersion", "Name", "Name", "Description", "GTIN", "ILCOS", "CRI", "Manufacturer", "LifeTime", "LampMF", "LampMF", "Power", "Voltage", "Flux", "Socket" },
                          parts.Select(p => p.PartName));
             Part german = parts[3];
             Assert.Equal(1, german.Number);
             Assert.Equal("T8 58W de", PipeHelper.GetString(message, german.ValueStartIndex, german.ValueLength));
             Assert.Equal(85, PipeHelper.GetInt(message, parts[7].ValueStartIndex));
-            Assert.Equal(5200.0, PipeHelper.GetDouble(message, parts[12].ValueStartIndex));
+            Assert.Equal(1, parts[11].Number);
+            Assert.Equal(5200.0, PipeHelper.GetDouble(message, parts[14].ValueStartIndex));
         }
 
         [Fact]

@@ -306,6 +306,7 @@ namespace Structure
                     message.AddRange(
                         CreatePart("LampMF", j,
                         new double[] { lmf.BurningTime, lmf.LumenMaintenanceFactor, lmf.SurvivalFactor }));
+                    partCount = partCount + 1;
                     j++;
                 }
             }
