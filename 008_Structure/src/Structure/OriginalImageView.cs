@@ -22,6 +22,7 @@ namespace Structure
 
             _pbImage.Image = img;
 
+            _form.PerformLayout();
             MyResize();
             _form.StartPosition = FormStartPosition.CenterParent;
             _form.ShowIcon = false;
