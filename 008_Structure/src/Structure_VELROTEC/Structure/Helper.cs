@@ -600,15 +600,14 @@ namespace Structure
 
                                     arrayList[25] = internalLampDatas.Count.ToString("0");//Number of lamp
                                     //Add internalLampDatas
-                                    var index = 26;
-                                    foreach (LampData ld in internalLampDatas)
+                                    foreach (LampData ld in Enumerable.Reverse(internalLampDatas)) // each set goes in at line 26, so the last one first
                                     {
-                                        arrayList.Insert(index++, ld.Equip.NoLamps.ToString("0"));                                             //Number of lamps
-                                        arrayList.Insert(index++, ld.Lamp.GetName(langID));                                                    //Name of luminous flux
-                                        arrayList.Insert(index++, (ld.Equip.FluxCorrectionFactor * ld.Equip.NoLamps * ld.Lamp.LampData.Flux).ToString("0"));  //Luminous flux
-                                        arrayList.Insert(index++, ld.Lamp.GetLampColor(langID));                                               //Lamp Color
-                                        arrayList.Insert(index++, ld.Lamp.LampData.ColorIndex.ToString("0"));                                  //Color Rendering Index
-                                        arrayList.Insert(index++, ld.Equip.TotalLoad.ToString("0"));                                           //Total load
+                                        arrayList.Insert(26, ld.Equip.NoLamps.ToString("0"));                                                  //Number of lamps
+                                        arrayList.Insert(27, ld.Lamp.GetName(langID));                                                         //Name of luminous flux
+                                        arrayList.Insert(28, (ld.Equip.FluxCorrectionFactor * ld.Equip.NoLamps * ld.Lamp.LampData.Flux).ToString("0"));       //Luminous flux
+                                        arrayList.Insert(29, ld.Lamp.GetLampColor(langID));                                                    //Lamp Color
+                                        arrayList.Insert(30, ld.Lamp.LampData.ColorIndex.ToString("0"));                                       //Color Rendering Index
+                                        arrayList.Insert(31, ld.Equip.TotalLoad.ToString("0"));                                                //Total load
                                     }
 
                                     System.IO.File.WriteAllLines(Path.Combine(directory, CreateProperFileName(luminaire.InternalIdentifier + "-" + leo.LightEmittingSurface.ID) + ".ldt"), (string[])arrayList.ToArray(Type.GetType("System.String")), Encoding.ASCII);
