@@ -111,6 +111,7 @@ namespace Dial.PlugInComponents
 
             switch(searchRow.ProductPart)
             {
+                case ProductParts.ProductInformation:
                 case ProductParts.Lamp:
                     LampFactory.ReadLamps(lamp, searchRow);
                     break;

@@ -28,15 +28,18 @@ namespace Dial.PlugInComponents.Factories
 
             switch(searchRow.Category)
             {
+                case SearchCategories.TotalLoad:
                 case SearchCategories.Power:
                     equipment.Power = searchRow.Numeric.Value;
                     break;
+                case SearchCategories.NumberOfLamps:
                 case SearchCategories.NumLamps:
                     equipment.NrLamps = searchRow.Numeric.Value;
                     break;
                 case SearchCategories.LDC:
                     equipment.Ldc = searchRow.NodeId.Value;
                     break;
+                case SearchCategories.IdLampName:
                 case SearchCategories.LampTypeAndNameCut:
                     var lamp = lamps.GetOrAdd(searchRow.NodeId.Value, i =>
                     {

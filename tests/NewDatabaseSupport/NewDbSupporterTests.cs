@@ -26,12 +26,13 @@ namespace GalroVex.Tests
             _catalogue.Dispose();
         }
 
-        /// <summary>Writes a profile for the neutral language with article name and number, and returns its path.</summary>
-        private string Profile()
+        /// <summary>Writes a profile for the neutral language with article name, number and the given article categories, and returns its path.</summary>
+        private string Profile(params SearchCategories[] more)
         {
             var profile = new SearchTableProfile();
             profile.Criteria.Add(new KeyValuePair<ProductParts, SearchCategories>(ProductParts.Article, SearchCategories.ArtName));
             profile.Criteria.Add(new KeyValuePair<ProductParts, SearchCategories>(ProductParts.Article, SearchCategories.ArtNo));
+            profile.Criteria.AddRange(more.Select(c => new KeyValuePair<ProductParts, SearchCategories>(ProductParts.Article, c)));
             string path = _catalogue.File("profile.stp");
             profile.SaveToFile(path, true);
             return path;
@@ -62,11 +63,11 @@ namespace GalroVex.Tests
 
         /// <summary>
         /// Saves a spot with a picture, a description and one light-emitting surface after an emergency one
-        /// (each with its light distribution), lit by one equipment with its photometry and lamp.
+        /// (each with its light distribution), lit by one equipment with its photometry and lamp; in the given region if one is named.
         /// </summary>
-        private int SaveSpot(string name)
+        internal static int SaveSpot(SearchTableCatalogue catalogue, string name, string region = null)
         {
-            return _catalogue.Run(dba =>
+            return catalogue.Run(dba =>
             {
                 var lamp = new LampGeometry { LampData = new LampDataObj { Flux = 1000 } };
                 lamp.SetName(0, "LED");
@@ -78,6 +79,13 @@ namespace GalroVex.Tests
                 article.SetNumber(0, "S-2");
                 article.SetDescription(0, "Ceiling spot");
                 article.Picture = new Structure.File(-1, "spot.png", Png(4, 3));
+                if (region != null)
+                {
+                    var saved = new Structure.Region { ID = -1, NodeSubType = (int)NodeSubTypes.Region };
+                    saved.SetName(0, region);
+                    dba.SaveRegion(saved, false);
+                    article.Regions.Add(saved);
+                }
                 article.Geometries.Add(new Geometry { NodeSubType = (int)NodeSubTypes.DataItemGeometry, SizeX = 0.1, SizeY = 0.1, SizeZ = 0.1, Shape3D = 1 });
                 foreach (bool emergency in new[] { true, false })
                 {
@@ -157,9 +165,9 @@ namespace GalroVex.Tests
         [Fact]
         public void TheResultTableHoldsTheAskedColumnsForTheGivenArticles()
         {
-            int spot = _catalogue.AddArticle("S2", Tuple.Create(0, "Spot", "S-2"));
+            int spot = SaveSpot(_catalogue, "Spot");
             int down = _catalogue.AddArticle("D1", Tuple.Create(0, "Downlight", "D-1"));
-            using (var supporter = new NewDbSupporter(_catalogue.Path, string.Empty, Profile()))
+            using (var supporter = new NewDbSupporter(_catalogue.Path, string.Empty, Profile(SearchCategories.LeoID, SearchCategories.ArtPicID)))
             {
                 Assert.True(supporter.CheckAndBuildSearchTable(false, false));
 
@@ -170,12 +178,23 @@ namespace GalroVex.Tests
                 DataTable byNumbers = supporter.GetResultTable(0, new List<int> { spot, down },
                     new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.ArtNo) });
                 Assert.Equal(new object[] { "S-2", "D-1" }, byNumbers.Rows.Cast<DataRow>().OrderBy(r => (string)r["ArticleNodeId"] == spot.ToString() ? 0 : 1).Select(r => r["Article_ArtNo"]));
+
+                // the fixed columns: the spot's light distribution and picture
+                Assert.True(supporter.GetSelectedArticle(spot, 0));
+                DataRow spotRow = byNumbers.Rows.Cast<DataRow>().Single(r => (string)r["ArticleNodeId"] == spot.ToString());
+                Assert.Contains((string)spotRow["Article_LDC"], ULDEngine.GetDataItems(supporter.SelectedArticle).SelectMany(d => d.LEOList).Select(l => l.LightEmittingSurface.LDC.ID.ToString()));
+                Assert.Equal(supporter.SelectedArticle.Picture.ID.ToString(), spotRow["Article_Picture"]);
+
+                // old column names
+                DataTable byLegacyNames = supporter.GetResultTable(0, new List<int> { spot, down }, NewDbSupporter.ColumnsToEnumList("articleno;articlename", ";"));
+                Assert.Equal(new[] { "S-2|Spot", "D-1|Downlight" }, byLegacyNames.Rows.Cast<DataRow>().OrderBy(r => (string)r["ArticleNodeId"] == spot.ToString() ? 0 : 1).Select(r => r["Article_ArtNo"] + "|" + r["Article_ArtName"]));
             }
         }
 
         [Theory]
-        [InlineData("articleno; family.text ;LampData.Flux", "Article:Number,Group1:Name,Lamp:Flux")]
-        [InlineData("producttext.articleid as articleid|mountingtype", "Article:NodeId,Article:Mountingtype")]
+        [InlineData("articleno; family.text ;LampData.Flux", "Article:ArtNo,Group1:Name,Lamp:Flux")]
+        [InlineData("producttext.articleid as articleid|mountingtype", "Article:NodeId,Article:MountingType")]
+        [InlineData("nrlamps;equipment_power;article_picture;article_description;article_ean", "Equipment:NumberOfLamps,Equipment:TotalLoad,Article:ArtPicID,Article:ArtNameExt,Article:CategoryArticleEan")]
         public void LegacyColumnNamesBecomePartsAndCategories(string columns, string expected)
         {
             string delimiter = columns.Contains("|") ? "|" : ";";
@@ -194,7 +213,7 @@ namespace GalroVex.Tests
         [Fact]
         public void TheSelectedArticleGivesItsPictureDescriptionAndLightDistribution()
         {
-            int spot = SaveSpot("Spot");
+            int spot = SaveSpot(_catalogue, "Spot");
             using (var supporter = new NewDbSupporter(_catalogue.Path, string.Empty, Profile()))
             {
                 Assert.False(supporter.GetSelectedArticle(spot + 1000, 0));
@@ -220,7 +239,7 @@ namespace GalroVex.Tests
         [Fact]
         public void TheLightDistributionShownIsTheFirstOneNotForEmergencyLight()
         {
-            int spot = SaveSpot("Spot");
+            int spot = SaveSpot(_catalogue, "Spot");
             using (var supporter = new NewDbSupporter(_catalogue.Path, string.Empty, Profile()))
             {
                 supporter.OpenCon();
@@ -236,7 +255,7 @@ namespace GalroVex.Tests
         public void TheSelectedArticleIsSentToTheDialuxProjectOrUserDatabase(bool toProject)
         {
             string name = "Spot " + Guid.NewGuid().ToString("N");
-            int spot = SaveSpot(name);
+            int spot = SaveSpot(_catalogue, name);
             using (var supporter = new NewDbSupporter(_catalogue.Path, string.Empty, Profile()))
             {
                 Assert.True(supporter.SendSelectedArticleToDialux(spot, 0, toProject));

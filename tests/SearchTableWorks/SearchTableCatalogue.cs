@@ -50,10 +50,10 @@ namespace GalroVex.Tests
             return Run(dba => dba.SaveSimpleLuminaire(article, true));
         }
 
-        /// <summary>Saves a lamp with its name in the neutral language.</summary>
-        public int AddLamp(string name)
+        /// <summary>Saves a lamp with its name in the neutral language and its luminous flux.</summary>
+        public int AddLamp(string name, double flux = 0)
         {
-            var lamp = new LampGeometry { LampData = new LampDataObj() };
+            var lamp = new LampGeometry { LampData = new LampDataObj { Flux = flux } };
             lamp.SetName(0, name);
             return Run(dba => dba.SaveLamp(lamp, true));
         }

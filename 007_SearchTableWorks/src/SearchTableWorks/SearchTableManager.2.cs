@@ -98,10 +98,10 @@ namespace SearchTableWorks
                 switch (_searchTableType)
                 {
                     case SearchTableType.Articles:
-                        success = WriteArticles(args.IDList, args.LangIdList, args.InfoList, structDba, e, args.NagMode);
+                        success = WriteArticles(args.IDList, acceptedLanguages, args.InfoList, structDba, e, args.NagMode);
                         break;
                     case SearchTableType.Luminaries:
-                        success = WriteLamps(args.IDList, args.LangIdList, args.InfoList, structDba, e, args.NagMode);
+                        success = WriteLamps(args.IDList, acceptedLanguages, args.InfoList, structDba, e, args.NagMode);
                         break;
                     default:
                         throw new NotImplementedException(_searchTableType.ToString());

@@ -412,7 +412,7 @@ namespace SearchTableWorks
             {
                 connect.Open();
                 if (connect.State == ConnectionState.Open)
-                    using (var command = new OleDatabaseCommand(connect.Reference, "SELECT COUNT(ArticleNodeID) FROM SearchTable;"))
+                    using (var command = new OleDatabaseCommand(connect.Reference, $"SELECT COUNT(ArticleNodeID) FROM {tableName};"))
                     {
                         var answer = command.Execute();
                         if (answer is DataTable)

@@ -414,10 +414,10 @@ namespace NewDatabaseSupport
                         infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.NodeId));
                         break;
                     case "article_name":
-                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.Name));
+                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.ArtName));
                         break;
                     case "article_number":
-                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.Number));
+                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.ArtNo));
                         break;
                     case "group3_name":
                         infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Group3, (int)SearchCategories.Name));
@@ -435,7 +435,7 @@ namespace NewDatabaseSupport
                         infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Lamp, (int)SearchCategories.Name));
                         break;
                     case "article_mountingtype":
-                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.Mountingtype));
+                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.MountingType));
                         break;
                     case "article_dcmountingtype":
                         infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.DCMountingType));
@@ -448,31 +448,31 @@ namespace NewDatabaseSupport
                         break;
                     case "equipment_numberlamps":
                     case "equipment_nrlamps":
-                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Equipment, (int)SearchCategories.NrLamps));
+                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Equipment, (int)SearchCategories.NumberOfLamps));
                         break;
                     case "article_description":
-                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.Description));
+                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.ArtNameExt));
                         break;
                     case "article_descriptionid":
                         infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.DescriptionId));
                         break;
                     case "article_ldc":
-                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.LDC));
+                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.LeoID));
                         break;
                     case "article_picture":
-                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.PictureId));
+                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.ArtPicID));
                         break;
                     case "lamp_totalload":
                         infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Lamp, (int)SearchCategories.Load));
                         break;
                     case "article_ean":
-                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.EAN));
+                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.CategoryArticleEan));
                         break;
                     case "article_additionaltext1":
                         infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Article, (int)SearchCategories.AdditionalText1));
                         break;
                     case "equipment_power":
-                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Equipment, (int)SearchCategories.Power));
+                        infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Equipment, (int)SearchCategories.TotalLoad));
                         break;
                     case "lamp_colortemperature":
                         infoList.Add(new KeyValuePair<int, int>((int)ProductParts.Lamp, (int)SearchCategories.ColorTemperature));

@@ -144,7 +144,7 @@ namespace SearchTableWorks
 
                         // These columns are mandatory for a distinct result.
                         {
-                            var stringToHandle = "LDC";
+                            var stringToHandle = "LeoID";
                             if (!usedOutLinkedList.ContainsKey(stringToHandle))
                             {
                                 usedOutLinkedList.Add(stringToHandle, null);
@@ -158,7 +158,7 @@ namespace SearchTableWorks
                                 categories.Add(stringToHandle);
                             }
 
-                            stringToHandle = "Picture";
+                            stringToHandle = "ArtPicID";
                             if (!usedOutLinkedList.ContainsKey(stringToHandle))
                             {
                                 usedOutLinkedList.Add(stringToHandle, null);
@@ -202,6 +202,8 @@ namespace SearchTableWorks
 
                                 // Set the new values for that row
                                 fieldName = $"{storageRow["ProductPart"]}_{storageRow["Category"]}";
+                                if (fieldName == "Article_LeoID") articleRow["Article_LDC"] = storageRow["Id"];
+                                if (fieldName == "Article_ArtPicID") articleRow["Article_Picture"] = storageRow["Id"];
                                 if (table.Columns.Contains(fieldName))
                                 {
                                     if (!string.IsNullOrEmpty(storageRow["Value"].ToString()))
@@ -539,9 +541,9 @@ namespace SearchTableWorks
                     tmpSortString = "Value ASC";
                     break;
                 case "System.Int32":
-                    strBuild.Append("IdValue = ");
+                    strBuild.Append("Id = ");
                     strBuild.Append(entry.Value.ToString());
-                    tmpSortString = "IdValue ASC";
+                    tmpSortString = "Id ASC";
                     break;
             }
 

@@ -57,6 +57,7 @@ namespace Dial.PlugInComponents.Factories
                 case SearchCategories.Connected_load__only_lamp__:
                     lamp.DCLampType = searchRow.Value.Value;
                     break;
+                case SearchCategories.Name:
                 case SearchCategories.ShortDescription:
                     lamp.Name = searchRow.Value.Value;
                     break;
@@ -69,6 +70,7 @@ namespace Dial.PlugInComponents.Factories
                 case SearchCategories.LongtextTextblockNr:
                     lamp.DescriptionId = searchRow.NodeId.Value;
                     break;
+                case SearchCategories.Flux:
                 case SearchCategories.Lamp_Luminous_Flux:
                     lamp.Flux = searchRow.Numeric.Value;
                     break;

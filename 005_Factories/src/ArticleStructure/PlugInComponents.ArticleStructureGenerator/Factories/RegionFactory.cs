@@ -19,6 +19,7 @@ namespace Dial.PlugInComponents.Factories
 
             switch (searchRow.Category)
             {
+                case SearchCategories.ArtName:
                 case SearchCategories.ShortDescription:
                     region.Name = searchRow.GetStringValue();
                     break;
