@@ -88,19 +88,14 @@ namespace GalroVex.Tests
         }
 
         [Fact]
-        public void ReadArticles_TheTableTheCatalogueGets_GivesEachEquipmentItsPowerLampCountAndLamps()
+        public void ReadArticles_TheTableTheCatalogueGets_GivesEachEquipmentItsPowerLampCountAndLamps_AndTheArticleItsRegion()
         {
             Article spot = ReadSpot();
 
             Assert.Equal(2, spot.Equipments.Count);
             Assert.All(spot.Equipments, e => Assert.Equal(new[] { 10.0, 1.0 }, new[] { e.Power, e.NrLamps }));
             Assert.All(spot.Equipments, e => Assert.Same(spot.Lamps.Single(), e.Lamps.Single()));
-        }
-
-        [Fact(Skip = "needs region node type fix")]
-        public void ReadArticles_TheTableTheCatalogueGets_GivesEachArticleItsRegion()
-        {
-            Assert.Equal("Europe", ReadSpot().Regions.Single().Name);
+            Assert.Equal("Europe", spot.Regions.Single().Name);
         }
 
         private const string LoggedError = "The luminaire data seems to be invalid.";
