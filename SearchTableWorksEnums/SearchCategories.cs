@@ -419,7 +419,6 @@ namespace SearchTableWorksEnums
         NodeId,
         NominalVoltage,
         NrLamps,
-        NugzUndAdditionalFileIds,
         NumLamps,
         NumLampsAndName,
         NumLampsAndNameAndPower,
@@ -514,6 +513,7 @@ namespace SearchTableWorksEnums
         NRLAMPS,
         NUMBER,
         POWER,
-        TENDERTEXT
+        TENDERTEXT,
+        NugzUndAdditionalFileIds = All
     }
 }

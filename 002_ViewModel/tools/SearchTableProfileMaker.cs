@@ -39,6 +39,8 @@ namespace GalroVex.Tools
             SearchCategories.Power, SearchCategories.NumLamps, SearchCategories.LDC, SearchCategories.LampTypeAndNameCut,
             SearchCategories.NumLampsAndName, SearchCategories.NumLampsAndPower, SearchCategories.NumLampsAndNameAndPower,
             SearchCategories.Leo_NodeId, SearchCategories.IsOverride, SearchCategories.Sortierung, SearchCategories.EquipmentPosition,
+            // the names SearchTableManager writes power, lamp count and lamps under
+            SearchCategories.TotalLoad, SearchCategories.NumberOfLamps, SearchCategories.IdLampName,
         };
 
         private static readonly SearchCategories[] LampCategories =
@@ -65,8 +67,8 @@ namespace GalroVex.Tools
 
         private static readonly SearchCategories[] RegionCategories =
         {
-            // RegionFactory.ReadRegion
-            SearchCategories.ShortDescription,
+            // RegionFactory.ReadRegion; ArtName as SearchTableManager writes it
+            SearchCategories.ShortDescription, SearchCategories.ArtName,
         };
 
         private static readonly SearchCategories[] LeoCategories =

@@ -19,6 +19,7 @@ namespace GalroVex.Tests
             using (var catalogue = new SearchTableCatalogue())
             {
                 int downlight = catalogue.AddArticle("A1", Tuple.Create(0, "Downlight", "D-1"), Tuple.Create(2057, "Downlight EN", "D-1"));
+                int spot = NewDbSupporterTests.SaveSpot(catalogue, "Spot", "Europe");
                 var profile = (byte[])Assembly.Load("GalroVex").GetType("GalroVex.Resources.CatalogueResource", true)
                     .GetProperty("SearchTableProfile", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null, null);
 
@@ -32,6 +33,10 @@ namespace GalroVex.Tests
                 var article = generator.Articles.Values.Single(a => a.NodeId == downlight);
                 Assert.Equal("Downlight EN", article.Name);
                 Assert.Equal("D-1", article.Number);
+                // the equipment and the region of an article, as the profile asks for them
+                var read = generator.Articles[spot];
+                Assert.Equal(new[] { 10.0, 10.0 }, read.Equipments.Select(e => e.Power));
+                Assert.Equal("Europe", read.Regions.Single().Name);
             }
         }
     }

@@ -49,7 +49,7 @@ namespace SearchTableWorks
                 if (lamp != null)
                 {
                     NonQueryResult writeResult = WriteLampInSearchTable(-1, lamp,
-                        languageIds, criteria, SearchCategories.All, nagMode, structDba);
+                        languageIds, criteria, SearchCategories.NugzUndAdditionalFileIds, nagMode, structDba);
 
                     if (writeResult == NonQueryResult.Ok)
                         result = true;
