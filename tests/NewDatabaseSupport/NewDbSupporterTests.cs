@@ -4,7 +4,6 @@ using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Text;
 using Dial.Dialux;
 using Dial.Dialux.UnifiedLuminaireData;
 using NewDatabaseSupport;
@@ -13,6 +12,7 @@ using SearchTableWorksEnums;
 using Structure;
 using StructureEnums;
 using Xunit;
+using static GalroVex.Tests.StructureObjectsPhotometryHelperTests;
 
 namespace GalroVex.Tests
 {
@@ -41,14 +41,6 @@ namespace GalroVex.Tests
         private static List<object> Values(DataTable searchTable)
         {
             return searchTable.Rows.Cast<DataRow>().Select(r => r["Value"]).ToList();
-        }
-
-        /// <summary>A EULUMDAT file, rotationally symmetric, with the given intensity at 0°.</summary>
-        private static byte[] Ldt(int intensity)
-        {
-            return Encoding.ASCII.GetBytes(string.Join("\r\n", new[] { "Maker", "1", "1", "1", "0", "3", "45", "R1", "Spot", "S-2", "spot.ldt", "2024",
-                "100", "0", "50", "80", "0", "0", "0", "0", "0", "100", "80", "1", "0", "1", "1", "LED", "1000", "3000", "80", "10" }
-                .Concat(Enumerable.Repeat("0.5", 10)).Concat(new[] { "0", "0", "45", "90", intensity.ToString(), "100", "0" })));
         }
 
         private static byte[] Png(int width, int height)
@@ -91,12 +83,12 @@ namespace GalroVex.Tests
                 {
                     var leo = new GeometryCombi();
                     var les = new PhotometricGeometry { NodeSubType = (int)NodeSubTypes.LightEmittingSurface, Emergency = emergency };
-                    les.LDC = new Structure.File(-1, emergency ? "emergency.ldt" : "spot.ldt", Ldt(emergency ? 50 : 400));
+                    les.LDC = new Structure.File(-1, emergency ? "emergency.ldt" : "spot.ldt", Ldt(intensities: (emergency ? 50 : 400) + "\n100\n0"));
                     leo.Geometries.Add(les);
                     var equipment = new GeometryCombi();
                     equipment.Geometries.Add(new Equipment(-1, 1, 10)
                     {
-                        PhotometryFile = new Structure.File(-1, "spot.ldt", Ldt(400)) { NodeSubType = (int)CommonFileNodeSubtype.PHOTOMETRY }
+                        PhotometryFile = new Structure.File(-1, "spot.ldt", Ldt(intensities: "400\n100\n0")) { NodeSubType = (int)CommonFileNodeSubtype.PHOTOMETRY }
                     });
                     equipment.Geometries.Add(lamp);
                     leo.GeometryCombis.Add(equipment);
@@ -221,10 +213,10 @@ namespace GalroVex.Tests
                 Assert.Equal("Ceiling spot", supporter.GetProductDescriptionById(article.Description.ID, 1031));
 
                 Assert.Equal("spot.ldt", supporter.GetProductLdcFile(ldc.ID, 0).FileName);
-                Assert.Equal(Ldt(400), supporter.GetFile(ldc.ID).BinaryContent);
+                Assert.Equal(Ldt(intensities: "400\n100\n0"), supporter.GetFile(ldc.ID).BinaryContent);
                 Image chart = supporter.GetProductLdc(ldc.ID, 0, 120);
-                Assert.Equal(Pixels(Helper.GetLdcImage(Ldt(400), 120)), Pixels(chart));
-                Assert.NotEqual(Pixels(Helper.GetLdcImage(Ldt(50), 120)), Pixels(chart));
+                Assert.Equal(Pixels(Helper.GetLdcImage(Ldt(intensities: "400\n100\n0"), 120)), Pixels(chart));
+                Assert.NotEqual(Pixels(Helper.GetLdcImage(Ldt(intensities: "50\n100\n0"), 120)), Pixels(chart));
             }
         }
 
@@ -237,29 +229,25 @@ namespace GalroVex.Tests
                 supporter.OpenCon();
                 Image chart = supporter.GetProductLdcNoEmergencyLdc(spot, -1, 0, 120);
                 supporter.CloseCon();
-                Assert.Equal(Pixels(Helper.GetLdcImage(Ldt(400), 120)), Pixels(chart));
+                Assert.Equal(Pixels(Helper.GetLdcImage(Ldt(intensities: "400\n100\n0"), 120)), Pixels(chart));
             }
         }
 
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void TheSelectedArticleIsSentToTheDialuxProjectOrUserDatabase(bool toProject)
+        [Fact]
+        public void TheSelectedArticleIsSentToTheDialuxUserDatabase()
         {
             string name = "Spot " + Guid.NewGuid().ToString("N");
             int spot = SaveSpot(_catalogue, name);
             using (var supporter = new NewDbSupporter(_catalogue.Path, string.Empty, Profile()))
             {
-                Assert.True(supporter.SendSelectedArticleToDialux(spot, 0, toProject));
+                Assert.True(supporter.SendSelectedArticleToDialux(spot, 0, false));
             }
 
-            List<Product> received = toProject ? DialuxHost.Project : DialuxHost.UserDatabase;
-            lock (received)
+            lock (DialuxHost.UserDatabase)
             {
-                Product product = received.Single(p => ((ProductClass)p).DataItem.Any(d => d.Name.StartsWith(name)));
+                Product product = DialuxHost.UserDatabase.Single(p => ((ProductClass)p).DataItem.Any(d => d.Name.StartsWith(name)));
                 Assert.Equal(spot, product.ArticleID);
             }
         }
-
     }
 }

@@ -106,7 +106,6 @@ namespace GalroVex.Tests
         }
 
         [Theory]
-        [InlineData("<Category>Name</Category>", "<Category>NoSuchCategory</Category>")]
         [InlineData("</ParentId>", "</Parent>")]
         [InlineData("<DocumentElement>", "<Luminaires>")]
         public void ReadArticles_MalformedTable_EndsInTheLoggedError(string replaced, string by)

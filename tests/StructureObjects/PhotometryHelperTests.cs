@@ -13,10 +13,10 @@ namespace GalroVex.Tests
     [Collection("ToolSettings")]
     public class StructureObjectsPhotometryHelperTests
     {
-        /// <summary>A downlight: body 200 mm round x 100 mm, luminous area 150 mm round, one lamp set.</summary>
-        internal static byte[] Ldt(double lor = 99, int lamps = 1, int symmetry = 1, string intensities = "300\n200\n100")
+        /// <summary>A EULUMDAT file of a downlight: body 200 mm round x 100 mm, luminous area 150 mm round, one lamp set.</summary>
+        internal static byte[] Ldt(double lor = 99, int lamps = 1, int symmetry = 1, string intensities = "300\n200\n100", string name = "Downlight")
         {
-            var lines = new List<string> { "Maker", "1", symmetry.ToString(), "4", "90", "3", "45", "Report", "Downlight", "DL-1", "dl.ldt", "2024",
+            var lines = new List<string> { "Maker", "1", symmetry.ToString(), "4", "90", "3", "45", "Report", name, "DL-1", "dl.ldt", "2024",
                                            "200", "0", "100", "150", "0", "0", "0", "0", "0", "100", lor.ToString(System.Globalization.CultureInfo.InvariantCulture), "1", "0",
                                            "1", lamps.ToString(), "LED", "1000", "3000K", "80", "20" };
             lines.AddRange(Enumerable.Repeat("0.5", 10));
