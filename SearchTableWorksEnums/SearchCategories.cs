@@ -446,7 +446,6 @@ namespace SearchTableWorksEnums
         PictureEight,
         PictureFive,
         PictureFour,
-        PictureId,
         PictureNine,
         PictureOne,
         PictureSeven,

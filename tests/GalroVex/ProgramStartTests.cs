@@ -36,6 +36,8 @@ namespace GalroVex.Tests
                 // the equipment and the region of an article, as the profile asks for them
                 var read = generator.Articles[spot];
                 Assert.Equal(new[] { 10.0, 10.0 }, read.Equipments.Select(e => e.Power));
+                Assert.All(read.Equipments, e => Assert.Equal(1.0, e.NrLamps));
+                Assert.All(read.Equipments, e => Assert.Same(read.Lamps.Single(), e.Lamps.Single()));
                 Assert.Equal("Europe", read.Regions.Single().Name);
             }
         }

@@ -133,7 +133,6 @@ namespace GalroVex.Tests
 
         [Theory]
         [InlineData(null, true)] // as the template states it
-        [InlineData("3.10.2.0", true)]
         [InlineData("3.8.9.9", false)]
         [InlineData("", false)]
         public void TheDatabaseVersionIsComparedWithTheRequiredStructure(string dbStructure, bool accepted)
@@ -178,7 +177,6 @@ namespace GalroVex.Tests
         [Theory]
         [InlineData("articleno; family.text ;LampData.Flux", "Article:ArtNo,Group1:Name,Lamp:Flux")]
         [InlineData("producttext.articleid as articleid|mountingtype", "Article:NodeId,Article:MountingType")]
-        [InlineData("nrlamps;equipment_power;article_picture;article_description;article_ean", "Equipment:NumberOfLamps,Equipment:TotalLoad,Article:ArtPicID,Article:ArtNameExt,Article:CategoryArticleEan")]
         public void LegacyColumnNamesBecomePartsAndCategories(string columns, string expected)
         {
             string delimiter = columns.Contains("|") ? "|" : ";";

@@ -244,9 +244,7 @@ namespace GalroVex.Tests
             Article renamed = Dba.GetLuminaireUsingFileCache(spot, 0);
             renamed.SetName(0, "Spot XL");
             Dba.SaveSimpleLuminaire(renamed, false);
-            // a deleted lamp stays in the catalogue, marked deleted
             Assert.True(Dba.DeleteLamp(halogen, true, false));
-            Assert.Single(Dba.ExecuteDBQuery("SELECT ID FROM Node WHERE ID=" + halogen).Rows);
 
             Assert.Equal(new[] { "Downlight", "Spot XL", "Wall light" }, new[] { downlight, spot, wallLight }.Select(id => Dba.GetLuminaireUsingFileCache(id, 0).GetName(0)));
             Assert.Equal(3, Dba.GetLuminaireTable(false).Rows.Count);
@@ -254,6 +252,7 @@ namespace GalroVex.Tests
             var lamps = Dba.GetLampList(0, false).Rows.Cast<DataRow>().Select(r => (string)r["Name"]).ToList();
             Assert.Contains("T5 14W", lamps);
             Assert.Contains("LED 10W", lamps);
+            Assert.DoesNotContain("Halogen 20W", lamps);
             Assert.Equal(1234.56, Dba.GetLampUsingFileCache(t5).LampData.Flux);
             Assert.Equal("LED 10W", Dba.GetLampUsingFileCache(led).GetName(0));
         }

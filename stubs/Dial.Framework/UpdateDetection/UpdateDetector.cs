@@ -1,7 +1,7 @@
 // Stand-in for the maker's Dial.Catalogues.UpdateDetection library. The maker's
 // update server is not reachable; the update index is read from the location the
-// application setting "UpdateIndexLocation" names (a file path, or an http(s) URL
-// on this machine). The index holds lines
+// application setting "UpdateIndexLocation" names (a file path, or an http(s) URL,
+// fetched as named). The index holds lines
 // "<catalogue name>=<release date>" (ISO date/time, UTC). An update is available when
 // the catalogue's release date in the index is later than the catalogue database
 // file's last change. No setting, or no entry for the catalogue: no update.

@@ -202,8 +202,14 @@ namespace SearchTableWorks
 
                                 // Set the new values for that row
                                 fieldName = $"{storageRow["ProductPart"]}_{storageRow["Category"]}";
-                                if (fieldName == "Article_LeoID") articleRow["Article_LDC"] = storageRow["Id"];
-                                if (fieldName == "Article_ArtPicID") articleRow["Article_Picture"] = storageRow["Id"];
+                                if (fieldName == "Article_LeoID")
+                                {
+                                    articleRow["Article_LDC"] = storageRow["Id"];
+                                }
+                                if (fieldName == "Article_ArtPicID")
+                                {
+                                    articleRow["Article_Picture"] = storageRow["Id"];
+                                }
                                 if (table.Columns.Contains(fieldName))
                                 {
                                     if (!string.IsNullOrEmpty(storageRow["Value"].ToString()))

@@ -917,7 +917,7 @@ namespace Structure
                                     {
                                         arrayList[25] = equipList[ld.Equip.ID].Count.ToString("0");//Number of lamp
                                                                                                    //Add internalLampDatas
-                                        foreach (LampGeometry lg in equipList[ld.Equip.ID])
+                                        foreach (LampGeometry lg in Enumerable.Reverse(equipList[ld.Equip.ID])) // each set goes in at line 26, so the last one first
                                         {
                                             arrayList.Insert(26, ld.Equip.NoLamps.ToString("0"));                                             //Number of lamps
                                             arrayList.Insert(27, lg.GetName(langID));                                                         //Name of luminous flux
