@@ -21,7 +21,6 @@ namespace StructureEnums
         DynamicAttribute = 14,
         Category = 15,
         FileContent = 16,
-        GeometricCombination = 18,
         GeometryCombiOpt = 19,
         DesignCategory = 20,
         Template = 21,
@@ -45,6 +44,7 @@ namespace StructureEnums
         Zone = 43,
         ArticleNode = Article,
         FormFactor = Geometry,
-        RegionPowerManagementSimulation = Region
+        RegionPowerManagementSimulation = Region,
+        GeometricCombination = GeometryCombi
     }
 }

@@ -31,6 +31,11 @@ namespace GalroVex.Tools
             SearchCategories.Flux, SearchCategories.SystemFlux, SearchCategories.Power, SearchCategories.ApplicationScopeText140,
             // the names SearchTableManager writes name, number, light distribution, picture and description under
             SearchCategories.ArtName, SearchCategories.ArtNo, SearchCategories.LeoID, SearchCategories.ArtPicID, SearchCategories.ArtNameExt,
+            // and the names it writes the other article values under
+            SearchCategories.CategoryProductTypeID, SearchCategories.AmountOfLamps, SearchCategories.CategoryNumberOfLightEmittingSurface,
+            SearchCategories.LampId, SearchCategories.CategoryPhotometryLumDist, SearchCategories.CategoryArticleEan, SearchCategories.Status,
+            SearchCategories.LastModifiedDate, SearchCategories.LorId, SearchCategories.TotalLuminousFlux, SearchCategories.CategoryLuminaireFluxCalcBase,
+            SearchCategories.TotalLuminousPowerConsumption, SearchCategories.MounId,
         };
 
         private static readonly SearchCategories[] EquipmentCategories =
@@ -41,6 +46,9 @@ namespace GalroVex.Tools
             SearchCategories.Leo_NodeId, SearchCategories.IsOverride, SearchCategories.Sortierung, SearchCategories.EquipmentPosition,
             // the names SearchTableManager writes power, lamp count and lamps under
             SearchCategories.TotalLoad, SearchCategories.NumberOfLamps, SearchCategories.IdLampName,
+            // and the names ConventionalEquipmentReader writes the other equipment values under
+            SearchCategories.SortNo, SearchCategories.Position, SearchCategories.UseLampPhotometry, SearchCategories.LampCountLampName,
+            SearchCategories.LampCountLampPower, SearchCategories.LampCountLampNameLampPower, SearchCategories.Photometry, SearchCategories.LeoId,
         };
 
         private static readonly SearchCategories[] LampCategories =
@@ -55,6 +63,18 @@ namespace GalroVex.Tools
             SearchCategories.Lamp_Photo_Number, SearchCategories.Lamp_Width, SearchCategories.Lamp_Height, SearchCategories.Lamp_LengthBuid,
             SearchCategories.Lamp_LifeTime, SearchCategories.Lamp_Voltage, SearchCategories.OrderNrGroup, SearchCategories.IsAbsolutePhotometry,
             SearchCategories.Revisiondate, SearchCategories.AdditionalArticleAttribute, SearchCategories.ModificationDate,
+        };
+
+        private static readonly SearchCategories[] LampInformationCategories =
+        {
+            // the names SLDSearchTableGenerator writes a lamp's product information under; asked as LampData too,
+            // each lamp of an article is written with them (LampFactory.ReadValue reads them)
+            SearchCategories.Name, SearchCategories.Number, SearchCategories.Description, SearchCategories.Flux, SearchCategories.InputPower,
+            SearchCategories.ILCOSCode, SearchCategories.ZVEIArtikelnummer, SearchCategories.CompanyName, SearchCategories.Efficacy,
+            SearchCategories.MainsConnectorType, SearchCategories.Color, SearchCategories.ColorTemperature, SearchCategories.CRI,
+            SearchCategories.UtilityFrequency, SearchCategories.IntegratedBallast, SearchCategories.ExternalBallast, SearchCategories.LampPicture,
+            SearchCategories.Width, SearchCategories.Height, SearchCategories.Length, SearchCategories.LampLifetimeH, SearchCategories.LampVoltage,
+            SearchCategories.MainNumber, SearchCategories.LuminaireAbsolutePhotometry,
         };
 
         private static readonly SearchCategories[] GroupCategories =
@@ -84,6 +104,8 @@ namespace GalroVex.Tools
             Add(profile, ProductParts.Article, ArticleCategories);
             Add(profile, ProductParts.Equipment, EquipmentCategories);
             Add(profile, ProductParts.Lamp, LampCategories);
+            Add(profile, ProductParts.LampData, LampInformationCategories);
+            Add(profile, ProductParts.ProductInformation, LampInformationCategories);
             Add(profile, ProductParts.Group1, GroupCategories);
             Add(profile, ProductParts.Region, RegionCategories);
             Add(profile, ProductParts.LED_Module, LeoCategories);

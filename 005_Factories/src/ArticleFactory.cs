@@ -65,6 +65,7 @@ namespace Dial.PlugInComponents.Factories
                 case SearchCategories.TenderText:
                     article.TenderText = searchRow.Value.Value;
                     break;
+                case SearchCategories.MounId:
                 case SearchCategories.MountingTypeName:
                     article.MountingType = searchRow.Value.Value;
                     break;
@@ -163,15 +164,18 @@ namespace Dial.PlugInComponents.Factories
                 case SearchCategories.LampType_LightSourceName:
                     article.LightSourceName = searchRow.Value.Value;
                     break;
+                case SearchCategories.CategoryProductTypeID:
                 case SearchCategories.ProductType:
                     article.ProductType = searchRow.Numeric.Value;
                     break;
                 case SearchCategories.ProductTypeName:
                     article.ProductTypeName = searchRow.Value.Value;
                     break;
+                case SearchCategories.AmountOfLamps:
                 case SearchCategories.NumLamps:
                     article.NrLamps = searchRow.Numeric.Value;
                     break;
+                case SearchCategories.CategoryNumberOfLightEmittingSurface:
                 case SearchCategories.NumLeos:
                     article.NrLeos = searchRow.Numeric.Value;
                     break;
@@ -190,9 +194,11 @@ namespace Dial.PlugInComponents.Factories
                 case SearchCategories.UpdateGUID:
                     article.UpdateGuid = searchRow.Value.Value;
                     break;
+                case SearchCategories.LampID:
                 case SearchCategories.Sockets:
                     article.Sockets.Add(searchRow.GetStringValue());
                     break;
+                case SearchCategories.CategoryPhotometryLumDist:
                 case SearchCategories.LumdistType:
                     article.LumDistType.Add(searchRow.GetStringValue());
                     break;
@@ -238,23 +244,30 @@ namespace Dial.PlugInComponents.Factories
                 case SearchCategories.EnergyLabelBulbMax:
                     article.EnergyLabelBulbMax = searchRow.GetStringValue();
                     break;
+                case SearchCategories.CategoryArticleEan:
                 case SearchCategories.EAN:
                     article.EanNumber = searchRow.GetStringValue();
                     break;
+                case SearchCategories.Status:
                 case SearchCategories.ArticleStatus:
                     SetArticleStatus(article, Convert.ToInt32(searchRow.Numeric.Value));
                     break;
+                case SearchCategories.LastModifiedDate:
                 case SearchCategories.LastModificationTimeStamp:
                     article.LastModifiedTimeStamp = searchRow.Value.Value;
                     break;
+                case SearchCategories.LorId:
                 case SearchCategories.LOR:
                     article.Lor.Add(searchRow.Numeric.Value);
                     break;
+                case SearchCategories.TotalLuminousFlux:
+                case SearchCategories.CategoryLuminaireFluxCalcBase:
                 case SearchCategories.Flux:
                 case SearchCategories.SystemFlux:
                     article.TotalFlux = searchRow.Numeric.Value;
                     article.Flux = searchRow.Numeric.Value;
                     break;
+                case SearchCategories.TotalLuminousPowerConsumption:
                 case SearchCategories.Power:
                     article.Power = searchRow.Numeric.Value;
                     break;

@@ -85,6 +85,7 @@ namespace Dial.PlugInComponents
                 case ProductParts.Equipment:
                     EquipmentFactory.ReadEquipment(_equipments, _lamps, article, searchRow);
                     break;
+                case ProductParts.ProductInformation:
                 case ProductParts.Lamp:
                     LampFactory.ReadLamps(_lamps, article, searchRow);
                     break;

@@ -36,6 +36,7 @@ namespace Dial.PlugInComponents.Factories
                 case SearchCategories.NumLamps:
                     equipment.NrLamps = searchRow.Numeric.Value;
                     break;
+                case SearchCategories.Photometry:
                 case SearchCategories.LDC:
                     equipment.Ldc = searchRow.NodeId.Value;
                     break;
@@ -70,24 +71,31 @@ namespace Dial.PlugInComponents.Factories
                         equipment.Lamps.Add(lamp);
                     }
                     break;
+                case SearchCategories.LampCountLampName:
                 case SearchCategories.NumLampsAndName:
                     equipment.NrLampsAndName = searchRow.Value.Value;
                     break;
+                case SearchCategories.LampCountLampPower:
                 case SearchCategories.NumLampsAndPower:
                     equipment.NrLampsAndPower = new Tuple<string, double>(searchRow.Value.Value, searchRow.Numeric.Value);
                     break;
+                case SearchCategories.LampCountLampNameLampPower:
                 case SearchCategories.NumLampsAndNameAndPower:
                     equipment.NrLampsAndNameAndPower = new Tuple<string, double>(searchRow.Value.Value, searchRow.Numeric.Value);
                     break;
+                case SearchCategories.LeoID:
                 case SearchCategories.Leo_NodeId:
                     equipment.LeoId = searchRow.NodeId.Value;
                     break;
+                case SearchCategories.UseLampPhotometry:
                 case SearchCategories.IsOverride:
                     equipment.UseLampPhotometry = searchRow.Numeric.Value == 1;
                     break;
+                case SearchCategories.SortNo:
                 case SearchCategories.Sortierung:
                     equipment.SortNo = Convert.ToInt32(searchRow.Numeric.Value);
                     break;
+                case SearchCategories.Position:
                 case SearchCategories.EquipmentPosition:
                     equipment.Position = searchRow.Value.Value;
                     break;

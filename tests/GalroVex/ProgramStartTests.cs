@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
-using Dial.PlugInComponents;
 using NewDatabaseSupport;
 using Xunit;
 
@@ -20,16 +17,9 @@ namespace GalroVex.Tests
             {
                 int downlight = catalogue.AddArticle("A1", Tuple.Create(0, "Downlight", "D-1"), Tuple.Create(2057, "Downlight EN", "D-1"));
                 int spot = NewDbSupporterTests.SaveSpot(catalogue, "Spot", "Europe");
-                var profile = (byte[])Assembly.Load("GalroVex").GetType("GalroVex.Resources.CatalogueResource", true)
-                    .GetProperty("SearchTableProfile", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null, null);
+                Assert.True(new NewDbSupporter(catalogue.Path, string.Empty, PendantCatalogue.ShippedProfile()).CheckAndBuildSearchTable(false, false));
 
-                Assert.True(new NewDbSupporter(catalogue.Path, string.Empty, profile).CheckAndBuildSearchTable(false, false));
-
-                var generator = new ArticleStructureGenerator(catalogue.File("SearchTable(2057).zip"));
-                var created = new ManualResetEventSlim();
-                generator.StructureCreated += created.Set;
-                generator.ReadArticles(false);
-                Assert.True(created.Wait(TimeSpan.FromSeconds(30)));
+                var generator = PendantCatalogue.ReadArticles(catalogue.File("SearchTable(2057).zip"), false);
                 var article = generator.Articles.Values.Single(a => a.NodeId == downlight);
                 Assert.Equal("Downlight EN", article.Name);
                 Assert.Equal("D-1", article.Number);

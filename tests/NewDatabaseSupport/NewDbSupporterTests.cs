@@ -175,7 +175,7 @@ namespace GalroVex.Tests
         }
 
         [Theory]
-        [InlineData("articleno; family.text ;LampData.Flux", "Article:ArtNo,Group1:Name,Lamp:Flux")]
+        [InlineData("articleno; family.text ;LampData.Flux;article_ldc", "Article:ArtNo,Group1:Name,Lamp:Flux,Article:LeoID")]
         [InlineData("producttext.articleid as articleid|mountingtype", "Article:NodeId,Article:MountingType")]
         public void LegacyColumnNamesBecomePartsAndCategories(string columns, string expected)
         {

@@ -1890,7 +1890,7 @@ namespace SearchTableWorks
                                                 {
                                                     value = region.GetName(langId);
                                                     var entry = new SearchTableEntry(objId, langId, info.Key, info.Value,
-                                                                                 value, objId);
+                                                                                 value, region.ID);
                                                     entryList.Add(entry);
                                                 }
                                             }

@@ -573,6 +573,9 @@ namespace NewDatabaseSupport
                 case "article_picture":
                     retVal = "Article_Picture";
                     break;
+                case "article_ldc":
+                    retVal = "Article_LDC";
+                    break;
                 case "article.dcprotection":
                 case "articledcprotection":
                 case "dcprotection":

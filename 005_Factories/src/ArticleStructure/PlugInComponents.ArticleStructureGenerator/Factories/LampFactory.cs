@@ -48,6 +48,7 @@ namespace Dial.PlugInComponents.Factories
         {
             switch (searchRow.Category)
             {
+                case SearchCategories.InputPower:
                 case SearchCategories.Lamp_Power:
                     lamp.Power = searchRow.Numeric.Value;
                     break;
@@ -61,9 +62,11 @@ namespace Dial.PlugInComponents.Factories
                 case SearchCategories.ShortDescription:
                     lamp.Name = searchRow.Value.Value;
                     break;
+                case SearchCategories.Number:
                 case SearchCategories.ArticleNr:
                     lamp.Number = searchRow.Value.Value;
                     break;
+                case SearchCategories.Description:
                 case SearchCategories.LongText:
                     lamp.DescriptionText = searchRow.Value.Value;
                     break;
@@ -74,57 +77,74 @@ namespace Dial.PlugInComponents.Factories
                 case SearchCategories.Lamp_Luminous_Flux:
                     lamp.Flux = searchRow.Numeric.Value;
                     break;
+                case SearchCategories.ILCOSCode:
                 case SearchCategories.Lamp_ILCOS_Code:
                     lamp.ILCOS = searchRow.Value.Value;
                     break;
+                case SearchCategories.ZVEIArtikelnummer:
                 case SearchCategories.Lamp_Product_number:
                     lamp.Zvei = searchRow.GetStringValue();
                     break;
+                case SearchCategories.CompanyName:
                 case SearchCategories.Lamp_Manufacturer:
                     lamp.Manufacturer = searchRow.Value.Value;
                     break;
+                case SearchCategories.Efficacy:
                 case SearchCategories.Lamp_Efficacy:
                     lamp.Efficacy = searchRow.Numeric.Value;
                     break;
+                case SearchCategories.MainsConnectorType:
                 case SearchCategories.Lamp_Sockets:
                     lamp.Socket = searchRow.Value.Value;
                     break;
+                case SearchCategories.Color:
                 case SearchCategories.Lamp_Color:
                     lamp.Color = searchRow.Value.Value;
                     break;
+                case SearchCategories.ColorTemperature:
                 case SearchCategories.Lamp_Color_Temperature:
                     lamp.ColorTemperature = searchRow.Value.Value;
                     break;
+                case SearchCategories.CRI:
                 case SearchCategories.Lamp_Colour_Index:
                     lamp.ColorIndex = searchRow.NodeId.Value;
                     break;
                 case SearchCategories.Lamp_HalfSpreadDiv:
                     lamp.HalfSpreadDivergence = searchRow.Numeric.Value;
                     break;
+                case SearchCategories.UtilityFrequency:
                 case SearchCategories.Lamp_Utility_frequency:
                     lamp.UtilityFrequency = searchRow.Value.Value;
                     break;
+                case SearchCategories.IntegratedBallast:
                 case SearchCategories.Lamp_CgIntegrated:
                     lamp.IntegratedBallast = searchRow.NodeId.Value;
                     break;
+                case SearchCategories.ExternalBallast:
                 case SearchCategories.Lamp_CgRequired:
                     lamp.RequiredBallast = searchRow.NodeId.Value; 
                     break;
+                case SearchCategories.LampPicture:
                 case SearchCategories.Lamp_Photo_Number:
                     lamp.ProductPictureID = searchRow.NodeId.Value;
                     break;
+                case SearchCategories.Width:
                 case SearchCategories.Lamp_Width:
                     lamp.Width = searchRow.Numeric.Value;
                     break;
+                case SearchCategories.Height:
                 case SearchCategories.Lamp_Height:
                     lamp.Height = searchRow.Numeric.Value;
                     break;
+                case SearchCategories.Length:
                 case SearchCategories.Lamp_LengthBuid:
                     lamp.Length = searchRow.Numeric.Value;
                     break;
+                case SearchCategories.LampLifetimeH:
                 case SearchCategories.Lamp_LifeTime:
                     lamp.LifeTime = searchRow.Numeric.Value;
                     break;
+                case SearchCategories.LampVoltage:
                 case SearchCategories.Lamp_Voltage:
                     lamp.Voltage = searchRow.Numeric.Value;
                     break;
@@ -180,9 +200,11 @@ namespace Dial.PlugInComponents.Factories
                 case SearchCategories.LampPictureSide:
                     if (!lamp.AdditionalInfos.ContainsKey(searchRow.Category.ToString())) lamp.AdditionalInfos.Add(searchRow.Category.ToString(), searchRow.GetStringValue());
                     break;
+                case SearchCategories.MainNumber:
                 case SearchCategories.OrderNrGroup:
                     lamp.EanGtin = searchRow.GetStringValue();
                     break;
+                case SearchCategories.LuminaireAbsolutePhotometry:
                 case SearchCategories.IsAbsolutePhotometry:
                     lamp.IsAbsolutePhotometry = searchRow.Numeric.Value > 0;
                     break;
