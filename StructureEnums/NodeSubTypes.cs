@@ -6,7 +6,7 @@ namespace StructureEnums
     public enum NodeSubTypes
     {
         NoSubType = 0,
-        ArticleAdvertisment = 1,
+        ArticleAdvertisment = 43,
         Lamp = 2,
         LightEmittingSurface = 3,
         LuminaireCase = 4,
@@ -25,7 +25,7 @@ namespace StructureEnums
         DataItemGeometry = 17,
         DatabaseLabel = 18,
         Distribution = 19,
-        Equipment = 20,
+        Equipment = 1,
         File = 21,
         LampType = 22,
         Filter = 23,

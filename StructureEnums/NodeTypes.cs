@@ -19,7 +19,6 @@ namespace StructureEnums
         DataclassContainer = 12,
         DesignGroup = 13,
         DynamicAttribute = 14,
-        Category = 15,
         FileContent = 16,
         GeometricCombination = 18,
         GeometryCombiOpt = 19,
@@ -45,6 +44,7 @@ namespace StructureEnums
         Zone = 43,
         ArticleNode = Article,
         FormFactor = Geometry,
-        RegionPowerManagementSimulation = Region
+        RegionPowerManagementSimulation = Region,
+        Category = DesignCategory
     }
 }

@@ -5,6 +5,6 @@ namespace StructureEnums
     /// </summary>
     public enum SuperNodes
     {
-        VeilingScriteria = 10
+        VeilingScriteria = 2
     }
 }

@@ -99,8 +99,8 @@ CREATE TABLE MountingTypeMapping (ID INTEGER, LanguageDependentInfoID INTEGER, D
 
 CREATE TABLE Node (ID INTEGER, NodeTypeID INTEGER, NodeSubTypeID INTEGER, Label TEXT);
 
--- fixed nodes 1..10 (type CatalogPart; 3 objects and regions, 4 pool, 5 assigned, 6 manufacturer information,
--- 8 translatable objects, 9 LUMsearch applications, 10 design criteria) and the luminaire manager (35),
+-- fixed nodes 1..10 (type CatalogPart; 2 design criteria, 3 objects and regions, 4 pool, 5 assigned, 6 manufacturer information,
+-- 8 translatable objects, 9 LUMsearch applications) and the luminaire manager (35),
 -- which every luminaire hangs under; it hangs under node 1, so the clean-up keeps it
 INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES (1, 4, 0, ''), (2, 4, 0, ''), (3, 4, 0, ''), (4, 4, 0, ''), (5, 4, 0, ''), (6, 4, 0, ''), (7, 4, 0, ''), (8, 4, 0, ''), (9, 4, 0, ''), (10, 4, 0, ''), (35, 35, 0, '');
 

@@ -259,6 +259,21 @@ namespace GalroVex.Tests
         }
 
         [Fact]
+        public void ASavedLuminaireHasItsUpdateGuidAlready()
+        {
+            NewLuminaire("DL-1", "Downlight");
+            string errors;
+            Assert.Equal(LoggingEvent.SetUpdateGuidNeverAttempted, Dba.SetMissingArticleUpdateGuids(out errors));
+        }
+
+        [Fact]
+        public void LampTypesAreListedByName()
+        {
+            _catalogue.AddLampType("T5");
+            Assert.Equal(new[] { "NotAssigned", "T5" }, Dba.GetLampTypeList(0, false).Select(type => type.Content));
+        }
+
+        [Fact]
         public void AQueryOnAClosedCatalogueThrows()
         {
             Dba.CloseDBConnection();

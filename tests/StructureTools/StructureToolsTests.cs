@@ -123,6 +123,65 @@ namespace GalroVex.Tests
             Assert.Equal(spectraCopied, Column("SELECT Label FROM Spectrum").Length);
         }
 
+        private int SaveLuminaireWith(GeometryCombi combi)
+        {
+            var luminaire = new Article("GX-1");
+            luminaire.GeometryCombis.Add(combi);
+            return Run(dba => dba.SaveSimpleLuminaire(luminaire, true));
+        }
+
+        [Fact]
+        public void SeveralEquipmentsOfALightEmittingCombiBecomeOptional()
+        {
+            // a light-emitting combi holding two required equipments, each in a combi of its own
+            var combi = new GeometryCombi();
+            for (int i = 0; i < 2; i++)
+            {
+                combi.GeometryCombis.Add(new GeometryCombi());
+                combi.GeometryCombis[i].Geometries.Add(new Equipment());
+            }
+            SaveLuminaireWith(combi);
+            LastOpenedWith("3.3.0.0");
+
+            Upgrade();
+
+            // one optional combi now stands between it and them
+            Assert.Equal(new object[] { (int)NodeTypes.GeometryCombiOpt }, Column("SELECT Node.NodeTypeID FROM Node INNER JOIN NodeLink ON Node.ID = NodeLink.ChildID WHERE NodeLink.ParentID=" + combi.ID));
+        }
+
+        [Fact]
+        public void AnAbsolutePhotometrysEquipmentHoldsOneLampOfTheEquipmentsLoad()
+        {
+            // the fake lamp of an absolute photometry was saved with its flux as its load
+            var lamp = new LampGeometry { LampData = new LampDataObj { Flux = 2500, Power = 2500, IsAbsolutePhotometry = true } };
+            Run(dba => dba.SaveLamp(lamp, true));
+            lamp.LinkOnly = true;
+            var combi = new GeometryCombi();
+            combi.Geometries.Add(new Equipment(-1, 3, 42));
+            combi.Geometries.Add(lamp);
+            int id = SaveLuminaireWith(combi);
+            LastOpenedWith("3.8.5.0");
+
+            Upgrade();
+
+            var geometries = Assert.Single(Run(dba => dba.GetLuminaireUsingFileCache(id, 0)).GeometryCombis).Geometries;
+            Assert.Equal(1, geometries.OfType<Equipment>().Single().NoLamps);
+            Assert.Equal(42, geometries.OfType<LampGeometry>().Single().LampData.Power);
+        }
+
+        [Fact]
+        public void DoubledLampTypesBecomeOneUnderTheDesignCriteria()
+        {
+            int t5 = _catalogue.AddLampType("T5");
+            _catalogue.AddLampType("t5");
+            LastOpenedWith("3.8.9.0");
+
+            Upgrade();
+
+            Assert.Equal(t5, Run(dba => { DesignCategory lampType; dba.GetSearchCriterion("LampType", "t5", 0, false, out lampType); return lampType.ID; }));
+            Assert.Equal(new object[] { t5 }, Column("SELECT ChildID FROM NodeLink WHERE ParentID=" + (int)SuperNodes.VeilingScriteria));
+        }
+
         [Fact]
         public void LampColoursBecomeColourTemperaturesWhereNoneIsSet()
         {
