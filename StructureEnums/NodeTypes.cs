@@ -19,7 +19,6 @@ namespace StructureEnums
         DataclassContainer = 12,
         DesignGroup = 13,
         DynamicAttribute = 14,
-        Category = 15,
         FileContent = 16,
         GeometryCombiOpt = 19,
         DesignCategory = 20,
@@ -45,6 +44,7 @@ namespace StructureEnums
         ArticleNode = Article,
         FormFactor = Geometry,
         RegionPowerManagementSimulation = Region,
-        GeometricCombination = GeometryCombi
+        GeometricCombination = GeometryCombi,
+        Category = DesignCategory
     }
 }
