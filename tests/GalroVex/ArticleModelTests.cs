@@ -95,15 +95,15 @@ namespace GalroVex.Tests
             return region;
         }
 
-        private static LampGeometry Tube(string name, string color, double flux, double power, int picture)
+        private static LampGeometry Tube(string name, string color, double flux, double power, int option)
         {
             var lamp = new LampGeometry
             {
                 LampData = new LampDataObj
                 {
                     Flux = flux, Power = power, ILCOS = "FDH-" + color, Zvei = "Z" + color, Manufacturer = "Lumen", Efficacy = flux / power, SocketType = "G13",
-                    ColorTemperature = color + "0K", ColorIndex = 80 + picture * 10, UtilityFrequency = "50", IntegratedBallast = 1, RequiredBallast = 2 - picture,
-                    Width = 0.03, Height = 0.03, Length = 1.5, LifeTime = 50000, Voltage = 230, IsAbsolutePhotometry = picture == 1
+                    ColorTemperature = color + "0K", ColorIndex = 80 + option * 10, UtilityFrequency = "50", IntegratedBallast = 1, RequiredBallast = 2 - option,
+                    Width = 0.03, Height = 0.03, Length = 1.5, LifeTime = 50000, Voltage = 230, IsAbsolutePhotometry = option == 1
                 }
             };
             lamp.SetName(0, name);
