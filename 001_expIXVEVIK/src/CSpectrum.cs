@@ -1640,7 +1640,7 @@ namespace CSpectrumUtilities
 
 
 
-                Pen WellenPen = new Pen(new SolidBrush(Color.Blue), 1);
+                Pen WellenPen = new Pen(Color.Blue, 1);
                 WellenPen.Color = Color.Blue;
 
                 PointF upperLeft = new PointF(ZeichenRect.X - 0.1F, 0);
@@ -1654,8 +1654,11 @@ namespace CSpectrumUtilities
                 points.Add(upperRight);
 
                 g.DrawLines(WellenPen, points.ToArray());
-                g.FillPolygon(new SolidBrush(Color.FromArgb(200, Color.FromKnownColor(KnownColor.Control))), points.ToArray());
+                using (SolidBrush fillBrush = new SolidBrush(Color.FromArgb(200, Color.FromKnownColor(KnownColor.Control))))
+                    g.FillPolygon(fillBrush, points.ToArray());
+                WellenPen.Dispose();
             }
+            g.Dispose();
             return bmp;
         }
 
