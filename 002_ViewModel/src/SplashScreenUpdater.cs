@@ -101,6 +101,7 @@ namespace GalroVex
         {
             try
             {
+                if (_timer != null) _timer.Stop();
                 if (_updateDetector != null) _updateDetector.AbortUpdateCheck();
             }
             catch (Exception exception)
