@@ -27,7 +27,7 @@ namespace Dial.PlugInComponents.Model
             {
                 return true;
             }
-            if (obj.GetType() != typeof(BaseAttributes))
+            if (obj.GetType() != GetType())
             {
                 return false;
             }
