@@ -38,10 +38,12 @@ namespace Dial.Catalogues.SearchTableRx
                     tableName, langId);
 
             IDataReader dataReader = null;
+            bool opened = false;
 
             try
             {
                 _con.Open();
+                opened = true;
                 var command = new OleDbCommand(query, _con);
                 dataReader = command.ExecuteReader(CommandBehavior.CloseConnection);
                 SearchRowGroup newRowGroup = null;
@@ -80,6 +82,10 @@ namespace Dial.Catalogues.SearchTableRx
                 if (dataReader != null)
                 {
                     dataReader.Close();                    
+                }
+                else if (opened)
+                {
+                    _con.Close();
                 }
             }
         }
