@@ -57,7 +57,7 @@ namespace Dial.Catalogues.SearchTableRx
             _zipDecompressor = new ZipTempDecompressor();
 
             var fileList = _zipDecompressor.DecompressToDirectory(_filePath);
-            var reg = new Regex(_searchTableName.ToLower() + @"\([0-9]{1,4}\).xml");
+            var reg = new Regex(@"(^|[\\/])" + _searchTableName.ToLower() + @"\([0-9]{1,4}\)\.xml$");
             _filePath = fileList.First(s => reg.IsMatch(s.ToLower()));
 
             if (string.IsNullOrEmpty(_filePath) || !File.Exists(_filePath))
@@ -73,7 +73,7 @@ namespace Dial.Catalogues.SearchTableRx
             IObserver<SearchRow> observer = args.Item1;
             CancellationDisposable token = args.Item2;
 
-            using (var fileStream = new FileStream(_filePath, FileMode.Open))
+            using (var fileStream = new FileStream(_filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 var xmlReader = new XmlTextReader(fileStream);
                 xmlReader.XmlResolver = null;
