@@ -46,7 +46,9 @@ namespace Dial.Catalogues.SearchTableRx
                         continue;
                     }
 
-                    string entryPath = Path.Combine(fileInfo.Directory.ToString(), fileName);
+                    string entryDirectory = Path.Combine(fileInfo.Directory.ToString(), Path.GetRandomFileName());
+                    Directory.CreateDirectory(entryDirectory);
+                    string entryPath = Path.Combine(entryDirectory, fileName);
                     fileList.Add(entryPath);
 
                     using (FileStream entryStream = File.Create(entryPath))
@@ -72,6 +74,7 @@ namespace Dial.Catalogues.SearchTableRx
                 try
                 {
                     File.Delete(fileName);
+                    Directory.Delete(Path.GetDirectoryName(fileName));
                 }
                 catch (Exception)
                 {
