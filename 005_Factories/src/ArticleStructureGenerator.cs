@@ -47,11 +47,11 @@ namespace Dial.PlugInComponents
 
             if(isLampSearchTable)
             {
-                observable.Subscribe(ReadSearchRowLamps, ex => _logger.Error(ex, "The lamp data seems to be invalid."), Done);
+                observable.Subscribe(ReadSearchRowLamps, ex => { _logger.Error(ex, "The lamp data seems to be invalid."); InvokeStructureCretad(); }, Done);
             }
             else
             {
-                observable.Subscribe(ReadSearchRow, ex => _logger.Error(ex, "The luminaire data seems to be invalid."), Done);
+                observable.Subscribe(ReadSearchRow, ex => { _logger.Error(ex, "The luminaire data seems to be invalid."); InvokeStructureCretad(); }, Done);
             }
         }
 

@@ -91,7 +91,7 @@ namespace GalroVex.Tests
                 Thread.Sleep(100);
             }
             Assert.Equal(before + 1, LoggedErrors(log));
-            Assert.False(created);
+            Assert.True(created);
         }
     }
 }
