@@ -52,14 +52,14 @@ namespace Dial.PlugInComponents.Factories
                             AdditionalInfos = new Dictionary<string, string>(),
                         };
 
-                        if(article.Lamps.Contains(newLamp) == false)
-                        {
-                            article.Lamps.Add(newLamp);
-                            newLamp.UsedInArticles.Add(article);
-                        }
-
                         return newLamp;
                     });
+
+                    if(article.Lamps.Contains(lamp) == false)
+                    {
+                        article.Lamps.Add(lamp);
+                        lamp.UsedInArticles.Add(article);
+                    }
 
                     if(lamp.UsedInEquipment.Contains(equipment) == false)
                     {
