@@ -40,7 +40,10 @@ namespace NewDatabaseSupport
             {
                 _searchTableScreen = new BuildSearchTableScreen(profile, dbPath, dbPass, searchTableType);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                _errors["BuildSearchTableScreen"] = ex;
+            }
         }
 
         public NewDbSupporter(String dbPath, String dbPass, String profilePath)
@@ -223,7 +226,19 @@ namespace NewDatabaseSupport
         {
             if (Dba != null)
             { 
-                Article selectedArticle = Dba.GetLuminaireUsingFileCache(articleNodeId, langId);
+                bool reset = Dba.State == ConnectionState.Open;
+                if (!reset)
+                    Dba.OpenDBConnection();
+                Article selectedArticle;
+                try
+                {
+                    selectedArticle = Dba.GetLuminaireUsingFileCache(articleNodeId, langId);
+                }
+                finally
+                {
+                    if (!reset)
+                        Dba.CloseDBConnection();
+                }
                 List<DataItem> dataItems = ULDEngine.GetDataItems(selectedArticle);
                 if (dataItems != null)
                 {
@@ -323,6 +338,8 @@ namespace NewDatabaseSupport
 
         public bool CheckAndBuildSearchTable(bool overrideExisting, bool alwaysRefill)
         {
+            if (_searchTableScreen == null)
+                return false;
             _searchTableScreen.OverrideExisting = overrideExisting;
             _searchTableScreen.AlwaysRefill = alwaysRefill;
             if (!overrideExisting && !alwaysRefill)
