@@ -383,6 +383,7 @@ namespace NewDatabaseSupport
             timer1.Enabled = false;
             _lastTextChangedTimeStamp = -1;
             _foundArticleIds = new List<int>(_allArticleIds);
+            _firstSearch = true;
             IsSelected = false;
             InitAutocomplete();
         }
