@@ -169,7 +169,7 @@ namespace NewDatabaseSupport
 					foreach (DictionaryEntry entry in used)
 					{
 						if (entry.Value.Equals(row["DbType"])
-							&& entry.Key.Equals(row["ArticleNodeId"])
+							&& entry.Key.ToString().Equals(row["ArticleNodeId"].ToString())
 							)
 						{
 							DataRow newRow = newTable.NewRow();
