@@ -246,7 +246,7 @@ namespace NewDatabaseSupport
         #region private
         List<KeyValuePair<int, string>> _completeList;
         int _allowSelectedItemChangedEvent;
-        List<int> _foundIds;
+        List<int> _foundIds = new List<int>();
         int _maxItemWidth;
         List<int> _allArticleNodeIds;
 
@@ -264,7 +264,7 @@ namespace NewDatabaseSupport
                 #region Filter
                 if (remainingIds == null)
                     {
-                    _foundIds = new List<int>(_allArticleNodeIds);
+                    _foundIds = new List<int>(_allArticleNodeIds ?? new List<int>());
                     }
                 else
                     {
@@ -280,7 +280,7 @@ namespace NewDatabaseSupport
 
                     foreach (var pair in _completeList)
                         {
-                        tmp1.Add(new KeyValuePair<int, double>(pair.Key, Convert.ToDouble(pair.Value)));
+                        tmp1.Add(new KeyValuePair<int, double>(pair.Key, pair.Value.Length == 0 ? double.NaN : Convert.ToDouble(pair.Value)));
                         }
 
                     var sorted1 = from KeyValuePair<int, double>
@@ -293,7 +293,7 @@ namespace NewDatabaseSupport
                     _completeList.Clear();
                     foreach (var pair in sorted1)
                         {
-                        _completeList.Add(new KeyValuePair<int, string>(pair.Key, pair.Value.ToString()));
+                        _completeList.Add(new KeyValuePair<int, string>(pair.Key, double.IsNaN(pair.Value) ? string.Empty : pair.Value.ToString()));
                         }
                     }
                 else
