@@ -1084,7 +1084,8 @@ namespace SearchTableWorks
 
                 if (e.Result is NonQueryResult)
                 {
-                    if (((NonQueryResult)e.Result != NonQueryResult.Aborted) || (tmpResult == NonQueryResult.Failed))
+                    if (((NonQueryResult)e.Result != NonQueryResult.Failed)
+                        && (((NonQueryResult)e.Result != NonQueryResult.Aborted) || (tmpResult == NonQueryResult.Failed)))
                     {
                         e.Result = tmpResult;
                     }
