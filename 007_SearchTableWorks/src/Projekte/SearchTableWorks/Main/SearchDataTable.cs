@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Text;
 using SearchTableWorksEnums;
 using Dial.Data.OleDatabases;
@@ -32,8 +33,16 @@ namespace SearchTableWorks
         public SearchDataTable( int languageId, DataTable table ) :
             this ( languageId )
         {
+            CopyColumns( table, this );
             foreach ( DataRow row in table.Rows )
                 Add( row );
+        }
+
+
+        private static void CopyColumns( DataTable source, DataTable target )
+        {
+            foreach ( DataColumn column in source.Columns )
+                target.Columns.Add( column.ColumnName, column.DataType );
         }
 
 
@@ -119,10 +128,11 @@ namespace SearchTableWorks
 
         public bool Remove( DataRow row )
         {
-            if ( m_Hashes.ContainsKey( row.ItemArray ) )
+            object key = FindKey( row.ItemArray );
+            if ( key != null )
             {
-                m_Hashes.Remove( row.ItemArray );
-                Remove( row );
+                Rows.Remove( row );
+                m_Hashes.Remove( key );
                 return true;
             }
             return false;
@@ -131,7 +141,20 @@ namespace SearchTableWorks
 
         public bool Contains( DataRow row )
         {
-            return m_Hashes.ContainsKey( row.ItemArray );
+            return FindKey( row.ItemArray ) != null;
+        }
+
+
+        private object FindKey( object[ ] cells )
+        {
+            foreach ( object[ ] key in m_Hashes.Keys )
+            {
+                if ( key.Length != cells.Length ) continue;
+                int i = 0;
+                while ( i < key.Length && object.Equals( key[ i ], cells[ i ] ) ) i++;
+                if ( i == key.Length ) return key;
+            }
+            return null;
         }
 
 
@@ -159,6 +182,7 @@ namespace SearchTableWorks
         {
             QueryResult result = QueryResult.Undefined;
             table = new DataTable( );
+            CopyColumns( this, table );
 
             string searchString;
             string sortString;
@@ -235,13 +259,14 @@ namespace SearchTableWorks
             builder.Append( "Category = '" );
             builder.Append( cat );
             builder.Append( "' " );
-            builder.Append( "AND " );
+            if ( value != null )
+                builder.Append( "AND " );
 
-            switch ( value.GetType( ).ToString( ) )
+            switch ( value == null ? "" : value.GetType( ).ToString( ) )
             {
                 case "System.Double":
                     builder.Append( "NumericValue = " );
-                    builder.Append( value );
+                    builder.Append( ( ( double ) value ).ToString( CultureInfo.InvariantCulture ) );
                     sortString = "NumericValue ASC";
                     break;
                 case "System.String":
