@@ -82,7 +82,7 @@ namespace SearchTableWorks
 			var ldcSaved = false;
 			SearchTableEntry newEntry;
 
-			if (leo.LightEmittingSurface.LampCanOverridePhotometry)
+			if (leo.LightEmittingSurface != null && leo.LightEmittingSurface.LampCanOverridePhotometry)
 			{
 				Equipment LEOEquipment = null;
 				if (leo.LampDataOptionals != null)
@@ -134,7 +134,7 @@ namespace SearchTableWorks
 						ldcSaved = true;
 					}
 				}
-				foreach (LampData LDO in leo.LampDataOptionals)
+				foreach (LampData LDO in leo.LampDataOptionals ?? Enumerable.Empty<LampData>())
 				{
 					if (LDO.Equip.LampCanOverridePhotometry && LDO.Lamp != null && LDO.Lamp.PhotometryFile != null)
 					{
