@@ -92,7 +92,7 @@ namespace SearchTableWorks
                 {
                     var value1 = row1[t];
                     var foundMatchingValue = false;
-                    for (int j = 0; j < row2.ItemArray.Length; j++)
+                    for (int j = t; j <= t; j++)
                     {
                         var value2 = row2[j];
                         if (value1 == null && value2 == null)
