@@ -1386,10 +1386,8 @@ namespace Structure.Repositories
             }
 
             Image pictureImage;
-            using (MemoryStream st = new MemoryStream(pictureContent))
-            {
-                pictureImage = Image.FromStream(st);
-            }
+            MemoryStream st = new MemoryStream(pictureContent);
+            pictureImage = Image.FromStream(st);
 
             return pictureImage;
         }
