@@ -49,7 +49,7 @@ namespace Structure
             }
             set
             {
-                string s = value.Aggregate((l, t) => l + ";" + t.Replace(',', '.'));
+                string s = string.Join(";", value.Select(t => t.Replace(',', '.')));
                 SetDialDefinedInfoValue(InfoTypes.BatteryPowerSupplyValues, s);
             }
         }
@@ -65,7 +65,7 @@ namespace Structure
             }
             set
             {
-                string s = value.Aggregate((l, t) => l + ";" + t);
+                string s = string.Join(";", value);
                 SetDialDefinedInfoValue(InfoTypes.ElectricCurrentValues, s);
             }
         }
@@ -617,14 +617,14 @@ namespace Structure
         public Equipment GetDefaultEquipment()
         {
             var lampData = GetLampData();
-            var distinctlampdata = lampData.Where(x => x.Equip.SortNo == 0);
+            var distinctlampdata = lampData.Where(x => x.Equip != null && x.Equip.SortNo == 0);
 
             if (distinctlampdata.Any())
             {
                 return distinctlampdata.First().Equip;
             }
 
-            return lampData.First().Equip;
+            return lampData.Select(x => x.Equip).FirstOrDefault();
         }
 
         public LampGeometry GetDefaultLamp()
@@ -649,7 +649,7 @@ namespace Structure
                     {
                         lamp = leo.LampData.Lamp;
 
-                        if (leo.LampData.Equip.SortNo == 1)
+                        if (leo.LampData.Equip != null && leo.LampData.Equip.SortNo == 1)
                         {
                             return leo.LampData.Lamp;
                         }
@@ -658,9 +658,12 @@ namespace Structure
                     {
                         foreach (LampData lampDataObj in leo.LampDataOptionals)
                         {
+                            if (lampDataObj == null)
+                                continue;
+
                             lamp = lampDataObj.Lamp;
 
-                            if (lampDataObj.Equip.SortNo == 1)
+                            if (lampDataObj.Equip != null && lampDataObj.Equip.SortNo == 1)
                             {
                                 return lampDataObj.Lamp;
                             }
