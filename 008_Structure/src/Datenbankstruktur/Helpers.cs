@@ -159,7 +159,7 @@ namespace Structure
                 }
                 else
                 {
-                    textEncoding = new System.Text.ASCIIEncoding();
+                    textEncoding = System.Text.Encoding.Default;
                 }
 
                 string content = textEncoding.GetString(intensityContent);
