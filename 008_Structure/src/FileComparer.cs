@@ -10,7 +10,7 @@ namespace Structure
 
         public bool Equals(File x, File y)
         {
-            return (x.ID == y.ID);
+            return (x.ID == y.ID && x.Checksum == y.Checksum);
         }
 
         public int GetHashCode(File file)
