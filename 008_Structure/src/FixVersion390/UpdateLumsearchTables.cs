@@ -205,8 +205,9 @@ namespace Structure.FixTools
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                _errors.Add(new ErrorItem(ex, "Exception occured in UpdateLsGroupsTable()."));
             }
             finally
             {
@@ -271,8 +272,9 @@ namespace Structure.FixTools
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                _errors.Add(new ErrorItem(ex, "Exception occured in UpdateLsAttributesTable()."));
             }
             finally
             {
@@ -309,13 +311,15 @@ namespace Structure.FixTools
                                 "UPDATE LS_AttributeValues SET AttributeID = [NewAttributeId:] WHERE ArticleNodeID = [ArticleNodeID:] AND AttributeID = [OldAttributeID:];",
                                 new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>
                                                 {
-                                                    new OleDatabaseCommandParameter("[NewAttributeId:]", OleDbType.Integer, newAttributeId),
+                                                    new OleDatabaseCommandParameter("[NewAttributeId:]", OleDbType.Integer, -newAttributeId - 1),
                                                     new OleDatabaseCommandParameter("[ArticleNodeID:]", OleDbType.Integer, articleNodeId),
                                                     new OleDatabaseCommandParameter("[OldAttributeID:]", OleDbType.Integer, attributeId),
                                                 });
                         }
                     }
                 }
+
+                productDba.ExecuteDBNonQuery("UPDATE LS_AttributeValues SET AttributeID = -AttributeID - 1 WHERE AttributeID < 0;", null);
             }
             catch (Exception ex)
             {
@@ -332,6 +336,7 @@ namespace Structure.FixTools
             bool success = false;
             try
             {
+                productDatabaseAccess.OpenDBConnection();
                 bool found = CheckIfIndexExists(productDatabaseAccess, "ArticleNodeID", "LS_AttributeValues");
 
                 if (!found)
