@@ -659,7 +659,7 @@ namespace Structure.Repositories
                 dbParams.Add(IncludedInMeasurement);
                 dbParams.Add(Rotatable);
 
-                if (this.ExecuteDBNonQuery("INSERT INTO Geometry (ID, GeometryTypeID, Shape2DID, Shape3DID, SizeX, SizeY, SizeZ, Color, IncludedInMeasurement, Rotatable) VALUES ([ID:], [GeometryTypeID:], [Shape2DID:], [Shape3DID:], [SizeX:], [SizeY:], [SizeZ:], [Color:], [IncludedInMeasurement:], [Rotatable:])", dbParams, true) != 1)
+                if (this.ExecuteDBNonQuery("INSERT INTO Geometry (ID, GeometryTypeID, Shape2DID, Shape3DID, SizeX, SizeY, SizeZ, Color, IncludedInMeasurement, Rotatable) VALUES ([ID:], [GeometryTypeID:], [Shape2DID:], [Shape3DID:], [SizeX:], [SizeY:], [SizeZ:], [Color:], [IncludedInMeasurement:], [Rotatable:])", dbParams, transaction) != 1)
                 {
                     throw new Exception();
                 }
