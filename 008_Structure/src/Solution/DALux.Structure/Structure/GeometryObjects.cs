@@ -723,6 +723,8 @@ namespace Structure
                     if (file != null && file.NodeSubType == (int) StructureEnums.CommonFileNodeSubtype.PHOTOMETRY)
                     {
                         succ = true;
+                        if (value != null)
+                            value.NodeSubType = (int) StructureEnums.CommonFileNodeSubtype.PHOTOMETRY;
                         Files[i] = value;
                         break;
                     }
@@ -1049,11 +1051,13 @@ namespace Structure
 
         public MountingType(int mountingTypeID)
         {
+            NodeType = (int) StructureEnums.NodeType.MOUNTING_TYPE;
             m_MountingTypeID = mountingTypeID;
         }
 
         public MountingType(int mountingTypeID, double defaultDistance, double mountingHeight)
         {
+            NodeType = (int) StructureEnums.NodeType.MOUNTING_TYPE;
             m_MountingTypeID = mountingTypeID;
             m_MountingHeight = mountingHeight;
             m_DefaultDistance = defaultDistance;
