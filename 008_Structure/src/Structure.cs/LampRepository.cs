@@ -1388,7 +1388,7 @@ namespace Structure.Repositories
 
             OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> Params2 = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
             OleDatabaseCommandParameter param2 = new OleDatabaseCommandParameter("InfoType", System.Data.OleDb.OleDbType.Integer, (int)StructureEnums.InformationTypes.Status);
-            OleDatabaseCommandParameter param3 = new OleDatabaseCommandParameter("StatusDeleted", System.Data.OleDb.OleDbType.Integer, Convert.ToString(0));
+            OleDatabaseCommandParameter param3 = new OleDatabaseCommandParameter("StatusDeleted", System.Data.OleDb.OleDbType.VarWChar, Convert.ToString(0));
             Params2.Add(param2);
             Params2.Add(param3);
 
