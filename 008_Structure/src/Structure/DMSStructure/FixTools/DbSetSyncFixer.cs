@@ -66,8 +66,9 @@ namespace Structure.FixTools
 
                     if (checkColumns.Contains(insertColumns[i]))
                     {
-                        checkExistsQuery += insertColumns[i] + "=" + colNameParams[i] + " AND ";
-                        checkPara.Add(new OleDatabaseCommandParameter(colNameParams[i], databaseType, val));
+                        checkExistsQuery += insertColumns[i] + (val is DBNull ? " IS NULL" : "=" + colNameParams[i]) + " AND ";
+                        if (!(val is DBNull))
+                            checkPara.Add(new OleDatabaseCommandParameter(colNameParams[i], databaseType, val));
                     }
                 }
 
