@@ -24,6 +24,8 @@ namespace Structure.FixTools
 
                     var idMin = doubleEntries.Select(d => d.ID).Min();
                     var idMax = doubleEntries.Select(d => d.ID).Max();
+                    if (lampTypeInfo.ID != idMin)
+                        continue;
 
                     CleanDuplicates(idMin, idMax, proDbContext.Dba);
                 }
