@@ -25,7 +25,7 @@ namespace Structure.FixTools
                 var lampTypes = proDbContext.Dba.GetLampTypeList(0, false);
 
                 // nothing to insert
-                if (lampTypes.Count >= proLampTypes.Count) return;
+                if (proLampTypes.All(t => lampTypes.Any(x => x.Content.ToLower().Equals(t.Content.ToLower())))) return;
 
                 foreach (var lampTypeInfo in proLampTypes)
                 {
