@@ -41,7 +41,7 @@ namespace Structure.FixTools
             {
                 dBa.OpenDBConnection();
                 const string testForLangEntrySql = "SELECT ID, LanguageID FROM LanguageDependentInfo WHERE ID = [ID:] AND LanguageID = [LangID:];";
-                const string insertNeededInfosSql = "INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, SortNo, LanguageDependentInfoTypeID, Content) VALUES ( [ID:], [LanguageID:], 1, 0, 10, [Content:]);";
+                const string insertNeededInfosSql = "INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, SortNo, LanguageDependentInfoTypeID, Content) VALUES ( [ID:], [LangID:], 1, 0, 10, [Content:]);";
                 foreach (DataRow rowFromTemplate in langDepInfoFromTemplate.Rows)
                 {
                     int id = Convert.ToInt32(rowFromTemplate["ID"]);
