@@ -357,7 +357,7 @@ namespace Structure.Repositories
 
             var statusdeleted = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
             var infotype = new OleDatabaseCommandParameter("InfoType", OleDbType.Integer, (int)StructureEnums.InformationTypes.Status);
-            var infostatus = new OleDatabaseCommandParameter("StatusDeleted", OleDbType.Integer, Convert.ToString((int)StructureEnums.ItemStatus.Deleted));
+            var infostatus = new OleDatabaseCommandParameter("StatusDeleted", OleDbType.VarWChar, Convert.ToString((int)StructureEnums.ItemStatus.Deleted));
             statusdeleted.Add(infotype);
             statusdeleted.Add(infostatus);
 
