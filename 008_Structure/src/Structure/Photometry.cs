@@ -219,6 +219,7 @@ namespace Structure
             {
                 rollbacked = true;
                 dba.RollBackTransaction();
+                throw;
             }
             finally
             {
