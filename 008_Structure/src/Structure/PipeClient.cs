@@ -120,7 +120,8 @@ namespace Structure
                 return;
             }
 
-            _stream = new FileStream(_handle, FileAccess.ReadWrite, BufferSize, true);
+            // unbuffered, so the reading thread and writers share no stream buffer
+            _stream = new FileStream(_handle, FileAccess.ReadWrite, 1, true);
 
             Connected = true;
 
