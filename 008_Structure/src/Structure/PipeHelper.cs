@@ -174,7 +174,7 @@ namespace Structure
             List<byte> bytes = new List<byte>(GetPartNameBytes(partName));
             bytes.AddRange(BitConverter.GetBytes(number));
 
-            bytes.AddRange(BitConverter.GetBytes(value.Length));
+            bytes.AddRange(BitConverter.GetBytes(value.Length * sizeof(double)));
             for (int i = 0; i < value.Length; i++)
             {
                 bytes.AddRange(BitConverter.GetBytes(value[i]));
