@@ -45,6 +45,7 @@ namespace Structure
         private const uint DUPLEX = 0x00000003;
         private const uint FILE_FLAG_OVERLAPPED = 0x40000000;
         private const int BUFFER_SIZE = 4096;
+        private const int ERROR_PIPE_CONNECTED = 535;
 
         [DllImport("kernel32.dll", SetLastError = true)]
         private static extern SafeFileHandle CreateNamedPipe(
@@ -134,6 +135,14 @@ namespace Structure
             pc.Connect();
             pc.Disconnect();
 
+            lock (_clients)
+            {
+                foreach (Client c in _clients)
+                {
+                    c.stream.Close();
+                    c.handle.Close();
+                }
+            }
             _clients = new List<Client>();
 
             Running = false;
@@ -172,11 +181,14 @@ namespace Structure
                     return;
 
                 fConnected = ConnectNamedPipe(clientPipeHandle, IntPtr.Zero);
+                if (fConnected == 0 && Marshal.GetLastWin32Error() == ERROR_PIPE_CONNECTED)
+                    fConnected = 1;
 
                     // If the client connected, store the pipe handle and add it to the collection.
                     if (fConnected != 0)
                     {
                         Client c = new Client() { handle = clientPipeHandle, Guid = System.Guid.NewGuid().ToString() };
+                        c.stream = new FileStream(c.handle, FileAccess.ReadWrite, BUFFER_SIZE, true);
                         Client state = c;
 
                         lock (_clients) { _clients.Add(state); }
@@ -192,8 +204,6 @@ namespace Structure
         private void Read(object clientObj)
         {
             Client client = (Client)clientObj;
-
-            client.stream = new FileStream(client.handle, FileAccess.ReadWrite, BUFFER_SIZE, true);
 
             byte[] message;
 
