@@ -297,6 +297,8 @@ namespace Structure.Repositories
             if (newNode)
             {
                 this.BeginTransaction();
+                try
+                {
                 foreach (Information tmp in luminaire.Infos)
                 {
                     if (tmp.DialDefined == 1 && tmp.InformationTypeID == (int)StructureEnums.InformationTypes.UpdateGUID)
@@ -460,6 +462,12 @@ namespace Structure.Repositories
                 {
                     throw new System.Exception("Article-Node-Creation failed");
                 }
+                }
+                catch
+                {
+                    this.RollBackTransaction();
+                    throw;
+                }
             }
             else
             {
@@ -470,6 +478,8 @@ namespace Structure.Repositories
                 // Update
 
                 this.BeginTransaction();
+                try
+                {
 
                 this.SaveArticleStatus(luminaire.ID, luminaire.Status, true);
                 this.UpdateArticleLastModified(luminaire.ArticleInfoID, true);
@@ -633,6 +643,12 @@ namespace Structure.Repositories
                 structLib.CleanUpDatabase(transaction: true);
                 this.EndTransaction();
                 return luminaire.ID;
+                }
+                catch
+                {
+                    this.RollBackTransaction();
+                    throw;
+                }
             }
         }    /// <summary>
              /// Removes any existing article-to-region relations in the DB.
@@ -690,7 +706,7 @@ namespace Structure.Repositories
             parameters.Add(new OleDatabaseCommandParameter("LastModified", OleDbType.Date, DateTime.UtcNow));
             parameters.Add(new OleDatabaseCommandParameter("ArticleID", OleDbType.Integer, articleId));
 
-            this.ExecuteDBNonQuery("UPDATE Article SET LastModified=[LastModified:] WHERE ID=[ArticleID]", parameters, transaction);
+            this.ExecuteDBNonQuery("UPDATE Article SET LastModified=[LastModified:] WHERE ID=[ArticleID:]", parameters, transaction);
         }
 
         public int GetArticleInfoId(int articleId, bool transaction)
