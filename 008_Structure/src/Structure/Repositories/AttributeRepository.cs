@@ -561,6 +561,8 @@ ORDER BY c.SortNo, a.SortIndex;";
         public DbCommandTypeResult UpdateAttribute(DynamicAttribute attribute)
         {
             _dbi.BeginTransaction();
+            try
+            {
 
             var repository = Locator.Resolve<StructureRepository>();
             repository.DeleteAllLangDepInfoLinks(attribute.ID, true);
@@ -582,6 +584,12 @@ ORDER BY c.SortNo, a.SortIndex;";
 
             _dbi.ExecuteDBNonQuery(sql, param, true);
             _dbi.EndTransaction();
+            }
+            catch
+            {
+                _dbi.RollBackTransaction();
+                throw;
+            }
 
             return DbCommandTypeResult.Updated;
         }
@@ -593,6 +601,8 @@ ORDER BY c.SortNo, a.SortIndex;";
         public DbCommandTypeResult InsertAttribute(DynamicAttribute attribute)
         {
             _dbi.BeginTransaction();
+            try
+            {
 
             var repository = Locator.Resolve<StructureRepository>();
             repository.SaveLangDepInfoList(attribute, true);
@@ -613,6 +623,12 @@ ORDER BY c.SortNo, a.SortIndex;";
             repository.CreateLinkIfNotExists(TopNode.TranslatableObject, TableNames.LanguageDependentInfo, attribute.ID, TableNames.LanguageDependentInfo, 0, true);
             _dbi.ExecuteDBNonQuery(sql, param, true);
             _dbi.EndTransaction();
+            }
+            catch
+            {
+                _dbi.RollBackTransaction();
+                throw;
+            }
 
             return DbCommandTypeResult.Added;
         }
