@@ -207,7 +207,7 @@ namespace Structure.Repositories
     {
       var structureRepository = Locator.Resolve<StructureRepository>();
       var nodes = structureRepository.GetSubNodes(TopNode.Pool,
-        (int) NodeSubTypes.Region,
+        (int) NodeTypes.Region,
         useTransaction);
 
       var regions = nodes.Select(node => GetById(node.Id,
