@@ -609,10 +609,14 @@ namespace Structure.Repositories
         {
             OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameter = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>()
                                         {
-                                            new OleDatabaseCommandParameter("ChildID", OleDbType.Integer, childId),
-                                            new OleDatabaseCommandParameter("ParentID", OleDbType.VarChar, parentIds.Select(x => x.ToString()).Aggregate((cur, next) => cur + "," + next))
+                                            new OleDatabaseCommandParameter("ChildID", OleDbType.Integer, childId)
                                         };
-            ExecuteDBNonQuery("DELETE FROM NodeLink WHERE ChildID=[ChildID:] AND ParentID NOT IN ([ParentID:])", parameter, transaction);
+            for (int i = 0; i < parentIds.Count; i++)
+            {
+                parameter.Add(new OleDatabaseCommandParameter("ParentID" + i, OleDbType.Integer, parentIds[i]));
+            }
+
+            ExecuteDBNonQuery("DELETE FROM NodeLink WHERE ChildID=[ChildID:] AND ParentID NOT IN (" + string.Join(", ", parentIds.Select((x, i) => "[ParentID" + i + ":]")) + ")", parameter, transaction);
         }
 
         /// <summary>
@@ -909,7 +913,7 @@ namespace Structure.Repositories
                                             new OleDatabaseCommandParameter("NodeID", OleDbType.Integer, nodeID)
                                         };
 
-            DataTable resultTable = ExecuteDBQuery(@"SELECT LanguageDependentInfo.ID, LanguageDependentInfo.LanguageID, LanguageDependentInfo.DialDefined, LanguageDependentInfo.SortNo, LanguageDependentInfo.LanguageDependentInfoTypeID, LanguageDependentInfo.Content, LanguageDependentInfoLink.TypeName
+            DataTable resultTable = ExecuteDBQuery(@"SELECT LanguageDependentInfo.ID, LanguageDependentInfo.LanguageID, LanguageDependentInfo.DialDefined, LanguageDependentInfoLink.SortNo, LanguageDependentInfo.LanguageDependentInfoTypeID, LanguageDependentInfo.Content, LanguageDependentInfoLink.TypeName
                             FROM LanguageDependentInfoLink INNER JOIN LanguageDependentInfo ON LanguageDependentInfoLink.ChildID = LanguageDependentInfo.ID
                             WHERE LanguageDependentInfoLink.ParentID=[NodeID:]", parameter, transaction);
 
