@@ -66,12 +66,7 @@ namespace Structure
                     }
                     else
                     {
-                        nameLDI.Content = name;
-                        nameLDI.ID = langDepInfoID;
-                        nameLDI.DialDefined = 1;
-                        nameLDI.InformationTypeID = (int)StructureEnums.LanguageDependentInfoTypes.DesignGroupName;
-                        nameLDI.LangID = langID;
-                        m_LangDepInfos.Add(nameLDI);
+                        ldi.Translations[langID] = name;
                         break;
                     }
                 }
