@@ -43,6 +43,8 @@ namespace Structure
                 {
                     if (Files[i] != null && Files[i].NodeSubType == (int)StructureEnums.M3dTypes.PictureFilter)
                     {
+                        if (value != null)
+                            value.NodeSubType = (int)StructureEnums.M3dTypes.PictureFilter;
                         Files[i] = value;
                         hasset = true;
                         break;
