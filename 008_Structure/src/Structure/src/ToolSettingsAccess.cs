@@ -216,7 +216,7 @@ namespace Structure {
         {
             bool logoReset = false;
             ToolSettings importedSettings = settings;
-            DictionaryValueType contentToLoad = (databaseLabel == null)
+            DictionaryValueType contentToLoad = (databaseLabel == null || importedSettings.DatabaseSettings == null || !importedSettings.DatabaseSettings.ContainsKey(databaseLabel))
                 ? importedSettings.Content
                 : importedSettings.DatabaseSettings[databaseLabel];
 
