@@ -1574,7 +1574,7 @@ namespace Structure
                     }
                     else if (ucs4Cdata[0] == '"' && ucs4Cdata[1] == 'I' && ucs4Cdata[2] == 'D' && ucs4Cdata[3] == '"')
                     {
-                        enc = Encoding.UTF7;
+                        enc = Encoding.UTF8;
                     }
                     else if (ucs4Cdata[0] == '"' && ucs4Cdata[1] == 0xEF && ucs4Cdata[2] == 0xBB && ucs4Cdata[3] == 0xBF)
                     {
