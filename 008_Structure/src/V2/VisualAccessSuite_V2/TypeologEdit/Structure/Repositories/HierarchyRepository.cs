@@ -424,6 +424,7 @@ namespace Structure.Repositories
                 FileRepository fileRepository = Locator.Resolve<FileRepository>();
 
                 HierarchyItemNode node = new HierarchyItemNode();
+                node.ID = hierarchyItemNodeID;
 
                 node.Infos = structureRepository.GetInformationList(hierarchyItemNodeID, transaction);
                 node.LangDepInfos = structureRepository.GetLanguageDependentInformationList(hierarchyItemNodeID, 0, transaction);
