@@ -390,7 +390,7 @@ namespace Structure.Repositories
 
         private int GetAccessoryCombinationUseInTemplateCount(int combiId, bool transaction)
         {
-            string query = @"SELECT Count(Node.ID) AS AnzahlvonID FROM Node INNER JOIN (Information INNER JOIN InformationLink ON Information.ID = InformationLink.ChildID) ON Node.ID = InformationLink.ParentID GROUP BY Node.NodeTypeID, Node.NodeSubTypeID, Information.DialDefined, Information.InformationTypeID, Information.Content HAVING (((Node.NodeTypeID)=21) AND ((Node.NodeSubTypeID)=48) AND ((Information.DialDefined)=1) AND ((Information.InformationTypeID)=41) AND ((Information.[Content]) LIKE ""%[ContentToFind:]%"");".Replace("[ContentToFind:]", combiId + "#");
+            string query = @"SELECT Count(Node.ID) AS AnzahlvonID FROM Node INNER JOIN (Information INNER JOIN InformationLink ON Information.ID = InformationLink.ChildID) ON Node.ID = InformationLink.ParentID WHERE (((Node.NodeTypeID)=21) AND ((Node.NodeSubTypeID)=48) AND ((Information.DialDefined)=1) AND ((Information.InformationTypeID)=41) AND ((Information.[Content]) LIKE ""%[ContentToFind:]%"");".Replace("[ContentToFind:]", combiId + "#");
 
             using (DataTable dataTable = ExecuteDBQuery(query, null, transaction))
             {
@@ -1174,7 +1174,7 @@ namespace Structure.Repositories
             // Deleted Status
             param = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
             param.Add(new OleDatabaseCommandParameter("InfoType", OleDbType.Integer, 8)); // =8
-            param.Add(new OleDatabaseCommandParameter("StatusDeleted", OleDbType.Integer, Convert.ToString(0))); // =0
+            param.Add(new OleDatabaseCommandParameter("StatusDeleted", OleDbType.VarWChar, Convert.ToString(0))); // =0
 
             var deletedNodes = this.ExecuteDBQuery("SELECT InformationLink.ParentID AS ID\r\n" +
                                                    "            FROM (InformationType INNER JOIN Information ON (InformationType.DialDefined = Information.DialDefined) AND (InformationType.ID = Information.InformationTypeID)) INNER JOIN InformationLink ON Information.ID = InformationLink.ChildID\r\n" +
