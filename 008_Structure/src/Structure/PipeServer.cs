@@ -188,7 +188,7 @@ namespace Structure
                     if (fConnected != 0)
                     {
                         Client c = new Client() { handle = clientPipeHandle, Guid = System.Guid.NewGuid().ToString() };
-                        c.stream = new FileStream(c.handle, FileAccess.ReadWrite, BUFFER_SIZE, true);
+                        c.stream = new FileStream(c.handle, FileAccess.ReadWrite, 1, true);
                         Client state = c;
 
                         lock (_clients) { _clients.Add(state); }
