@@ -51,6 +51,18 @@ namespace GalroVex.Tests
         }
 
         [Fact]
+        public void ReadArticles_LampOfASharedEquipment_BelongsToEachArticle()
+        {
+            bool created;
+            string[][] rows = SearchTableTestData.Rows.Where(r => r[0] != "102" || r[1] != "Lamp").ToArray();
+            ArticleStructureGenerator generator = Read("SearchTable", SearchTableTestData.Xml("SearchTable", 1031, rows), false, out created);
+
+            Assert.True(created);
+            Assert.Equal(new[] { 301 }, generator.Articles[102].Lamps.Select(l => l.NodeId));
+            Assert.Equal(new[] { 101, 102 }, generator.Lamps[301].UsedInArticles.Select(a => a.NodeId).OrderBy(i => i));
+        }
+
+        [Fact]
         public void ReadArticles_LampSearchTable_BuildsTheLamps()
         {
             bool created;

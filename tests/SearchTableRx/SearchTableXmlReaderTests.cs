@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
 using Dial.Catalogues.SearchTableRx;
+using ICSharpCode.SharpZipLib.Zip;
 using SearchTableWorksEnums;
 using Xunit;
 
@@ -54,6 +56,41 @@ namespace GalroVex.Tests
             // a numbered additional text the category list does not name is kept as its text
             Assert.Equal(SearchCategories.AdditionalText, additional.Category);
             Assert.Equal("AdditionalText42", additional.CategoryString);
+        }
+
+        [Fact]
+        public void ReadXmlAsync_ZipWithBothTables_ReadsTheAskedOne()
+        {
+            string table = SearchTableTestData.Write(SearchTableTestData.NewDirectory(), "SearchTable", 1031,
+                                                     SearchTableTestData.Xml("SearchTable", 1031, SearchTableTestData.Rows), false);
+            string path = SearchTableTestData.Write(SearchTableTestData.NewDirectory(), "LampSearchTable", 1031,
+                                                    SearchTableTestData.Xml("LampSearchTable", 1031, SearchTableTestData.LampRows), true);
+            using (var zipFile = new ZipFile(path))
+            {
+                zipFile.BeginUpdate();
+                zipFile.Add(table, Path.GetFileName(table));
+                zipFile.CommitUpdate();
+            }
+
+            IList<SearchRow> read = new SearchTableXmlReader(path).ReadXmlAsync().ToList().Timeout(TimeSpan.FromSeconds(30)).Wait();
+
+            Assert.Equal(SearchTableTestData.Rows.Length, read.Count);
+        }
+
+        [Fact]
+        public void ReadXmlAsync_Zip_LeavesAFileOfTheSameNameBesideIt()
+        {
+            string directory = SearchTableTestData.NewDirectory();
+            string own = SearchTableTestData.Write(directory, "SearchTable", 1031, "<DocumentElement />", false);
+            string path = SearchTableTestData.Write(directory, "SearchTable", 1031,
+                                                    SearchTableTestData.Xml("SearchTable", 1031, SearchTableTestData.Rows), true);
+
+            using (var reader = new SearchTableXmlReader(path))
+            {
+                Assert.Equal(SearchTableTestData.Rows.Length, reader.ReadXmlAsync().ToList().Timeout(TimeSpan.FromSeconds(30)).Wait().Count);
+            }
+
+            Assert.Equal("<DocumentElement />", File.ReadAllText(own));
         }
 
         [Fact]
