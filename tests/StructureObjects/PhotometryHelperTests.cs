@@ -146,6 +146,17 @@ namespace GalroVex.Tests
         }
 
         [Fact]
+        public void AReplacedPhotometryOfALightEmittingSurfaceIsExported()
+        {
+            var leo = new PhotometricGeometry { ID = 7, LampCanOverridePhotometry = false, LDC = new Structure.File("old.ldt", Ldt(intensities: "90\n60\n30")) };
+            leo.LDC = new Structure.File("dl.ldt", Ldt());
+            string[] lines = ExportDownlight(leo, LampCombi(new Equipment(3, 2, 40) { FluxCorrectionFactor = 1 }, "LED 20W", "830", 1200, 90),
+                                             LampCombi(new Equipment(4, 1, 25) { FluxCorrectionFactor = 1 }, "LED 10W", "840", 800, 80), 1, "DL-1-7.ldt");
+
+            Assert.Equal(new[] { "300", "200", "100" }, lines.Skip(lines.Length - 4).Take(3));
+        }
+
+        [Fact]
         public void AnEquipmentsOwnPhotometryIsExportedWithItsStandardLampFirst()
         {
             var leo = new PhotometricGeometry { ID = 7, LampCanOverridePhotometry = true, LDC = new Structure.File("dl.ldt", Ldt()) };
