@@ -35,6 +35,21 @@ namespace GalroVex.Tests
         }
 
         [Fact]
+        public void AMaintenanceFactorPartIsReadBackWithItsThreeValues()
+        {
+            var lamp = new LampGeometry { LampData = new LampDataObj { ILCOS = "FD-58", Manufacturer = "Maker", SocketType = "G13" } };
+            lamp.SetName(0, "T8 58W");
+            lamp.SetDescription(0, "Tube");
+            lamp.EanGtin = "4001";
+            lamp.LampMFs.Add(new LampMF { BurningTime = 6000, LumenMaintenanceFactor = 0.95, SurvivalFactor = 0.99 });
+
+            byte[] message = PipeHelper.BuildLampMessage(lamp);
+
+            Part factors = PipeHelper.GetParts(message).Single(p => p.PartName == "LampMF");
+            Assert.Equal(new[] { 6000, 0.95, 0.99 }, Enumerable.Range(0, factors.ValueLength / sizeof(double)).Select(i => PipeHelper.GetDouble(message, factors.ValueStartIndex + i * sizeof(double))));
+        }
+
+        [Fact]
         public void SubPartsAreReadBelowTheirPart()
         {
             byte[] body = PipeHelper.CreatePart("Lamp", 2, "L", new System.Collections.Generic.List<byte[]> { PipeHelper.CreatePart("Flux", 0, 1000.0), PipeHelper.CreatePart("Count", 0, 3) })
