@@ -131,6 +131,16 @@ namespace GalroVex.Tests
             }
         }
 
+        [Fact]
+        public void WithoutTheCatalogueFile_NoSearchTableIsBuilt_AndTheErrorIsKept()
+        {
+            using (var supporter = new NewDbSupporter(_catalogue.File("missing.dxb"), string.Empty, Profile()))
+            {
+                Assert.False(supporter.CheckAndBuildSearchTable(false, false));
+                Assert.IsType<FileNotFoundException>(supporter.Errors["BuildSearchTableScreen"]);
+            }
+        }
+
         [Theory]
         [InlineData(null, true)] // as the template states it
         [InlineData("3.8.9.9", false)]
@@ -227,6 +237,17 @@ namespace GalroVex.Tests
                 supporter.OpenCon();
                 Image chart = supporter.GetProductLdcNoEmergencyLdc(spot, -1, 0, 120);
                 supporter.CloseCon();
+                Assert.Equal(Pixels(Helper.GetLdcImage(Ldt(intensities: "400\n100\n0"), 120)), Pixels(chart));
+            }
+        }
+
+        [Fact]
+        public void TheLightDistributionNotForEmergencyLight_IsFoundAlsoWithTheConnectionClosed()
+        {
+            int spot = SaveSpot(_catalogue, "Spot");
+            using (var supporter = new NewDbSupporter(_catalogue.Path, string.Empty, Profile()))
+            {
+                Image chart = supporter.GetProductLdcNoEmergencyLdc(spot, -1, 0, 120);
                 Assert.Equal(Pixels(Helper.GetLdcImage(Ldt(intensities: "400\n100\n0"), 120)), Pixels(chart));
             }
         }
