@@ -1479,7 +1479,7 @@ namespace SearchTableWorks
                                             }
                                             break;
                                         case SearchCategories.CategorySurfaceMounting:
-                                            if (art.MountingNode != null && art.MountingNode.RalnerenMountingType == 16)
+                                            if (art.MountingNode != null && art.MountingNode.DialuxMountingType == 16)
                                             {
                                                 value = art.MountingNode.DefaultDistance;
                                                 foreach (var langId in langIds)

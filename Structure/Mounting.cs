@@ -47,11 +47,6 @@ namespace Structure
 			set { m_DialuxMountingType = value; }
 		}
 
-		public int RalnerenMountingType
-		{
-			get { return m_DialuxMountingType; }
-		}
-
 		#region IComparable<Mounting> Members
 
 		public int CompareTo(Mounting other)
