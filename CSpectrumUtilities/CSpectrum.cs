@@ -546,7 +546,7 @@ namespace CSpectrumUtilities
                     double lamdaEval;
                     double lambda1, lambda2, int1, int2;
 
-                    double steini;
+                    double lambdaSpan;
 
                     bool flag1 = false;
                     bool flag2 = false;
@@ -586,13 +586,13 @@ namespace CSpectrumUtilities
 
                             }
                         }
-                        steini = lambda2 - lambda1;
-                        if (steini <= stepLambda)
+                        lambdaSpan = lambda2 - lambda1;
+                        if (lambdaSpan <= stepLambda)
                             toRet.Add((int)lamdaEval, lamdaEval == lambda2 ? int2 : int1, false);
                         else
                         {
                             double lambdaDif = lamdaEval - lambda1;
-                            toRet.Add((int)lamdaEval, (lambdaDif / steini) * (int2 - int1) + int1, false);
+                            toRet.Add((int)lamdaEval, (lambdaDif / lambdaSpan) * (int2 - int1) + int1, false);
                         }
                     }
                 }

@@ -51,10 +51,10 @@ namespace SearchTableWorks
                 case SearchCategories.SwitchingFeature:
                      foreach (int langId in langIds)
                         {
-                        SearchTableEntry sting = new SearchTableEntry(articleId, langId, part, searchCategory,
+                        SearchTableEntry entry = new SearchTableEntry(articleId, langId, part, searchCategory,
                                                                       lampId,
                                                                       group.ID);
-                        entries.Add(sting);
+                        entries.Add(entry);
                         }
                      break;
                 }
@@ -66,34 +66,34 @@ namespace SearchTableWorks
             {
             foreach (int langId in langIds)
                 {
-                SearchTableEntry sting = new SearchTableEntry(articleId, langId, part, searchCategory);
-                sting.ParentId = group.ID;
+                SearchTableEntry entry = new SearchTableEntry(articleId, langId, part, searchCategory);
+                entry.ParentId = group.ID;
                 switch (searchCategory)
                     {
                     case SearchCategories.ShortDescription:
-                        sting.Value = group.GetName(langId);
+                        entry.Value = group.GetName(langId);
                         break;
                     case SearchCategories.ArticleId:
-                        sting.Value = group.ID;
+                        entry.Value = group.ID;
                         break;
                     case SearchCategories.ProductPhotoNr:
                         if (group.Picture1 != null)
-                            sting.Value = group.Picture1.ID;
+                            entry.Value = group.Picture1.ID;
                         break;
                     case SearchCategories.TechnicalDrawingNr:
                         if (group.Picture2 != null)
-                            sting.Value = group.Picture2.ID;
+                            entry.Value = group.Picture2.ID;
                         break;
                     case SearchCategories.LongtextTextblockNr:
                         if (group.Description != null)
-                            sting.Value = group.Description.ID;
+                            entry.Value = group.Description.ID;
                         break;
                     case SearchCategories.LineNumberOfFamilyMember:
-                        sting.Value = (double)group.SortNo;
+                        entry.Value = (double)group.SortNo;
                         break;
                     }
-                if (!sting.IsNullOrEmpty && !entries.Contains(sting))
-                    entries.Add(sting);
+                if (!entry.IsNullOrEmpty && !entries.Contains(entry))
+                    entries.Add(entry);
                 }
             }
         }

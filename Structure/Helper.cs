@@ -1714,7 +1714,7 @@ namespace Structure
                         {
 
                             var rowID = (int)dataTable.Rows[i][0];
-                            var languageID = (int)dataTable.Rows[i][3];
+                            var dialDefined = (int)dataTable.Rows[i][3];
 
                             for (int l = 1; l < csvLine.Length; l++) //Skip Header
                             {
@@ -1731,7 +1731,7 @@ namespace Structure
                                     //trouble might be ahead when importing csv files without any content in the last column -> resize array!
                                     Array.Resize(ref itemCol, dataTable.Columns.Count);
 
-                                    if (Convert.ToInt32(itemCol[0]) == rowID && Convert.ToInt32(itemCol[3]) == languageID)
+                                    if (Convert.ToInt32(itemCol[0]) == rowID && Convert.ToInt32(itemCol[3]) == dialDefined)
                                     {
                                         if (!colNameList.ContainsKey(dataTable.Columns[c].ColumnName) || dataTable.Columns[c].ReadOnly) break;
 
@@ -1742,25 +1742,23 @@ namespace Structure
                                             oldValue = (string)dataTable.Rows[i][c];
                                         }
 
-                                        var itemColcrLlength = itemCol[colNameList[dataTable.Columns[c].ColumnName]];
-                                        if (itemColcrLlength != null)
+                                        var csvValue = itemCol[colNameList[dataTable.Columns[c].ColumnName]];
+                                        if (csvValue != null)
                                         {
-                                            if (itemColcrLlength.Replace("\r", "\r\n").Trim(new[] { '"' }) != string.Empty)
+                                            if (csvValue.Replace("\r", "\r\n").Trim(new[] { '"' }) != string.Empty)
                                             {
-                                                dataTable.Rows[i][c] = itemColcrLlength.Replace("\r", "\r\n").Trim(new[] { '"' });
+                                                dataTable.Rows[i][c] = csvValue.Replace("\r", "\r\n").Trim(new[] { '"' });
                                             }
                                         }
 
                                         var newValue = dataTable.Rows[i][c] == DBNull.Value ? null : (string)dataTable.Rows[i][c];
                                         if (oldValue == newValue) break;
 
-                                        var ctr = rowID;
-                                        var ccl = Convert.ToInt32(dataTable.Columns[c].ColumnName);
-                                        var cln = Convert.ToInt32(itemCol[1]);
-                                        var ccl2 = languageID;
-                                        object cch = "changed";
-                                        var cnote = itemCol[2];
-                                        changedTexts.Add(new TranslationChange(ctr, ccl, cln, ccl2, oldValue, newValue, cch, cnote));
+                                        var languageId = Convert.ToInt32(dataTable.Columns[c].ColumnName);
+                                        var typeId = Convert.ToInt32(itemCol[1]);
+                                        object cellTag = "changed";
+                                        var typeName = itemCol[2];
+                                        changedTexts.Add(new TranslationChange(rowID, languageId, typeId, dialDefined, oldValue, newValue, cellTag, typeName));
                                         break;
                                     }
                                 }
@@ -2378,14 +2376,14 @@ namespace Structure
                     //more than one LampData should not occur
                     if (lightEmittingObj.LampDataOptionals != null)
                     {
-                        var oiv = -10;
+                        var previousEquipmentId = -10;
                         foreach (LampData ld in lightEmittingObj.LampDataOptionals)
                         {
-                            if (oiv != -10 && oiv != ld.Equip.ID)
+                            if (previousEquipmentId != -10 && previousEquipmentId != ld.Equip.ID)
                             {
                                 return LuminaireType.Complex;
                             }
-                            oiv = ld.Equip.ID;
+                            previousEquipmentId = ld.Equip.ID;
                         }
                     }
                 }

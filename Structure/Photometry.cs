@@ -97,10 +97,10 @@ namespace Structure
                 {
                     List<string> fileLines = text.Replace("\r", "").Replace("\t", " ").Split('\n').ToList();
                     PhotometricIESFunctions p = new PhotometricIESFunctions();
-                    string[] usedesdesLine;
-                    p.GetMultipleUseLine(fileLines, out usedesdesLine);
+                    string[] multipleUseLine;
+                    p.GetMultipleUseLine(fileLines, out multipleUseLine);
                     double lum = -1;
-                    Helper.ParseToDouble(usedesdesLine[1], out lum);
+                    Helper.ParseToDouble(multipleUseLine[1], out lum);
 
                     if (lum < 0)
                         return StructureEnums.PhotometryMeasurementType.Absolute;

@@ -32,9 +32,9 @@ namespace Structure.FixTools
 
         private bool IsColumnExistsWithinTable(string columnName)
         {
-            var lampDataStaza = _dba.ExecuteDBQuery("SELECT TOP 1 * FROM LampData", null, false);
+            var lampDataTable = _dba.ExecuteDBQuery("SELECT TOP 1 * FROM LampData", null, false);
 
-            return lampDataStaza.Columns.Contains(columnName);
+            return lampDataTable.Columns.Contains(columnName);
         }
 
         #endregion

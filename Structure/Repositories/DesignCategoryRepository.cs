@@ -185,8 +185,7 @@ namespace Structure.Repositories
                 int langDepInfoID = System.Convert.ToInt32(result.Rows[i]["LangDepInfoID"]);
                 string designCriterionName = (string)result.Rows[i]["DCName"];
                 int nodeID = System.Convert.ToInt32(result.Rows[i]["NodeID"]);
-                int fuctID = designCriterionID;
-                int[] tag = { nodeID, fuctID };
+                int[] tag = { nodeID, designCriterionID };
                 LanguageDependentInformation ldi = new LanguageDependentInformation {ID = langDepInfoID, Content = designCriterionName, LangID = langID, InformationTypeID = 10, DialDefined = 1, Tag = tag};
                 dxIDNameList.Add(ldi);
             }

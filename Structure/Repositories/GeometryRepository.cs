@@ -1205,14 +1205,14 @@ namespace Structure.Repositories
             repositoryStorage.TempIdTable.Add(luminaireCase, null);
             if (luminaireCase.Infos.Count > 0)
 			{
-                // bounden of Luminaire Case = Luminaire Type Info item
-                // get bounden and set in TempIdTable, remove extra Info item
+                // luminaire type id of Luminaire Case = Luminaire Type Info item
+                // get luminaire type id and set in TempIdTable, remove extra Info item
 				for (int i = (luminaireCase.Infos.Count - 1); i >= 0; i--)
 				{
                     if( luminaireCase.Infos[i].DialDefined == 1 && luminaireCase.Infos[i].InformationTypeID == (int)InfoTypes.InformationDialDefined_LB_Lichtstrom)
 					{
-                        int bounden = (int)luminaireCase.Infos[i].NumericContent;
-                        repositoryStorage.TempIdTable[luminaireCase] = bounden;
+                        int luminaireTypeId = (int)luminaireCase.Infos[i].NumericContent;
+                        repositoryStorage.TempIdTable[luminaireCase] = luminaireTypeId;
                         luminaireCase.Infos.RemoveAt(i);
                         break;
 					}

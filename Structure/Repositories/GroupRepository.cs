@@ -59,7 +59,7 @@ namespace Structure.Repositories
 
         public int SaveGroup(Group groupItem, bool newGroup)
         {
-            StructureRepository strrp = Locator.Resolve<StructureRepository>();
+            StructureRepository structureRepository = Locator.Resolve<StructureRepository>();
             FileRepository fr = Locator.Resolve<FileRepository>();
 
             if (groupItem.UpdateGUID == string.Empty)
@@ -83,7 +83,7 @@ namespace Structure.Repositories
                                 if (NewInformation.InformationTypeID == (int)InformationTypes.CatNumber)
                                 {
                                     // Catalogue number
-                                    int DBInformation = strrp.CheckInformationInDB(NewInformation, true);
+                                    int DBInformation = structureRepository.CheckInformationInDB(NewInformation, true);
                                     if (DBInformation != -1)
                                     {
                                         // Reset only, if catalogue number already in use!
@@ -100,12 +100,12 @@ namespace Structure.Repositories
                         }
                     }
 
-                    int groupNodeID = strrp.CreateNewNode((int)NodeTypes.Group, groupItem.NodeSubType, string.Empty, true);
+                    int groupNodeID = structureRepository.CreateNewNode((int)NodeTypes.Group, groupItem.NodeSubType, string.Empty, true);
                     if (groupNodeID == -1)
                     {
                         throw new Exception();
                     }
-                    strrp.CreateLink((int)StructureEnums.NodeTypes.CatalogPart, StructureEnums.TableNames.Node, groupNodeID, StructureEnums.TableNames.Node);
+                    structureRepository.CreateLink((int)StructureEnums.NodeTypes.CatalogPart, StructureEnums.TableNames.Node, groupNodeID, StructureEnums.TableNames.Node);
 
                     foreach (NumberedObject no in groupItem.ContentList)
                     {
@@ -114,17 +114,17 @@ namespace Structure.Repositories
                         if (no.Content is Information && !(no.Content is LanguageDependentInformation))
                         {
                             Information newInformation = (Information)no.Content;
-                            int informationID = strrp.CheckInformationInDB(newInformation, true);
+                            int informationID = structureRepository.CheckInformationInDB(newInformation, true);
                             if (informationID == -1)
                             {
-                                int newInformationID = strrp.GetNextFreeId("Information", true);
+                                int newInformationID = structureRepository.GetNextFreeId("Information", true);
                                 newInformation.ID = newInformationID;
-                                strrp.SaveInformation(newInformation);
-                                strrp.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, newInformation.ID, StructureEnums.TableNames.Information, sortNo);
+                                structureRepository.SaveInformation(newInformation);
+                                structureRepository.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, newInformation.ID, StructureEnums.TableNames.Information, sortNo);
                             }
                             else
                             {
-                                strrp.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, informationID, StructureEnums.TableNames.Information, sortNo);
+                                structureRepository.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, informationID, StructureEnums.TableNames.Information, sortNo);
                             }
                         }
                             // content of type languageDependentinformation
@@ -135,18 +135,18 @@ namespace Structure.Repositories
                             {
                                 newLanguageDependentInformation.TypeName = "0";
                             }
-                            int langDepInfoID = strrp.CheckLanguageDependentInformationInDB(newLanguageDependentInformation, true);
+                            int langDepInfoID = structureRepository.CheckLanguageDependentInformationInDB(newLanguageDependentInformation, true);
 
                             if (langDepInfoID == -1)
                             {
-                                int newLangDepInfoID = strrp.GetNextFreeId("LanguageDependentInfo", true);
+                                int newLangDepInfoID = structureRepository.GetNextFreeId("LanguageDependentInfo", true);
                                 newLanguageDependentInformation.ID = newLangDepInfoID;
-                                strrp.SaveLanguageDependentInformation(newLanguageDependentInformation);
-                                strrp.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, newLanguageDependentInformation.ID, StructureEnums.TableNames.LanguageDependentInformation, sortNo, newLanguageDependentInformation.TypeName);
+                                structureRepository.SaveLanguageDependentInformation(newLanguageDependentInformation);
+                                structureRepository.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, newLanguageDependentInformation.ID, StructureEnums.TableNames.LanguageDependentInformation, sortNo, newLanguageDependentInformation.TypeName);
                             }
                             else
                             {
-                                strrp.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, langDepInfoID, StructureEnums.TableNames.LanguageDependentInformation, sortNo, newLanguageDependentInformation.TypeName);
+                                structureRepository.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, langDepInfoID, StructureEnums.TableNames.LanguageDependentInformation, sortNo, newLanguageDependentInformation.TypeName);
                             }
                         }
                             // content of type file
@@ -160,7 +160,7 @@ namespace Structure.Repositories
                                 throw new Exception("File not saved");
                             }
 
-                            strrp.CreateLink(groupNodeID, StructureEnums.TableNames.Node, fileID, StructureEnums.TableNames.Node, sortNo);
+                            structureRepository.CreateLink(groupNodeID, StructureEnums.TableNames.Node, fileID, StructureEnums.TableNames.Node, sortNo);
                         }
                         else
                         {
@@ -184,16 +184,16 @@ namespace Structure.Repositories
                     List<int> fileNodeIdList = fr.GetFileNodeIDList(groupItem.ID, true);
                     foreach (int nodeID in fileNodeIdList)
                     {
-                        strrp.DeleteLinks(nodeID, true);
-                        strrp.DeleteAllInfoLinks(nodeID, true);
-                        strrp.DeleteAllLangDepInfoLinks(nodeID, true);
-                        strrp.DeleteAllNodeLinks(nodeID, true);
-                        strrp.DeleteNode(nodeID, true);
+                        structureRepository.DeleteLinks(nodeID, true);
+                        structureRepository.DeleteAllInfoLinks(nodeID, true);
+                        structureRepository.DeleteAllLangDepInfoLinks(nodeID, true);
+                        structureRepository.DeleteAllNodeLinks(nodeID, true);
+                        structureRepository.DeleteNode(nodeID, true);
                     }
 
-                    strrp.DeleteAllInfoLinks(groupItem.ID, true);
-                    strrp.DeleteAllLangDepInfoLinks(groupItem.ID, true);
-                    strrp.DeleteAllNodeLinks(groupItem.ID, true);
+                    structureRepository.DeleteAllInfoLinks(groupItem.ID, true);
+                    structureRepository.DeleteAllLangDepInfoLinks(groupItem.ID, true);
+                    structureRepository.DeleteAllNodeLinks(groupItem.ID, true);
 
                     int groupNodeID = groupItem.ID;
                     foreach (NumberedObject no in groupItem.ContentList)
@@ -203,17 +203,17 @@ namespace Structure.Repositories
                         if (no.Content is Information && !(no.Content is LanguageDependentInformation))
                         {
                             Information newInformation = (Information)no.Content;
-                            int informationID = strrp.CheckInformationInDB(newInformation, true);
+                            int informationID = structureRepository.CheckInformationInDB(newInformation, true);
                             if (informationID == -1)
                             {
-                                int newInformationID = strrp.GetNextFreeId("Information", true);
+                                int newInformationID = structureRepository.GetNextFreeId("Information", true);
                                 newInformation.ID = newInformationID;
-                                strrp.SaveInformation(newInformation);
-                                strrp.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, newInformation.ID, StructureEnums.TableNames.Information, sortNo);
+                                structureRepository.SaveInformation(newInformation);
+                                structureRepository.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, newInformation.ID, StructureEnums.TableNames.Information, sortNo);
                             }
                             else
                             {
-                                strrp.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, informationID, StructureEnums.TableNames.Information, sortNo);
+                                structureRepository.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, informationID, StructureEnums.TableNames.Information, sortNo);
                             }
                         }
                             // content of type languageDependentinformation
@@ -224,18 +224,18 @@ namespace Structure.Repositories
                             {
                                 newLanguageDependentInformation.TypeName = "0";
                             }
-                            int langDepInfoID = strrp.CheckLanguageDependentInformationInDB(newLanguageDependentInformation, true);
+                            int langDepInfoID = structureRepository.CheckLanguageDependentInformationInDB(newLanguageDependentInformation, true);
                             
                             if (langDepInfoID == -1)
                             {
-                                int newLangDepInfoID = strrp.GetNextFreeId("LanguageDependentInfo", true);
+                                int newLangDepInfoID = structureRepository.GetNextFreeId("LanguageDependentInfo", true);
                                 newLanguageDependentInformation.ID = newLangDepInfoID;
-                                strrp.SaveLanguageDependentInformation(newLanguageDependentInformation);
-                                strrp.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, newLanguageDependentInformation.ID, StructureEnums.TableNames.LanguageDependentInformation, sortNo, newLanguageDependentInformation.TypeName);
+                                structureRepository.SaveLanguageDependentInformation(newLanguageDependentInformation);
+                                structureRepository.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, newLanguageDependentInformation.ID, StructureEnums.TableNames.LanguageDependentInformation, sortNo, newLanguageDependentInformation.TypeName);
                             }
                             else
                             {
-                                strrp.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, langDepInfoID, StructureEnums.TableNames.LanguageDependentInformation, sortNo, newLanguageDependentInformation.TypeName);
+                                structureRepository.CreateLinkIfNotExists(groupNodeID, StructureEnums.TableNames.Node, langDepInfoID, StructureEnums.TableNames.LanguageDependentInformation, sortNo, newLanguageDependentInformation.TypeName);
                             }
                         }
                             // content of type file
@@ -250,7 +250,7 @@ namespace Structure.Repositories
                                 throw new Exception("File not saved");
                             }
 
-                            strrp.CreateLink(groupNodeID, StructureEnums.TableNames.Node, fileID, StructureEnums.TableNames.Node, sortNo);
+                            structureRepository.CreateLink(groupNodeID, StructureEnums.TableNames.Node, fileID, StructureEnums.TableNames.Node, sortNo);
                         }
                         else
                         {
@@ -270,32 +270,32 @@ namespace Structure.Repositories
 
         public bool DeleteGroup(int nodeID, bool removeLinks)
         {
-            StructureRepository strrp = Locator.Resolve<StructureRepository>();
+            StructureRepository structureRepository = Locator.Resolve<StructureRepository>();
             FileRepository fr = Locator.Resolve<FileRepository>();
 
             BeginTransaction();
             try
             {
-                List<Node> subNodes = strrp.GetSubNodes(nodeID, true);
-                strrp.DeleteSubNodes(nodeID, true);
+                List<Node> subNodes = structureRepository.GetSubNodes(nodeID, true);
+                structureRepository.DeleteSubNodes(nodeID, true);
 
                 //Delete Links
-                strrp.DeleteLinks(nodeID, true);
-                strrp.DeleteAllNodeLinks(nodeID, true);
-                strrp.DeleteAllInfoLinks(nodeID, true);
-                strrp.DeleteAllLangDepInfoLinks(nodeID, true);
+                structureRepository.DeleteLinks(nodeID, true);
+                structureRepository.DeleteAllNodeLinks(nodeID, true);
+                structureRepository.DeleteAllInfoLinks(nodeID, true);
+                structureRepository.DeleteAllLangDepInfoLinks(nodeID, true);
 
                 IEnumerable<Node> fileNodes = subNodes.Where(node => node.Type == (NodeTypes)TableNames.Node && node.SubType == NodeSubTypes.File);
                 foreach (Node node in fileNodes)
                 {
-                    strrp.DeleteLinks(node.Id, true);
+                    structureRepository.DeleteLinks(node.Id, true);
                 }
 
-                strrp.DeleteNode(nodeID, true);
-                strrp.DeleteLink((int)NodeTypes.CatalogPart, nodeID, TableNames.Node, true);
+                structureRepository.DeleteNode(nodeID, true);
+                structureRepository.DeleteLink((int)NodeTypes.CatalogPart, nodeID, TableNames.Node, true);
                 if (removeLinks)
                 {
-                    strrp.DeleteNodeLinks(nodeID, true);
+                    structureRepository.DeleteNodeLinks(nodeID, true);
                 }
 
                 EndTransaction();
@@ -453,7 +453,7 @@ namespace Structure.Repositories
         public Group GetGroup(int groupNodeID, int langID, bool transaction)
         {
             RepositoryStorage rs = Locator.Resolve<RepositoryStorage>();
-            StructureRepository strrp = Locator.Resolve<StructureRepository>();
+            StructureRepository structureRepository = Locator.Resolve<StructureRepository>();
             FileRepository fr = Locator.Resolve<FileRepository>();
             Group resultGroup = new Group();
 
@@ -477,8 +477,8 @@ namespace Structure.Repositories
             resultGroup.NodeType = (int)NodeTypes.Group;
             resultGroup.ID = groupNodeID;
             resultGroup.NodeSubType = groupSubType;
-            List<NumberedObject> langDepInfoList = strrp.GetLanguageDependentInformationListWithSortNo(groupNodeID, langID, transaction);
-            List<NumberedObject> infoList = strrp.GetInformationListWithSortNo(groupNodeID, transaction);
+            List<NumberedObject> langDepInfoList = structureRepository.GetLanguageDependentInformationListWithSortNo(groupNodeID, langID, transaction);
+            List<NumberedObject> infoList = structureRepository.GetInformationListWithSortNo(groupNodeID, transaction);
             List<NumberedObject> fileList;
             if (rs.UseFileContentCache == false)
             {
