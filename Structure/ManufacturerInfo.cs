@@ -11,7 +11,7 @@ namespace Structure
 			: base()
 		{
 			NodeType = (int)NodeTypes.Manufacturer;
-			NodeSubType = (int)0;
+			NodeSubType = (int)NodeSubTypes.NoSubType;
 		}
 
 		public string InternalName

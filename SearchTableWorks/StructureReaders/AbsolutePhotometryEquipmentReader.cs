@@ -14,7 +14,7 @@ namespace SearchTableWorks.StructureReaders
             foreach (int lang in langIds)
             {
                 entries.Add(new SearchTableEntry(articleId, lang, productPart, searchCategory, Math.Round(equipment.TotalLoad, 2),
-                    ((Equipment)equipment).ID));
+                    equipment.ID));
             }
         }
 
@@ -23,7 +23,7 @@ namespace SearchTableWorks.StructureReaders
             LampGeometry lampGeometry = GetAbsoluteDummyLamp(equipment, structDba);
             foreach (int lang in langIds)
             {
-                entries.Add(new SearchTableEntry(articleId, lang, productPart, searchCategory, lampGeometry.GetName(lang), ((Equipment)equipment).ID));
+                entries.Add(new SearchTableEntry(articleId, lang, productPart, searchCategory, lampGeometry.GetName(lang), equipment.ID));
             }
         }
 
@@ -36,7 +36,7 @@ namespace SearchTableWorks.StructureReaders
             foreach (int lang in langIds)
             {
                 name = string.Format("{0} {1}W", lampGeometry.GetName(lang), Math.Round(equipment.TotalLoad, 2));
-                entries.Add(new SearchTableEntry(articleId, lang, productPart, searchCategory, name, ((Equipment)equipment).ID));
+                entries.Add(new SearchTableEntry(articleId, lang, productPart, searchCategory, name, equipment.ID));
             }
         }
 

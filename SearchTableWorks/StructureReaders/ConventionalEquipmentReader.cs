@@ -95,7 +95,7 @@ namespace SearchTableWorks.StructureReaders
             string equipmentPosition = equipment.Position;
             foreach(int lang in langIds)
             {
-                entries.Add(new SearchTableEntry(articleId, lang, productPart, searchCategory, equipmentPosition, ((Equipment)equipment).ID));
+                entries.Add(new SearchTableEntry(articleId, lang, productPart, searchCategory, equipmentPosition, equipment.ID));
             }
         }
 
@@ -108,7 +108,7 @@ namespace SearchTableWorks.StructureReaders
 
             foreach (int lang in langIds)
             {
-                entries.Add(new SearchTableEntry(articleId, lang, productPart, searchCategory, lampOverridePhotometryDouble, ((Equipment)equipment).ID));
+                entries.Add(new SearchTableEntry(articleId, lang, productPart, searchCategory, lampOverridePhotometryDouble, equipment.ID));
             }
         }
 
@@ -119,7 +119,7 @@ namespace SearchTableWorks.StructureReaders
             var sortNo = Convert.ToDouble(equipment.SortNo);
             foreach (int lang in langIds)
             {
-                entries.Add(new SearchTableEntry(articleId, lang, productPart, searchCategory, sortNo, ((Equipment)equipment).ID));
+                entries.Add(new SearchTableEntry(articleId, lang, productPart, searchCategory, sortNo, equipment.ID));
             }
         }
 
@@ -146,7 +146,7 @@ namespace SearchTableWorks.StructureReaders
             foreach (var lang in langIds)
             {
                 entries.Add(new SearchTableEntry(articleId, lang, productPart, searchCategory, 
-                    topLevelNodeId, ((Equipment)equipment).ID));
+                    topLevelNodeId, equipment.ID));
             }
         }
         #region __ lamp stuff __
@@ -271,7 +271,7 @@ namespace SearchTableWorks.StructureReaders
                 {
                     entries.Add(new SearchTableEntry(articleId, lang, productPart, searchCategory, equipment.NoLamps + " x " +
                         lampGeometry.GetName(lang) + " " + Math.Round(lampGeometry.LampData.Power, 2).ToString(cultureInfo) + "W",
-                        Math.Round(lampGeometry.LampData.Power, 2) * equipment.NoLamps, null, ((Structure.Equipment)equipment).ID));
+                        Math.Round(lampGeometry.LampData.Power, 2) * equipment.NoLamps, null, equipment.ID));
                 }
             }
         }
@@ -351,7 +351,7 @@ namespace SearchTableWorks.StructureReaders
             foreach (int lang in langIds)
             {
                 entries.Add(new SearchTableEntry(articleId, lang, productPart, searchCategory,
-                                                 (double)equipment.NoLamps, ((Structure.Equipment)equipment).ID));
+                                                 (double)equipment.NoLamps, equipment.ID));
             }
         }
 

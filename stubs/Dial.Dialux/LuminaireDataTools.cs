@@ -23,7 +23,7 @@ namespace Dial.Dialux.LuminaireDataTools
         public object CreateFromSafearray(ref object content)
         {
             byte[] bytes = (byte[])content;
-            Product = (object)ProductClass.FromUld(bytes) ?? ProductClass.FromPhotometry(bytes);
+            Product = ProductClass.FromUld(bytes) ?? ProductClass.FromPhotometry(bytes);
             return Product;
         }
 
