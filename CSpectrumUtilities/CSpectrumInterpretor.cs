@@ -21,7 +21,7 @@ namespace CSpectrumUtilities
                 }
                 else
                 {
-                    this.m_iWaveLength = -1;
+                    this.m_iWaveLength = m_constInvalid;
                 }
             }
         }
@@ -43,7 +43,7 @@ namespace CSpectrumUtilities
 
         public CSpectrumDataPair()
         {
-            this.m_iWaveLength = -1;
+            this.m_iWaveLength = m_constInvalid;
             this.m_dIntensity = -1.0;
         }
         public CSpectrumDataPair(int wavelength, double intensity)

@@ -114,13 +114,13 @@ namespace Structure
 
         public GeometryCombi()
         {
-            NodeType = 2;
+            NodeType = (int)StructureEnums.NodeTypes.GeometryCombi;
         }
 
         public GeometryCombi(int id)
         {
             m_ID = id;
-            NodeType = 2;
+            NodeType = (int)StructureEnums.NodeTypes.GeometryCombi;
         }
     }
 }

@@ -2402,7 +2402,7 @@ namespace Structure
 
             foreach (var geom in luminaire.Geometries)
             {
-                if (geom.NodeSubType == 4) //Luminaire
+                if (geom.NodeSubType == (int)NodeSubTypes.LuminaireCase) //Luminaire
                 {
                     foreach (var file in geom.Files)
                     {

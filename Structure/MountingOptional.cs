@@ -12,7 +12,7 @@ namespace Structure
 
         public MountingOptional()
         {
-            NodeType = 11;
+            NodeType = (int)StructureEnums.NodeTypes.MountingOptional;
             NodeSubType = 0;
         }
 

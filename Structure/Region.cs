@@ -10,7 +10,7 @@ namespace Structure
     {
         public Region()
         {
-            NodeType = 33;
+            NodeType = (int)StructureEnums.NodeTypes.Region;
             this.Countries = new HashSet<Country>();
         }
 

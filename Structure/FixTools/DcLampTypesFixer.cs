@@ -39,10 +39,10 @@ namespace Structure.FixTools
 
                         proDbContext.Dba.SaveLanguageDependentInformation(objLdi);
 
-                        var parentId = proDbContext.Dba.CreateNewNode(20, 22, "DCLampType", false);
+                        var parentId = proDbContext.Dba.CreateNewNode((int)StructureEnums.NodeTypes.DesignCategory, (int)StructureEnums.NodeSubTypes.LampType, "DCLampType", false);
                         proDbContext.Dba.CreateLink(parentId, StructureEnums.TableNames.NODE, ldiId,
                                                     StructureEnums.TableNames.LANGUAGEDEPENDENTINFO);
-                        proDbContext.Dba.CreateLink(2, StructureEnums.TableNames.NODE, parentId,
+                        proDbContext.Dba.CreateLink((int)StructureEnums.SuperNodes.VeilingScriteria, StructureEnums.TableNames.NODE, parentId,
                                                     StructureEnums.TableNames.NODE);
                     }
                 }

@@ -714,7 +714,7 @@ namespace Structure.Repositories
             if (accessory.ID == -1)
             {
                 //New Accessory
-                int id = structureRep.CreateNewNode(28, accessory.NodeSubType, string.Empty, transaction);
+                int id = structureRep.CreateNewNode((int)StructureEnums.ObjectTypes.Accessory, accessory.NodeSubType, string.Empty, transaction);
                 accessory.ID = id;
                 structureRep.SaveLangDepInfoList(accessory, transaction);
                 structureRep.SaveInformationList(accessory, transaction);

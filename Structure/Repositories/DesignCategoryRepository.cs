@@ -186,7 +186,7 @@ namespace Structure.Repositories
                 string designCriterionName = (string)result.Rows[i]["DCName"];
                 int nodeID = System.Convert.ToInt32(result.Rows[i]["NodeID"]);
                 int[] tag = { nodeID, designCriterionID };
-                LanguageDependentInformation ldi = new LanguageDependentInformation {ID = langDepInfoID, Content = designCriterionName, LangID = langID, InformationTypeID = 10, DialDefined = 1, Tag = tag};
+                LanguageDependentInformation ldi = new LanguageDependentInformation {ID = langDepInfoID, Content = designCriterionName, LangID = langID, InformationTypeID = (int)StructureEnums.LanguageDependentInfoTypes.DesignGroupName, DialDefined = 1, Tag = tag};
                 dxIDNameList.Add(ldi);
             }
 

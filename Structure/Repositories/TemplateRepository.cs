@@ -20,7 +20,7 @@ namespace Structure.Repositories
                 // if it's a new template, create a new node id with the given type, subtype and transaction
                 if (template.NodeSubType == 0)
                     template.NodeSubType = 27;
-                template.ID = structureRepository.CreateNewNode(21, template.NodeSubType, String.Empty, transaction);
+                template.ID = structureRepository.CreateNewNode((int)StructureEnums.NodeTypes.Template, template.NodeSubType, String.Empty, transaction);
                 // process infos, langdepinfos and subnodes
                 structureRepository.SaveInformationList(template, transaction);
                 structureRepository.SaveLangDepInfoList(template, transaction);
