@@ -197,8 +197,7 @@ namespace SearchTableWorks
 
         public QueryResult Select( ProductParts part, SearchCategories cat, out DataTable table )
         {
-            QueryResult result = Select( part, cat, null, out table );
-            return result;
+            return Select( part, cat, null, out table );
         }
 
 

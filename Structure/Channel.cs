@@ -120,8 +120,7 @@ namespace Structure
         {
             try
             {
-                Int32 retVal = SortNo.CompareTo(other.SortNo);
-                return retVal;
+                return SortNo.CompareTo(other.SortNo);
             }
             catch
             {

@@ -26,8 +26,7 @@ namespace Structure
         {
             try
             {
-                var ret = Geo.SortNo.CompareTo(other.Geo.SortNo);
-                return ret;
+                return Geo.SortNo.CompareTo(other.Geo.SortNo);
             }
             catch
             {

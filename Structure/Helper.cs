@@ -1435,8 +1435,7 @@ namespace Structure
         /// <returns>The resized image.</returns>
         public static Image ResizeImage(Image source, int width, int height)
         {
-            var result = Imaging.ScaleImage(source, width, height);
-            return result;
+            return Imaging.ScaleImage(source, width, height);
         }
 
         public static void ResizeImageToSave(long maximumFileSize, long minimumQuality, ref File file)

@@ -73,8 +73,7 @@ namespace Structure
         {
             try
             {
-                int output = LightEmittingSurface.SortNo.CompareTo(other.LightEmittingSurface.SortNo);
-                return output;
+                return LightEmittingSurface.SortNo.CompareTo(other.LightEmittingSurface.SortNo);
             }
             catch
             {

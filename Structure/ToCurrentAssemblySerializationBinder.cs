@@ -6,8 +6,7 @@ namespace Structure
     {
         public override Type BindToType(string assemblyName, string typeName)
         {
-            Type typeToDeserialize = Type.GetType(typeName);
-            return typeToDeserialize;
+            return Type.GetType(typeName);
         }
 
     }

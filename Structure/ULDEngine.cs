@@ -504,8 +504,7 @@ namespace Structure
 
             ULDCreatorClass uldCreator = new ULDCreatorClass();
             object fileContent = uldFileObject.BinaryContent;
-            IProductDisp6 uld = (IProductDisp6)uldCreator.CreateFromSafearray(ref fileContent);
-            return uld;
+            return (IProductDisp6)uldCreator.CreateFromSafearray(ref fileContent);
         }
 
         /// <summary>
@@ -1150,8 +1149,7 @@ namespace Structure
 
                 Dial.Dialux.LuminaireDataTools.ULDCreator uldCreator = new Dial.Dialux.LuminaireDataTools.ULDCreatorClass();
                 uldCreator.Product = CreateComplexULD(luminaire);
-                byte[] uldObject = (byte[])((IProductDisp6)uldCreator.Product).SaveSafeArray(); 
-                return uldObject;
+                return (byte[])((IProductDisp6)uldCreator.Product).SaveSafeArray();
             }
             catch (Exception e)
             {

@@ -54,8 +54,7 @@ namespace Structure.FixTools
 
         public bool UpdateRequired()
         {
-            var update = Helper.IsSecondVersionBigger("3.7.99.9", Helper.LastOpenendWithDmsVersion) && !Helper.IsSecondVersionBigger("3.8.1.0", Helper.LastOpenendWithDmsVersion);
-            return update;
+            return Helper.IsSecondVersionBigger("3.7.99.9", Helper.LastOpenendWithDmsVersion) && !Helper.IsSecondVersionBigger("3.8.1.0", Helper.LastOpenendWithDmsVersion);
         }
 
         private void FixMultipleFakeLamp(IGrouping<object, DataRow> fakeLampsWithParentNodes, DBA dba)

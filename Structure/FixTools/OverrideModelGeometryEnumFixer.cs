@@ -32,8 +32,7 @@ namespace Structure.FixTools
               FROM Information AS Info 
               INNER JOIN InformationLink AS InfoLink ON Info.Id = InfoLink.ChildId 
               WHERE Info.InformationTypeID = 32 OR Info.InformationTypeID = 69";
-            var currentArticleOverrideInfos = dba.ExecuteDBQuery(sql, new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>());
-            return currentArticleOverrideInfos;
+            return dba.ExecuteDBQuery(sql, new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>());
         }
 
         private void ConvertOverrideInfosToNewEnumInfos(DBA dba, DataTable dt)

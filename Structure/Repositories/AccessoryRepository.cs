@@ -57,8 +57,7 @@ namespace Structure.Repositories
                 DataRow dataRow = dataTable.Rows[0];
                 if (dataRow["ModificationId"] != DBNull.Value)
                 {
-                    int modId = Convert.ToInt32(dataRow["ModificationId"]);
-                    return modId;
+                    return Convert.ToInt32(dataRow["ModificationId"]);
                 }
             }
 
@@ -81,8 +80,7 @@ namespace Structure.Repositories
                 DataRow dataRow = dataTable.Rows[0];
                 if (dataRow["ModificationId"] != DBNull.Value)
                 {
-                    int modId = Convert.ToInt32(dataRow["ModificationId"]);
-                    return modId;
+                    return Convert.ToInt32(dataRow["ModificationId"]);
                 }
             }
 

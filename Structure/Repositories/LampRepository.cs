@@ -1039,8 +1039,7 @@ namespace Structure.Repositories
             {
                 repoStorage.UseFileContentCache = true;
                 repoStorage.WithoutGroups = true;
-                LampGeometry result = GetLamp(nodeID, langID, transaction);
-                return result;
+                return GetLamp(nodeID, langID, transaction);
             }
             finally
             {

@@ -839,8 +839,7 @@ namespace Structure.Repositories
             // Get first data row which has no partly match but exact match of the Content 
             DataRow resultRow = resultTable.Rows.OfType<DataRow>().FirstOrDefault(row => row["Content"].ToString().Equals(info.Content));
 
-            int resultID = resultRow != null ? Convert.ToInt32(resultRow["ID"]) : -1;
-            return resultID;
+            return resultRow != null ? Convert.ToInt32(resultRow["ID"]) : -1;
         }
 
         /// <summary>

@@ -8,8 +8,7 @@ namespace Structure.LUMsearchManufFeatures.Features
   {
     public List<File> GetFiles(Article articleReference)
     {
-      var articleLPhotometricFiles = this.GetArticleLPhotometricFiles(articleReference);
-      return articleLPhotometricFiles;
+      return this.GetArticleLPhotometricFiles(articleReference);
     }
 
     private List<File> GetArticleLPhotometricFiles(Article articleReference)
