@@ -24,9 +24,6 @@ namespace Structure.FixTools
                 var proLampTypes = tempDbContext.Dba.GetLampTypeList(0, false);
                 var lampTypes = proDbContext.Dba.GetLampTypeList(0, false);
 
-                // nothing to insert
-                if (proLampTypes.All(t => lampTypes.Any(x => x.Content.ToLower().Equals(t.Content.ToLower())))) return;
-
                 foreach (var lampTypeInfo in proLampTypes)
                 {
                     if (!lampTypes.Any(x => x.Content.ToLower().Equals(lampTypeInfo.Content.ToLower())))
