@@ -1424,7 +1424,7 @@ namespace Structure.Repositories
         {
             GeometryData geoData = null;
 
-            string sqlCmd = @"SELECT Geometry.ID AS GeometryDataID, Geometry.Shape2DID, Geometry.Shape3DID, Geometry.SizeX, Geometry.SizeY, Geometry.SizeZ, Geometry.Color, Geometry.IncludedInMeasurement, Geometry.Rotatable
+            string sqlCmd = @"SELECT Geometry.ID AS GeometryDataID, Geometry.GeometryTypeID, Geometry.Shape2DID, Geometry.Shape3DID, Geometry.SizeX, Geometry.SizeY, Geometry.SizeZ, Geometry.Color, Geometry.IncludedInMeasurement, Geometry.Rotatable
             FROM (Node INNER JOIN Link ON (Node.ID = Link.ParentID) AND (Node.ID = Link.ParentID) AND (Node.ID = Link.ParentID) AND (Node.ID = Link.ParentID) AND (Node.ID = Link.ParentID)) INNER JOIN Geometry ON Link.ChildID = Geometry.ID
             WHERE Node.ID=[NodeID:] AND Link.ChildTableNameID=[GeometryTableName:]";
 
@@ -1442,6 +1442,7 @@ namespace Structure.Repositories
             {
                 geoData = new GeometryData();
                 geoData.ID = Convert.ToInt32(dt.Rows[0]["GeometryDataID"]);
+                geoData.GeometryTypeID = Convert.ToInt32(dt.Rows[0]["GeometryTypeID"]);
                 geoData.Shape2D = Convert.ToInt32(dt.Rows[0]["Shape2DID"]);
                 geoData.Shape3D = Convert.ToInt32(dt.Rows[0]["Shape3DID"]);
                 geoData.SizeX = Convert.ToDouble(dt.Rows[0]["SizeX"]);

@@ -155,7 +155,7 @@ namespace GalroVex.Tests
 
             var luminaire = new Article { InternalIdentifier = "GX-100", Manufacturer = "Garriren", TimeStamp = new DateTime(2024, 1, 2), LastModified = new DateTime(2024, 1, 3) };
             luminaire.SetName(0, "Downlight GX");
-            luminaire.Geometries.Add(new Geometry { NodeType = (int)NodeTypes.Geometry, NodeSubType = (int)NodeSubTypes.LuminaireCase, SizeX = 0.2, SizeY = 0.2, SizeZ = 0.1 });
+            luminaire.Geometries.Add(new Geometry { NodeType = (int)NodeTypes.Geometry, NodeSubType = (int)NodeSubTypes.LuminaireCase, SizeX = 0.2, SizeY = 0.2, SizeZ = 0.1, GeometryTypeID = 3 });
             var combi = new GeometryCombi();
             combi.Geometries.Add(new Equipment());
             combi.Geometries.Add(lamp);
@@ -173,6 +173,7 @@ namespace GalroVex.Tests
             Assert.Equal("Downlight GX", read.GetName(0));
             Assert.Equal("GX-100", read.InternalIdentifier);
             Assert.Equal(0.2, Assert.Single(read.Geometries).SizeX, 5);
+            Assert.Equal(3, read.Geometries[0].GeometryTypeID);
             GeometryCombi readCombi = Assert.Single(read.GeometryCombis);
             Assert.Equal(2, readCombi.Geometries.Count);
             Assert.Equal("LED 4000K", Assert.Single(readCombi.Geometries.OfType<LampGeometry>()).GetName(0));
