@@ -306,11 +306,11 @@ namespace Structure.Repositories
                         DeleteHierarchyItems(item, transaction);
                     }
                 }
-                else            // delete here only top-level item
+                else            // delete here only top-level items, which have the hierarchy as previous node
                 {
-                    HierarchyItem item = new HierarchyItem();
-                    item.ItemID = hierarchyNodeID;
-                    DeleteHierarchyItems(item, transaction);
+                    OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
+                    parameters.Add(new OleDatabaseCommandParameter("ID", OleDbType.Integer, hierarchyNodeID));
+                    this.ExecuteDBNonQuery("DELETE FROM HierarchyNode WHERE PreviousNodeID = [ID:] AND HierarchyLevel = 0", parameters, transaction);
                 }
 
                 structureRepository.DeleteLinkByChildType(hierarchyNodeID, (int)StructureEnums.TableNames.HierarchyNode, transaction);
