@@ -887,6 +887,7 @@ namespace CSpectrumUtilities
         {
             if (colorTemperature < 4000) colorTemperature = 4000;
             if (colorTemperature > 25000) colorTemperature = 25000;
+            this.MakeNullSpectrum();
             m_Type = SpectrumType.EmissionSpectrum;
             double temperature2 = 0;
             if (colorTemperature < 7000)

@@ -109,7 +109,6 @@ namespace GalroVex.Tests
         public void DaylightSpectrumMatchesD65()
         {
             CSpectrum daylight = new CSpectrum();
-            daylight.MakeNullSpectrum();
             daylight.CreateDaylightSpectrum(6504);
             Assert.True(daylight[80].Intensity > 50);   // 780 nm is set too
 
