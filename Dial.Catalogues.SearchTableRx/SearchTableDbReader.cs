@@ -96,6 +96,10 @@ namespace Dial.Catalogues.SearchTableRx
             Option<double> dblVal = dataReader.IsDBNull(5) ? Option<double>.None : new Option<double>(dataReader.GetDouble(5));
             Option<int> intVal = dataReader.IsDBNull(6) ? Option<int>.None : new Option<int>(dataReader.GetInt32(6));
 
+            string categoryName = dataReader.GetString(3);
+            var category = categoryName.Contains("AdditionalText") && !Enum.IsDefined(typeof (SearchCategories), categoryName)
+                ? SearchCategories.AdditionalText
+                : (SearchCategories) Enum.Parse(typeof (SearchCategories), categoryName);
             var categoryType = CategoryType.Value;
 
             if (dblVal.HasValue)
@@ -111,7 +115,8 @@ namespace Dial.Catalogues.SearchTableRx
                    {
                        ArticleNodeId = dataReader.GetInt32(0),
                        ProductPart = (ProductParts) Enum.Parse(typeof (ProductParts), dataReader.GetString(2)),
-                       Category = (SearchCategories) Enum.Parse(typeof (SearchCategories), dataReader.GetString(3)),
+                       Category = category,
+                       CategoryString = category == SearchCategories.AdditionalText ? categoryName : null,
                        CategoryType = categoryType,
                        Value = strVal,
                        Numeric = dblVal,
