@@ -1,5 +1,6 @@
 namespace Dial.Catalogues.SearchTableRx
 {
+    [System.Serializable]
     public class Option<T>
     {
         public static readonly Option<T> None = new Option<T>();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using Dial.Catalogues.SearchTableRx;
 using ICSharpCode.SharpZipLib.Zip;
 using SearchTableWorksEnums;
@@ -53,6 +54,13 @@ namespace GalroVex.Tests
             Assert.Equal(CategoryType.Numeric, numeric.CategoryType);
             Assert.Equal(12.5, numeric.Numeric.Value);
             Assert.False(numeric.Value.HasValue);
+            var formatter = new BinaryFormatter();
+            using (var stream = new MemoryStream())
+            {
+                formatter.Serialize(stream, numeric);
+                stream.Position = 0;
+                Assert.Equal(12.5, ((SearchRow)formatter.Deserialize(stream)).Numeric.Value);
+            }
             // a numbered additional text the category list does not name is kept as its text
             Assert.Equal(SearchCategories.AdditionalText, additional.Category);
             Assert.Equal("AdditionalText42", additional.CategoryString);
