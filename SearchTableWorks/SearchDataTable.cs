@@ -275,9 +275,9 @@ namespace SearchTableWorks
                     sortString = "Value ASC";
                     break;
                 case "System.Int32":
-                    builder.Append( "IdValue = " );
+                    builder.Append( "Id = " );
                     builder.Append( value );
-                    sortString = "IdValue ASC";
+                    sortString = "Id ASC";
                     break;
             }
             searchString = builder.ToString( );
@@ -361,7 +361,7 @@ namespace SearchTableWorks
                     if ( GetPartCategoryFromRow( row, out part, out cat ) == false )
                         return QueryResult.Failure;
 
-                    int id = ( int ) row[ "Id" ];
+                    int id = ( int ) row[ "ParentId" ];
                     object value;
 
                     if ( String.IsNullOrEmpty( row[ "Value" ].ToString( ) ) == false )

@@ -197,6 +197,24 @@ namespace GalroVex.Tests
         }
 
         [Fact]
+        public void ASearchDataTable_GivesAnArticlesEntries_AndFindsItByAnIdValue()
+        {
+            var source = new DataTable();
+            foreach (var name in new[] { "ArticleNodeId", "ProductPart", "Category", "Value", "NumericValue", "Id", "ParentId" })
+                source.Columns.Add(name, name == "NumericValue" ? typeof(double) : name.EndsWith("Id") ? typeof(int) : typeof(string));
+            source.Rows.Add(5, "Article", "Name", "Spot", DBNull.Value, DBNull.Value, 0);
+            source.Rows.Add(5, "Article", "Picture", DBNull.Value, DBNull.Value, 7, 0);
+            var table = new SearchDataTable(1031, source);
+
+            List<SearchTableEntry> entries;
+            Assert.Equal(QueryResult.Succeeded, table.GetSearchTableEntries(new[] { 5 }, out entries));
+            Assert.Equal(new object[] { "Spot", 7 }, entries.Select(e => e.Value));
+            List<int> ids;
+            Assert.Equal(QueryResult.Succeeded, table.GetArticleNodeIdList(ProductParts.ARTICLE, SearchCategories.PICTURE, 7, out ids));
+            Assert.Equal(new[] { 5 }, ids);
+        }
+
+        [Fact]
         public void UpdateSearchTableInDB_DropsDeletedArticles_RewritesChangedOnes_AndAddsNewOnes()
         {
             int downlight = AddDownlight(), spot = AddSpot();
